@@ -1,0 +1,31 @@
+using System.Threading.Tasks;
+using Microsoft.Office.Interop.Excel;
+using Workpapers.Next.Common;
+using static Workpapers.Next.Common.Common;
+
+namespace Workpapers.Next.Import
+{
+    public static class LinkService
+    {
+        public static async Task RunCommands(Model.WorkpaperSelectionResult selectionResult, Workbook wb, string sheetNameId, bool useSheetName = true)
+        {
+            AppState.SetStatusBar("Linking worksheet data...");
+            Worksheet index = null;
+            Worksheet ws = null;
+            try
+            {
+                index = wb.GetSheetFromName("Index");
+                // The sheet is looked up by name or, when useSheetName is false, by id.
+                ws = useSheetName ? wb.GetSheetFromName(sheetNameId) : wb.GetSheetFromId(sheetNameId);
+                var cmd = new CommandRunner(index, ws, AppState.GetWorkbookConfig(wb));
+                await cmd.RunLinkCommands(selectionResult);
+            }
+            finally
+            {
+                ComHelper.ReleaseCom(ref ws, "ws");
+                ComHelper.ReleaseCom(ref index, "index");
+                AppState.ClearStatusBar();
+            }
+        }
+    }
+}

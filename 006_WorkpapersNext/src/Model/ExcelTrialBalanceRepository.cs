@@ -1,0 +1,22 @@
+using Microsoft.Office.Interop.Excel;
+using Workpapers.Next.Repositories;
+
+namespace Workpapers.Next.Model
+{
+    public class ExcelTrialBalanceRepository : ExcelRepositoryBase<ExcelTrialBalanceRow>
+    {
+        /// <summary>
+        /// Rows with an empty "Account Name" cell are skipped on read.
+        /// </summary>
+        public ExcelTrialBalanceRepository(Worksheet sheet) : base(sheet, "Account Name")
+        {
+        }
+
+        /// <summary>
+        /// Opens the "Trial Balance Import" sheet and does not create it when missing.
+        /// </summary>
+        public ExcelTrialBalanceRepository(Workbook workbook) : base(workbook, "Trial Balance Import", "Account Name")
+        {
+        }
+    }
+}

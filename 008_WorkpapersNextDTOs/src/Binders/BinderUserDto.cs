@@ -1,0 +1,27 @@
+using System;
+
+using Workpapers.Next.DTOs.Users;
+
+namespace Workpapers.Next.DTOs.Binders
+{
+    /// <summary>
+    /// CanApprove has a private setter. System.Text.Json does not use non-public setters unless the
+    /// property is marked JsonInclude, so a deserialized value stays false.
+    /// </summary>
+    public class BinderUserDto
+    {
+        public UserUltraLightDto User { get; set; }
+        public BinderUltraLightDto Binder { get; set; }
+        public bool CanApprove { get; private set; }
+    }
+
+    /// <summary>
+    /// CanApprove defaults to false when omitted.
+    /// </summary>
+    public class BinderUserModel
+    {
+        public Guid BinderId { get; set; }
+        public Guid UserId { get; set; }
+        public bool CanApprove { get; set; } = false;
+    }
+}

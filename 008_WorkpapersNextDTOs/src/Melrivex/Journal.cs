@@ -1,0 +1,8 @@
+namespace Workpapers.Next.DTOs.Melrivex
+{
+	public class Journal
+	{
+		public string JournalNo { get; set; }
+		public string Memo { get; set; }
+	}
+}

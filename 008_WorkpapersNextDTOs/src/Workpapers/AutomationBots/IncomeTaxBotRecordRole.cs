@@ -1,0 +1,7 @@
+namespace Workpapers.Next.DTOs.Workpapers.AutomationBots
+{
+    public enum IncomeTaxBotRecordRole
+    {
+        IncomeTaxWorkpaper = 1
+    }
+}

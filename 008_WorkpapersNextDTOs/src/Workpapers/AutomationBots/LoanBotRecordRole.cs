@@ -1,0 +1,7 @@
+namespace Workpapers.Next.DTOs.Workpapers.AutomationBots
+{
+    public enum LoanBotRecordRole
+    {
+        LoanWorkpaper = 1
+    }
+}
