@@ -3,6 +3,7 @@ using IxsaLia.NetCore.Encryption.Helpers;
 using CredentialManagement;
 
 using IdentityModel.OidcClient;
+using IdentityModel.OidcClient.Results;
 
 using Serilog;
 

@@ -2,8 +2,10 @@ using CredentialManagement;
 using IdentityModel.Client;
 using System;
 using System.Collections.Generic;
-using System.IdentityModel.Tokens;
+using Microsoft.IdentityModel.Tokens;
+using System.IdentityModel.Tokens.Jwt;
 using System.Linq;
+using System.Net.Http;
 using System.Security.Claims;
 using System.Threading;
 using System.Threading.Tasks;
@@ -28,7 +30,7 @@ namespace GalsaLia.Identity.Client
 
         public Guid UserId
         {
-            get { return GetClaimValue<Guid>("sub"); }
+            get { return Guid.TryParse(GetClaimValue<string>("sub"), out var userId) ? userId : Guid.Empty; }
         }
 
         public string UserDisplay
@@ -117,8 +119,8 @@ namespace GalsaLia.Identity.Client
             // A client id without a secret still sends a fixed placeholder secret to the token
             // endpoint.
             _tokenClient = string.IsNullOrEmpty(secret)
-                ? new TokenClient($"{_baseUrl}/token", _clientId, "not_a_secret")
-                : new TokenClient($"{_baseUrl}/token", _clientId, secret);
+                ? new TokenClient(new HttpClient(), new TokenClientOptions { Address = $"{_baseUrl}/token", ClientId = _clientId, ClientSecret = "not_a_secret", ClientCredentialStyle = ClientCredentialStyle.AuthorizationHeader })
+                : new TokenClient(new HttpClient(), new TokenClientOptions { Address = $"{_baseUrl}/token", ClientId = _clientId, ClientSecret = secret, ClientCredentialStyle = ClientCredentialStyle.AuthorizationHeader });
         }
 
         #region private
@@ -182,7 +184,7 @@ namespace GalsaLia.Identity.Client
             try
             {
                 LastAttemptedLoginEmail = username;
-                var response = await _tokenClient.RequestResourceOwnerPasswordAsync(username, password,
+                var response = await _tokenClient.RequestPasswordTokenAsync(username, password,
                     "openid profile email offline_access");
                 await ProcessTokenResponse(response);
             }
@@ -196,15 +198,15 @@ namespace GalsaLia.Identity.Client
 
         private async Task LoadUserInformation()
         {
-            var userInfoClient = new UserInfoClient(new Uri($"{_baseUrl}/userinfo"), _accessToken);
-            var response = await userInfoClient.GetAsync();
+            using var userInfoClient = new HttpClient();
+            var response = await userInfoClient.GetUserInfoAsync(new UserInfoRequest { Address = $"{_baseUrl}/userinfo", Token = _accessToken });
 
             // Only the success check is caught, so a failed profile load leaves the user logged
             // out without raising, but the access token is still kept.
             try
             {
                 EnsureSuccess(response);
-                ClaimsPrincipal = new ClaimsPrincipal(response.GetClaimsIdentity());
+                ClaimsPrincipal = new ClaimsPrincipal(new ClaimsIdentity(response.Claims, "UserInfo"));
                 // Also sets the principal on the calling thread so code using
                 // Thread.CurrentPrincipal sees the signed-in user.
                 Thread.CurrentPrincipal = ClaimsPrincipal;
@@ -371,8 +373,6 @@ namespace GalsaLia.Identity.Client
             }
             try
             {
-                // Convert.ChangeType does not handle Guid, so UserId can come back as Guid.Empty
-                // even when the sub claim is present.
                 return (T)Convert.ChangeType(claim.Value, typeof(T));
             }
             catch

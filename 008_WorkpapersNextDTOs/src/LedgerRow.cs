@@ -7,6 +7,11 @@ namespace Workpapers.Next.DTOs
 	/// </summary>
 	public class LedgerRow
 	{
+		/// <summary>
+		/// The account code (with sub code) the row belongs to, set only when a ledger spans several
+		/// sub-accounts; the ledger view groups by it.
+		/// </summary>
+		public string Account { get; set; }
 		public DateTime Date { get; set; }
 		public string TransactionId { get; set; }
 		public string Description { get; set; }

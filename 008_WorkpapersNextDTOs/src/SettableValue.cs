@@ -43,7 +43,7 @@ namespace Workpapers.Next.DTOs
         {
             // This compares the wrapped value against obj directly, not against another
             // SettableValue.
-            return Value.Equals(obj);
+            return Equals(Value, obj);
         }
 
         public override int GetHashCode()

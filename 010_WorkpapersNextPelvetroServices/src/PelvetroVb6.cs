@@ -27,6 +27,13 @@ namespace Workpapers.Next.PelvetroServices
                 Guid clsid = new Guid("0CD50C5C-A807-4432-A3E1-16AB26A48F13");
                 Type type = Type.GetTypeFromCLSID(clsid);
 
+                // COM activation exists only on Windows: elsewhere (Mono) creating the object aborts
+                // the runtime rather than throwing, so it is refused here and the picker below runs.
+                if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+                {
+                    throw new PlatformNotSupportedException("COM activation of the ledger program needs Windows.");
+                }
+
                 aLdg = (advLedger)Activator.CreateInstance(type);
 
                 lbRetVal = "";

@@ -1,4 +1,3 @@
-using Workpapers.Next.DTOs.GridUtilities;
 
 namespace Workpapers.Next.DTOs.Binders
 {

@@ -23,7 +23,7 @@ namespace Workpapers.Next.DTOs.Enums
 
         public static TrialBalanceSection GetLocation(this Classification classification)
         {
-            return IsBalanceSheet(classification) ? TrialBalanceSection.BalanceSheet : TrialBalanceSection.IncomeStatement;
+            return IsBalanceSheet(classification) ? TrialBalanceSection.BalanceSheet : TrialBalanceSection.ProfitAndLoss;
         }
 
         public static bool IsInLocation(this Classification classification, TrialBalanceSection location)
@@ -43,12 +43,12 @@ namespace Workpapers.Next.DTOs.Enums
         }
 
         /// <summary>
-        /// Relies on enum order: everything up to and including Liability is a balance sheet
+        /// Relies on enum order: everything up to and including Equity is a balance sheet
         /// classification.
         /// </summary>
         public static bool IsBalanceSheet(this Classification classification)
         {
-            return classification <= Classification.Liability;
+            return classification <= Classification.Equity;
         }
 
         /// <summary>

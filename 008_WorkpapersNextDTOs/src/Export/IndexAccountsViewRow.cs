@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Workpapers.Next.DTOs.Enums;
-using Classification = Workpapers.Next.Core.Enums.Classification;
 
 namespace Workpapers.Next.DTOs.Export
 {

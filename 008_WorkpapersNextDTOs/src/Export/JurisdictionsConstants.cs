@@ -33,7 +33,7 @@ namespace Workpapers.Next.DTOs.Export
         [
             new ExportBinderJurisdictionFields
             {
-                Jurisdiction = Jurisdiction.UnitedKingdom, 
+                Jurisdiction = Jurisdiction.GB, 
                 ShowSmallBusinessEntity = false,
                 ShowBaseRateEntity = false,
                 ShowAccountingMethod = false,

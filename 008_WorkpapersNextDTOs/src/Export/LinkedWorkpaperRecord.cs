@@ -25,31 +25,31 @@ namespace Workpapers.Next.DTOs.Export
         /// </summary>
         public decimal? ReconciliationValue => ReconciliationOption switch
         {
-            ReconciliationOption.Field => ReconciliationField?.Value,
-            ReconciliationOption.Value => ReconciliationAmount,
-            ReconciliationOption.External => ReconciliationAmount,
+            Enums.ReconciliationOption.Field => ReconciliationField?.Value,
+            Enums.ReconciliationOption.Value => ReconciliationAmount,
+            Enums.ReconciliationOption.External => ReconciliationAmount,
             _ => null
         };
 
-        public bool UseReconciliationStatus => (ReconciliationOption == ReconciliationOption.Field && ReconciliationField?.Status != null) ||
-                                               (ReconciliationOption == ReconciliationOption.External && ExternalReconciliationStatus != null);
+        public bool UseReconciliationStatus => (ReconciliationOption == Enums.ReconciliationOption.Field && ReconciliationField?.Status != null) ||
+                                               (ReconciliationOption == Enums.ReconciliationOption.External && ExternalReconciliationStatus != null);
 
         /// <summary>
         /// The Field branch reads ReconciliationField without a null check, so it throws when that
         /// field is missing.
         /// </summary>
-        public ReconciliationStatus? ReconciliationStatus => ReconciliationOption == ReconciliationOption.Field ? ReconciliationField.Status: ExternalReconciliationStatus;
+        public ReconciliationStatus? ReconciliationStatus => ReconciliationOption == Enums.ReconciliationOption.Field ? ReconciliationField.Status: ExternalReconciliationStatus;
         
-        public bool ReconciliationValueExists => ReconciliationOption == ReconciliationOption.Field && ReconciliationField != null;
+        public bool ReconciliationValueExists => ReconciliationOption == Enums.ReconciliationOption.Field && ReconciliationField != null;
 
         /// <summary>
         /// A null or zero tolerance both count as no tolerance.
         /// </summary>
         public bool HasTolerance => Tolerance != null && Tolerance != 0;
 
-        public bool ReconciliationFieldExists => ReconciliationOption == ReconciliationOption.Field && ReconciliationField != null;
+        public bool ReconciliationFieldExists => ReconciliationOption == Enums.ReconciliationOption.Field && ReconciliationField != null;
 
-        public bool IsExternalReconciliationValue => ReconciliationOption == ReconciliationOption.External;
-        public bool IsFieldReconciliationValue => ReconciliationOption == ReconciliationOption.Field;
+        public bool IsExternalReconciliationValue => ReconciliationOption == Enums.ReconciliationOption.External;
+        public bool IsFieldReconciliationValue => ReconciliationOption == Enums.ReconciliationOption.Field;
     }
 }

@@ -27,7 +27,7 @@ namespace Workpapers.Next.DTOs.WorkpaperTemplates
         public bool AllowAiAutoInsertSuggestion { get; set; }
         public bool FilterByEntityTypes { get; set; }
         public IEnumerable<EntityTypeDto> EntityTypes { get; set; }
-        public Workpapers.Next.DTOs.Enums.RollOverOption RollOverOption { get; set; }
+        public global::Workpapers.Next.DTOs.Enums.RollOverOption RollOverOption { get; set; }
         /// <summary>
         /// Null when no rollover code is set; Int64Id is a numeric id kept beside the Guid Id.
         /// </summary>
@@ -149,7 +149,7 @@ namespace Workpapers.Next.DTOs.WorkpaperTemplates
         /// <summary>
         /// Same rollover enum as on WorkpaperTemplateDto, so both shapes map one to one.
         /// </summary>
-        public Workpapers.Next.DTOs.Enums.RollOverOption RollOverOption { get; set; }
+        public global::Workpapers.Next.DTOs.Enums.RollOverOption RollOverOption { get; set; }
 
         /// <summary>
         /// Maps to IsStrict on the read shapes.

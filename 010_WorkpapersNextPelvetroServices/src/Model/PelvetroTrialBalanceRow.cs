@@ -211,8 +211,8 @@ namespace Workpapers.Next.PelvetroServices.Model
                 Level = 1,
                 ParentId = null,
                 IsTotal = true,
-                CurrentBalance = revenue.CurrentBalance - expense.CurrentBalance,
-                ComparativeBalance = revenue.ComparativeBalance - expense.ComparativeBalance
+                CurrentBalance = revenue.CurrentTotal - expense.CurrentTotal,
+                ComparativeBalance = revenue.ComparativeTotal - expense.ComparativeTotal
             };
         }
 

@@ -118,6 +118,10 @@ namespace Workpapers.Next.PelvetroServices.Queries
                     }
                 }
             }
+            if (IncludeYearEndAdj)
+            {
+                balanceValue += balance.YearEndAdjustmentValue;
+            }
             return balanceValue;
         }
 
@@ -125,9 +129,9 @@ namespace Workpapers.Next.PelvetroServices.Queries
         //for balance sheet level 2 totals. 
         private void PruneSubAccounts(Account account, PelvetroTrialBalanceRow row)
         {
-            // Full mode folds sub-accounts only for level-2 rows with codes 730 to 779.
+            // HideAssetSubAccounts folds sub-accounts only for level-2 rows with codes 730 to 779.
             // HideAllSubAccounts folds them for every level-2 row that has children.
-            if (_xpaImportMode == XpaImportMode.Full)
+            if (_xpaImportMode == XpaImportMode.HideAssetSubAccounts)
             {
                 if (row.Level == 2 && account.AccountCode >= 730 && account.AccountCode <= 779 && row.ChildRows.Any())
                 {
@@ -186,7 +190,7 @@ namespace Workpapers.Next.PelvetroServices.Queries
         private void SetPeriods(Year year, DateTime startDate, DateTime endDate)
         {
             if (startDate > endDate) throw new ArgumentException("End date must come after start date");
-            // Set only when the range ends on the year end. GetPeriodBalance does not read it.
+            // Set only when the range ends on the year end, so GetPeriodBalance adds the adjustment.
             IncludeYearEndAdj = year.EndDate == endDate;
             // Dates must match period boundaries exactly, including the time of day.
             var period = year.Periods.FirstOrDefault(p => p.StartDate == startDate);

@@ -1,6 +1,5 @@
 using System;
 using Workpapers.Next.DTOs.Workpapers.SourceData;
-using Workpapers.Next.DTOs.Workpapers.Packages;
 
 namespace Workpapers.Next.DTOs.Cirrus.Journals
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Workpapers.Next.DTOs.Journals;
-using Workpapers.Next.DTOs.Workpapers.Packages;
 
 namespace Workpapers.Next.DTOs.Cirrus.Journals
 {
