@@ -237,7 +237,7 @@ namespace Workpapers.Next.Common
         /// </summary>
         public static int? GetColumnInt(this List<ColumnInfo> columns, string columnName)
         {
-            var column = columns?.FirstOrDefault(c => string.Equals(c.Name, columnName, StringComparison.OrdinalIgnoreCase));
+            var column = columns?.FirstOrDefault(c => c.Name == columnName);
             return column?.Value;
         }
 

@@ -248,7 +248,9 @@ namespace Workpapers.Next.Common
                     sheet.UpdateRange("Tm_Status", status);
                 }
 
+                record.Status = status;
                 LogStatus(repo, record, status);
+                repo.Update(record);
             }
             finally
             {
