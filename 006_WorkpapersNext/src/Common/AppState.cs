@@ -36,6 +36,7 @@ namespace Workpapers.Next.Common
     internal static bool HasRunAutoUpdate = false;
     private static Configuration _settings;
     private static Dictionary<string, Dictionary<string, List<string>>> _namedRanges;
+    private static Mindscape.Raygun4Net.RaygunClient _raygunClient;
 
     static readonly Dictionary<string, string> _recFieldCache = new Dictionary<string, string>();
 
@@ -169,6 +170,11 @@ namespace Workpapers.Next.Common
         WorksheetRepository.TemplateHouse().Initialise();
       }
     }
+
+    /// <summary>
+    /// Crash reports go to Raygun under the key in the raygunApiKey setting.
+    /// </summary>
+    internal static Mindscape.Raygun4Net.RaygunClient RaygunClient => _raygunClient ?? (_raygunClient = new Mindscape.Raygun4Net.RaygunClient(Settings.AppSettings.Settings["raygunApiKey"]?.Value));
 
     internal static bool UseCloud => Settings.AppSettings.Settings["useCloud"].Value == "true";
 

@@ -11,7 +11,7 @@ namespace Workpapers.Next.Common
   /// </summary>
   internal static class ComHelper
   {
-    internal static int ReleaseCom<T>(ref T comObj, string comObjectName, bool reportOnNulls = true,
+    internal static int ReleaseCom<T>(ref T comObj, string comObjectName = null, bool reportOnNulls = true,
       [CallerMemberName] string memberName = "",
       [CallerFilePath] string sourceFilePath = "",
       [CallerLineNumber] int sourceLineNumber = 0)

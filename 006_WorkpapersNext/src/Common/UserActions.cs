@@ -805,7 +805,7 @@ namespace Workpapers.Next.Common
                         }
                         else if (service.ApiType == DTOs.Enums.ApiType.Pelvetro)
                         {
-                            var importMode = XpaImportMode.BrooksCorp;
+                            var importMode = XpaImportMode.ShowAllSubAccounts;
                             try
                             {
                                 importMode = RangeUtils.GetRangeValue<XpaImportMode>(workbook, "Cl_XPAImportMode");

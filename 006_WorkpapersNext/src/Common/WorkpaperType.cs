@@ -10,7 +10,8 @@ namespace Workpapers.Next.Common
         SmartLink,
         MultipleSheet,
         Chat,
-        FileSources
+        FileSources,
+        ClassFunds
     }
 
     internal enum TemplateLocation

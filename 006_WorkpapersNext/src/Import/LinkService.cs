@@ -5,7 +5,7 @@ using static Workpapers.Next.Common.Common;
 
 namespace Workpapers.Next.Import
 {
-    public static class LinkService
+    public static partial class LinkService
     {
         public static async Task RunCommands(Model.WorkpaperSelectionResult selectionResult, Workbook wb, string sheetNameId, bool useSheetName = true)
         {

@@ -16,7 +16,7 @@ namespace Workpapers.Next.Model
         /// keepTargetReference leaves the Target COM object for the caller to release; the sheet is
         /// always released here.
         /// </summary>
-        public WorkpaperSelectionResult(Range target, bool keepTargetReference = false)
+        public WorkpaperSelectionResult(Range target = null, bool keepTargetReference = false)
         {
             Target = target;
             TargetSheet = target?.Parent as Worksheet;

@@ -31,7 +31,7 @@ namespace Workpapers.Next.Repositories
         /// </summary>
         private readonly string _notNullColumn;
 
-        protected ExcelRepositoryBase(Worksheet sheet, string notNullColumn)
+        protected ExcelRepositoryBase(Worksheet sheet, string notNullColumn = null)
         {
             Sheet = sheet;
             // Null when the sheet's parent is not a Workbook, in which case Dispose has nothing to
@@ -41,12 +41,12 @@ namespace Workpapers.Next.Repositories
             _notNullColumn = notNullColumn ?? string.Empty;
         }
 
-        protected ExcelRepositoryBase(Workbook workbook, string defaultSheetName, string notNullColumn)
+        protected ExcelRepositoryBase(Workbook workbook, string defaultSheetName, string notNullColumn = null)
         {
             Workbook = workbook;
             // The sheet is never created here, so Sheet stays null when the workbook lacks it and
             // ReadAll and Create then do nothing.
-            Sheet = SheetUtils.GetSheetFromName(workbook, defaultSheetName, createIfNotExists:false);
+            Sheet = SheetUtils.GetSheetFromName(workbook, defaultSheetName);
             _instantiatedWithSheet = false;
             _notNullColumn = notNullColumn ?? string.Empty;
         }

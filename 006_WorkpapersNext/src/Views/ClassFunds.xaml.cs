@@ -237,9 +237,7 @@ namespace Workpapers.Next.Views
 
         private void Close()
         {
-            var pane = Utils.GetMainPane();
-            var ctrl = pane.Control as MainItemPane;
-            ctrl?.HidePanel(pane);
+            Utils.GetMainPane()?.HidePanel();
         }
 
         private void SetupClassConnection_Click(object sender, RoutedEventArgs e)

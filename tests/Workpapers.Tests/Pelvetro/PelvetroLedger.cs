@@ -17,8 +17,10 @@ namespace Workpapers.Tests.Pelvetro
 
         private static string Build()
         {
-            var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), $"ledger-{Guid.NewGuid():N}.xpa");
-            var script = System.IO.File.ReadAllText(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Pelvetro", "TestData", "ledger.sql"));
+            var testData = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Pelvetro", "TestData");
+            var path = System.IO.Path.Combine(testData, "ledger.xpa");
+            System.IO.File.Delete(path);
+            var script = System.IO.File.ReadAllText(System.IO.Path.Combine(testData, "ledger.sql"));
             using (var connection = new SQLiteConnection($"Data Source={path}"))
             {
                 connection.Open();

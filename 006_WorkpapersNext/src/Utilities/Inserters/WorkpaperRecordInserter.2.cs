@@ -15,7 +15,7 @@ namespace Workpapers.Next.Utilities.Inserters
     /// Base for workpaper inserters: builds the parameters, runs the subclass insert, then
     /// activates the index sheet and selects the new row's title or notes cell.
     /// </summary>
-    public abstract class WorkpaperRecordInserter
+    public abstract partial class WorkpaperRecordInserter
     {
         public async Task Execute(WorkpaperSelectionResult selectionResult)
         {

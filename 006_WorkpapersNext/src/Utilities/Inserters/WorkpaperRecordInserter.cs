@@ -26,7 +26,7 @@ namespace Workpapers.Next.Utilities.Inserters
     /// Template method for inserting index rows. Insert does the shared setup, reporting and
     /// cleanup, and subclasses supply Execute.
     /// </summary>
-    public abstract class WorkpaperRecordInserter
+    public abstract partial class WorkpaperRecordInserter
     {
         /// <summary>
         /// Whether the workbook is locked is read once, when the inserter is constructed, not at
@@ -109,8 +109,6 @@ namespace Workpapers.Next.Utilities.Inserters
             AppState.SetStatusBar("Inserting...");
             await Execute(param, wb, index);
         }
-
-        protected abstract Task Execute(InserterParams param, Workbook wb, Worksheet index);
     }
 
     /// <summary>

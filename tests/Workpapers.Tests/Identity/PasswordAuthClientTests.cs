@@ -1,0 +1,75 @@
+using System;
+using System.Threading.Tasks;
+using GalsaLia.Identity.Client;
+using Xunit;
+
+namespace Workpapers.Tests.Identity
+{
+    public class PasswordAuthClientTests : IClassFixture<WorkpapersServer>
+    {
+        private readonly WorkpapersServer _server;
+        private readonly string _credential = "password-test-" + Guid.NewGuid().ToString("N");
+
+        public PasswordAuthClientTests(WorkpapersServer server)
+        {
+            _server = server;
+        }
+
+        // L10: password login, userinfo claims, silent login from the stored token, renewal, logout.
+        [Fact]
+        public async Task LogsInRenewsAndLogsOut()
+        {
+            var login = new AuthClient(_server.BaseUrl, "smart-workpapers", _credential);
+            Assert.True(await login.LoginAsync("sam@example.com", "password"), login.LoginMessage);
+            Assert.Equal("Sam Preparer", login.UserDisplay);
+            Assert.Equal("sam@example.com", login.Email);
+            Assert.NotEqual(Guid.Empty, login.UserId);
+
+            // A buffer longer than the token's life makes every GetTokenAsync renew.
+            var silent = new AuthClient(_server.BaseUrl, "smart-workpapers", _credential, accessTokenBufferSeconds: 7200);
+            Assert.True(await silent.AttemptLoginAsync(), silent.LoginMessage);
+            Assert.Equal(login.UserId, silent.UserId);
+            var first = await silent.GetTokenAsync();
+            var renewed = await silent.GetTokenAsync();
+            Assert.False(string.IsNullOrEmpty(renewed));
+            Assert.NotEqual(first, renewed);
+            Assert.Equal("sam@example.com", silent.LastAttemptedLoginEmail);
+
+            silent.Logout();
+            Assert.False(silent.LoggedIn);
+            Assert.Equal("Not Logged In", silent.UserDisplay);
+            Assert.Equal(string.Empty, await silent.GetTokenAsync());
+        }
+
+        [Fact]
+        public async Task RefusesAWrongPassword()
+        {
+            var client = new AuthClient(_server.BaseUrl, "smart-workpapers", _credential);
+
+            Assert.False(await client.LoginAsync("sam@example.com", "wrong"));
+            Assert.False(client.LoggedIn);
+            Assert.Equal("Invalid username or password", client.LoginMessage);
+            Assert.Equal(string.Empty, await client.GetTokenAsync());
+        }
+
+        // The refresh token is used once; a client holding a spent one is signed out.
+        [Fact]
+        public async Task ASpentRefreshTokenSignsOut()
+        {
+            var client = new AuthClient(_server.BaseUrl, "smart-workpapers", _credential, accessTokenBufferSeconds: 7200);
+            Assert.True(await client.LoginAsync("sam@example.com", "password"));
+            var credential = new CredentialManagement.Credential { Target = _credential };
+            credential.Load();
+            var spent = credential.Password;
+            Assert.False(string.IsNullOrEmpty(await client.GetTokenAsync()));
+
+            credential.Password = spent;
+            credential.Save();
+
+            Assert.Null(await client.GetTokenAsync());
+            Assert.False(client.LoggedIn);
+            Assert.Equal("Error obtaining refresh token", client.LoginMessage);
+            Assert.False(new CredentialManagement.Credential { Target = _credential }.Exists());
+        }
+    }
+}
