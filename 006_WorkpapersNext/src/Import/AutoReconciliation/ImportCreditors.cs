@@ -32,8 +32,8 @@ namespace Workpapers.Next.Import.AutoReconciliation
                 wb = ws.Parent as Workbook;
                 var svc = ConnectionService.GetActiveConnectionService(wb);
 				var fileId = wb.GetRangeValue("Cl_FileId");
-				// Only Vainu connections take a dataset id.
-				var datasetId = svc.ApiType == ApiType.Vainu ? wb.GetRangeValue<string>("Cl_DatasetId") : null;
+				// Only Cirrus connections take a dataset id.
+				var datasetId = svc.ApiType == ApiType.Cirrus ? wb.GetRangeValue<string>("Cl_DatasetId") : null;
 				var creditors = await svc.GetCreditors(fileId, datasetId, _config.Period);
 
 				// A null result leaves the sheet as it was.

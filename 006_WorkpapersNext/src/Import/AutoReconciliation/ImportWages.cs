@@ -35,8 +35,8 @@ namespace Workpapers.Next.Import.AutoReconciliation
                 wb = ws.Parent as Workbook;
                 var svc = ConnectionService.GetActiveConnectionService(wb);
 				var fileId = wb.GetRangeValue("Cl_FileId");
-				// A dataset id is sent only for the Vainu connection type; other types get null.
-				var datasetId = svc.ApiType == ApiType.Vainu ? wb.GetRangeValue<string>("Cl_DatasetId") : null;
+				// A dataset id is sent only for the Cirrus connection type; other types get null.
+				var datasetId = svc.ApiType == ApiType.Cirrus ? wb.GetRangeValue<string>("Cl_DatasetId") : null;
                 var startDate = DateUtils.GetWorkbookStartDate(wb);
 				List<Wages> wages = await svc.GetWages(fileId, datasetId, startDate, _config.Period);
 
