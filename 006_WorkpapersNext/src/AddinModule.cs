@@ -1680,7 +1680,7 @@ namespace Workpapers.Next
                         {
                             WorkpaperRecord record = repo.ReadFromRow(target.Row);
 
-                            if (record.IsValid && record.WPType.GetRefFromType() == WPRefType.Reconciliation)
+                            if (record.IsValid && record.WPType.GetRefFromType() == ReferenceType.Worksheet)
                             {
                                 Microsoft.Office.Interop.Excel.Worksheet sheet = null;
                                 try

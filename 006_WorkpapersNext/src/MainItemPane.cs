@@ -57,9 +57,7 @@ namespace Workpapers.Next
                     content = new AddSmartLink();
                     break;
                 case PanelType.MultipleSheet:
-                    var selectWorksheet = new SelectWorksheet();
-                    selectWorksheet.SetList(selectionResult.SheetsToImport);
-                    content = selectWorksheet;
+                    content = new SelectWorksheet(selectionResult.SheetsToImport, selectionResult.VisibleSheets);
                     break;
                 case PanelType.Chat:
                     content = new Chat(wpr);

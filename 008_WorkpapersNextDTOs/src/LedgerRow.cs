@@ -15,6 +15,7 @@ namespace Workpapers.Next.DTOs
 		public DateTime Date { get; set; }
 		public string TransactionId { get; set; }
 		public string Description { get; set; }
+		public string JournalUrl { get; set; }
 		public decimal Quantity { get; set; }
 		public decimal Balance { get; set; }
 		/// <summary>

@@ -42,17 +42,20 @@ namespace Microsoft.Office.Interop.Excel
 
         public Workbooks Workbooks { get; }
 
+        /// <summary>The range last copied with Copy(), which PasteSpecial and Insert paste; Excel's marching ants.</summary>
+        internal Range CutCopyRange { get; set; }
+
         public AddIns AddIns { get; }
 
         public Dialogs Dialogs { get; }
 
         public Workbook ActiveWorkbook => _activeWorkbook;
 
-        public dynamic ActiveSheet => _activeWorkbook?.ActiveSheet;
+        public object ActiveSheet => _activeWorkbook?.ActiveSheet;
 
         public Range ActiveCell => _activeWorkbook?.ActiveWorksheet?.ActiveCell;
 
-        public dynamic Selection => _activeWorkbook?.ActiveWorksheet?.SelectionRange;
+        public object Selection => _activeWorkbook?.ActiveWorksheet?.SelectionRange;
 
         public Window ActiveWindow => _activeWorkbook?.Windows[1];
 
@@ -71,20 +74,16 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>True when the user started the application; a host that plays the user leaves it true.</summary>
         public bool UserControl { get; set; } = true;
 
-        public bool Visible { get; set; } = true;
-
         public double Left { get; set; }
 
         public double Top { get; set; }
 
         public double Width { get; set; } = 1024;
 
-        public double Height { get; set; } = 768;
-
         public XlCalculation Calculation { get; set; } = XlCalculation.xlCalculationAutomatic;
 
         /// <summary>Text shown in the status bar, or false when Excel shows its own messages.</summary>
-        public dynamic StatusBar
+        public object StatusBar
         {
             get => _statusBar;
             set => _statusBar = value is bool b && !b ? (object)false : value?.ToString() ?? (object)false;
@@ -102,7 +101,6 @@ namespace Microsoft.Office.Interop.Excel
         public event AppEvents_SheetChangeEventHandler SheetChange;
         public event AppEvents_SheetSelectionChangeEventHandler SheetSelectionChange;
         public event AppEvents_SheetBeforeDoubleClickEventHandler SheetBeforeDoubleClick;
-        public event AppEvents_SheetBeforeRightClickEventHandler SheetBeforeRightClick;
         public event AppEvents_SheetFollowHyperlinkEventHandler SheetFollowHyperlink;
         public event AppEvents_SheetCalculateEventHandler SheetCalculate;
         public event AppEvents_WindowActivateEventHandler WindowActivate;
@@ -144,7 +142,7 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         /// <summary>Returns the host's next queued answer, or false (Cancel) when none is queued.</summary>
-        public dynamic InputBox(string Prompt, object Title = null, object Default = null, object Left = null, object Top = null,
+        public object InputBox(string Prompt, object Title = null, object Default = null, object Left = null, object Top = null,
             object HelpFile = null, object HelpContextID = null, object Type = null)
         {
             InputBoxPrompts.Add(Prompt);
@@ -174,18 +172,7 @@ namespace Microsoft.Office.Interop.Excel
             }
         }
 
-        /// <summary>Right-clicks the active cell, as the user would: raises BeforeRightClick on the sheet and the application.</summary>
-        public void RightClick()
-        {
-            var cell = ActiveCell ?? throw new COMException("There is no active cell.");
-            var cancel = false;
-            cell.Worksheet.RaiseBeforeRightClick(cell, ref cancel);
-            if (EnableEvents)
-            {
-                SheetBeforeRightClick?.Invoke(cell.Worksheet, cell, ref cancel);
-            }
-        }
-
+        /// <summary>Closes every workbook without saving (each raises WorkbookBeforeClose).</summary>
         public void Quit()
         {
             foreach (var workbook in OpenWorkbooks.ToList())
@@ -196,20 +183,26 @@ namespace Microsoft.Office.Interop.Excel
 
         internal Range ResolveReference(string address)
         {
+            return ResolveReferenceIn(_activeWorkbook ?? throw new COMException("No workbook is open."), address);
+        }
+
+        /// <summary>Resolves "A1", "Sheet!A1", "'[Book.xlsx]Sheet'!A1" or a name (sheet-level first) in the given workbook.</summary>
+        internal Range ResolveReferenceIn(Workbook workbook, string address)
+        {
             address = address.Trim().TrimStart('=');
             var bang = address.LastIndexOf('!');
-            var workbook = _activeWorkbook ?? throw new COMException("No workbook is open.");
             if (bang < 0)
             {
                 var name = workbook.FindName(address, workbook.ActiveWorksheet);
                 return name != null ? name.RefersToRange : workbook.ActiveWorksheet.get_Range(address);
             }
 
-            var sheetName = address.Substring(0, bang).Trim('\'');
+            var sheetName = address.Substring(0, bang).Trim('\'').Replace("''", "'");
             if (sheetName.StartsWith("[") && sheetName.Contains("]"))
             {
                 var bookName = sheetName.Substring(1, sheetName.IndexOf(']') - 1);
-                workbook = OpenWorkbooks.FirstOrDefault(w => string.Equals(w.Name, bookName, StringComparison.OrdinalIgnoreCase)) ?? workbook;
+                workbook = OpenWorkbooks.FirstOrDefault(w => string.Equals(w.Name, bookName, StringComparison.OrdinalIgnoreCase))
+                           ?? throw new COMException("Reference is not valid: " + address);
                 sheetName = sheetName.Substring(sheetName.IndexOf(']') + 1);
             }
 

@@ -15,7 +15,6 @@ namespace Microsoft.Office.Interop.Excel
     public delegate void AppEvents_SheetChangeEventHandler(object Sh, Range Target);
     public delegate void AppEvents_SheetSelectionChangeEventHandler(object Sh, Range Target);
     public delegate void AppEvents_SheetBeforeDoubleClickEventHandler(object Sh, Range Target, ref bool Cancel);
-    public delegate void AppEvents_SheetBeforeRightClickEventHandler(object Sh, Range Target, ref bool Cancel);
     public delegate void AppEvents_SheetFollowHyperlinkEventHandler(object Sh, Hyperlink Target);
     public delegate void AppEvents_SheetCalculateEventHandler(object Sh);
     public delegate void AppEvents_WindowActivateEventHandler(Workbook Wb, Window Wn);
@@ -27,7 +26,6 @@ namespace Microsoft.Office.Interop.Excel
     public delegate void DocEvents_ChangeEventHandler(Range Target);
     public delegate void DocEvents_SelectionChangeEventHandler(Range Target);
     public delegate void DocEvents_BeforeDoubleClickEventHandler(Range Target, ref bool Cancel);
-    public delegate void DocEvents_BeforeRightClickEventHandler(Range Target, ref bool Cancel);
     public delegate void DocEvents_FollowHyperlinkEventHandler(Hyperlink Target);
     public delegate void DocEvents_CalculateEventHandler();
 
@@ -45,7 +43,6 @@ namespace Microsoft.Office.Interop.Excel
         event AppEvents_SheetChangeEventHandler SheetChange;
         event AppEvents_SheetSelectionChangeEventHandler SheetSelectionChange;
         event AppEvents_SheetBeforeDoubleClickEventHandler SheetBeforeDoubleClick;
-        event AppEvents_SheetBeforeRightClickEventHandler SheetBeforeRightClick;
         event AppEvents_SheetFollowHyperlinkEventHandler SheetFollowHyperlink;
         event AppEvents_SheetCalculateEventHandler SheetCalculate;
         event AppEvents_WindowActivateEventHandler WindowActivate;
@@ -60,7 +57,6 @@ namespace Microsoft.Office.Interop.Excel
         event DocEvents_ChangeEventHandler Change;
         event DocEvents_SelectionChangeEventHandler SelectionChange;
         event DocEvents_BeforeDoubleClickEventHandler BeforeDoubleClick;
-        event DocEvents_BeforeRightClickEventHandler BeforeRightClick;
         event DocEvents_FollowHyperlinkEventHandler FollowHyperlink;
         event DocEvents_CalculateEventHandler Calculate;
     }

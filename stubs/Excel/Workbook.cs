@@ -24,6 +24,7 @@ namespace Microsoft.Office.Interop.Excel
         public int Count => _app.OpenWorkbooks.Count;
 
         /// <summary>Index is 1-based or a workbook name.</summary>
+        [System.Runtime.CompilerServices.IndexerName("_Default")]
         public Workbook this[object Index] => Item(Index);
 
         public Workbook Item(object Index)
@@ -117,7 +118,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public Application Application { get; }
 
-        public dynamic Parent => Application;
+        public object Parent => Application;
 
         public string FullName => _fullName ?? NewName;
 
@@ -137,10 +138,10 @@ namespace Microsoft.Office.Interop.Excel
 
         public Windows Windows { get; }
 
-        public dynamic ActiveSheet => ActiveWorksheet;
+        public object ActiveSheet => ActiveWorksheet;
 
         /// <summary>The workbook's custom document properties (Microsoft.Office.Core.DocumentProperties), saved in the file.</summary>
-        public dynamic CustomDocumentProperties => new DocumentPropertiesOver(this);
+        public object CustomDocumentProperties => new DocumentPropertiesOver(this);
 
         internal Worksheet ActiveWorksheet
         {
@@ -364,12 +365,11 @@ namespace Microsoft.Office.Interop.Excel
 
         public int Count => _workbook.SheetList().Count;
 
-        public dynamic Parent => _workbook;
-
         /// <summary>Index is 1-based or a sheet name.</summary>
+        [System.Runtime.CompilerServices.IndexerName("_Default")]
         public dynamic this[object Index] => Item(Index);
 
-        public dynamic Item(object Index)
+        public object Item(object Index)
         {
             var sheets = _workbook.SheetList();
             if (Index is string name)
@@ -388,7 +388,7 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         /// <summary>Adds Count new worksheets before Before or after After (before the active sheet when neither is given); the new sheet becomes active.</summary>
-        public dynamic Add(object Before = null, object After = null, object Count = null, object Type = null)
+        public object Add(object Before = null, object After = null, object Count = null, object Type = null)
         {
             var sheets = _workbook.SheetList();
             int position;

@@ -34,7 +34,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public Application Application => Workbook.Application;
 
-        public dynamic Parent => Workbook;
+        public object Parent => Workbook;
 
         public string Name
         {
@@ -110,8 +110,6 @@ namespace Microsoft.Office.Interop.Excel
 
         public bool ProtectContents => Xl.IsProtected;
 
-        public bool ProtectionMode => Xl.IsProtected && _userInterfaceOnly;
-
         public bool EnableCalculation { get; set; } = true;
 
         public XlEnableSelection EnableSelection
@@ -177,6 +175,7 @@ namespace Microsoft.Office.Interop.Excel
             }
 
             Application.OnSheetCalculate(Self);
+            Application.OnAfterCalculate();
         }
 
         /// <summary>
@@ -197,7 +196,7 @@ namespace Microsoft.Office.Interop.Excel
             var password = Password as string;
             if (Xl.IsProtected)
             {
-                Xl.Unprotect(Xl.Protection.PasswordHash == null ? null : password);
+                Unprotect(password);
             }
 
             var protection = string.IsNullOrEmpty(password) ? Xl.Protect() : Xl.Protect(password);
@@ -297,6 +296,15 @@ namespace Microsoft.Office.Interop.Excel
             }
         }
 
+        /// <summary>Whether an action the protection may allow (formatting, inserting or deleting rows...) can be done now.</summary>
+        internal void CheckAllowed(XLSheetProtectionElements element, string action)
+        {
+            if (Xl.IsProtected && !_userInterfaceOnly && !Xl.Protection.AllowedElements.HasFlag(element))
+            {
+                throw new COMException("Unable to " + action + " on a protected sheet. To make a change, unprotect the sheet.");
+            }
+        }
+
         internal void SetSelection(Range selection, Range activeCell)
         {
             _selection = selection;
@@ -321,7 +329,6 @@ namespace Microsoft.Office.Interop.Excel
         private DocEvents_ChangeEventHandler _change;
         private DocEvents_SelectionChangeEventHandler _selectionChange;
         private DocEvents_BeforeDoubleClickEventHandler _beforeDoubleClick;
-        private DocEvents_BeforeRightClickEventHandler _beforeRightClick;
         private DocEvents_FollowHyperlinkEventHandler _followHyperlink;
         private DocEvents_CalculateEventHandler _calculate;
 
@@ -335,7 +342,6 @@ namespace Microsoft.Office.Interop.Excel
 
         internal void RaiseBeforeDoubleClick(Range target, ref bool cancel) => _beforeDoubleClick?.Invoke(target, ref cancel);
 
-        internal void RaiseBeforeRightClick(Range target, ref bool cancel) => _beforeRightClick?.Invoke(target, ref cancel);
 
         internal void RaiseFollowHyperlink(Hyperlink target) => _followHyperlink?.Invoke(target);
 
@@ -346,7 +352,6 @@ namespace Microsoft.Office.Interop.Excel
         internal event DocEvents_ChangeEventHandler ChangeEvent { add => _change += value; remove => _change -= value; }
         internal event DocEvents_SelectionChangeEventHandler SelectionChangeEvent { add => _selectionChange += value; remove => _selectionChange -= value; }
         internal event DocEvents_BeforeDoubleClickEventHandler BeforeDoubleClickEvent { add => _beforeDoubleClick += value; remove => _beforeDoubleClick -= value; }
-        internal event DocEvents_BeforeRightClickEventHandler BeforeRightClickEvent { add => _beforeRightClick += value; remove => _beforeRightClick -= value; }
         internal event DocEvents_FollowHyperlinkEventHandler FollowHyperlinkEvent { add => _followHyperlink += value; remove => _followHyperlink -= value; }
         internal event DocEvents_CalculateEventHandler CalculateEvent { add => _calculate += value; remove => _calculate -= value; }
     }
@@ -363,7 +368,6 @@ namespace Microsoft.Office.Interop.Excel
         event DocEvents_ChangeEventHandler DocEvents_Event.Change { add => ChangeEvent += value; remove => ChangeEvent -= value; }
         event DocEvents_SelectionChangeEventHandler DocEvents_Event.SelectionChange { add => SelectionChangeEvent += value; remove => SelectionChangeEvent -= value; }
         event DocEvents_BeforeDoubleClickEventHandler DocEvents_Event.BeforeDoubleClick { add => BeforeDoubleClickEvent += value; remove => BeforeDoubleClickEvent -= value; }
-        event DocEvents_BeforeRightClickEventHandler DocEvents_Event.BeforeRightClick { add => BeforeRightClickEvent += value; remove => BeforeRightClickEvent -= value; }
         event DocEvents_FollowHyperlinkEventHandler DocEvents_Event.FollowHyperlink { add => FollowHyperlinkEvent += value; remove => FollowHyperlinkEvent -= value; }
         event DocEvents_CalculateEventHandler DocEvents_Event.Calculate { add => CalculateEvent += value; remove => CalculateEvent -= value; }
     }
@@ -381,6 +385,7 @@ namespace Microsoft.Office.Interop.Excel
 
         public int Count => List().Count;
 
+        [System.Runtime.CompilerServices.IndexerName("_Default")]
         public CustomProperty this[object Index] => Item(Index);
 
         public CustomProperty Item(object Index)
@@ -428,10 +433,8 @@ namespace Microsoft.Office.Interop.Excel
 
         public string Name { get; }
 
-        public dynamic Parent => _sheet;
-
         /// <summary>The value, kept as text (a number or date is written as its text).</summary>
-        public dynamic Value
+        public object Value
         {
             get
             {

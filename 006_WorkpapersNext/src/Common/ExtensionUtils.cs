@@ -58,6 +58,11 @@ namespace Workpapers.Next.Common
             return !value.HasValue || value.Value == 0;
         }
 
+        public static bool IsNullOrZero(this int value)
+        {
+            return value == 0;
+        }
+
         /// <summary>
         /// One row for each item and one column for each selector, ready to paste into a range.
         /// </summary>
@@ -100,6 +105,14 @@ namespace Workpapers.Next.Common
             return string.IsNullOrEmpty(value)
                 ? value
                 : Regex.Replace(value, "(?<=[a-z0-9])(?=[A-Z])|(?<=[A-Z])(?=[A-Z][a-z])", " ");
+        }
+
+        /// <summary>
+        /// Logs the message with the milliseconds since start, for timing the steps of a task.
+        /// </summary>
+        public static void TimeLog(this DateTime start, string message)
+        {
+            Log.Debug("{Message} {ElapsedMilliseconds} ms", message, (DateTime.Now - start).TotalMilliseconds);
         }
 
         public static bool Contains(this string value, string search, StringComparison comparison)

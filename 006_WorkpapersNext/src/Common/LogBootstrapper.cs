@@ -2,7 +2,6 @@ using System;
 using System.Net.Http;
 using System.Threading;
 using Workpapers.Next.Model;
-using static Workpapers.Next.Utilities.Logging;
 using Serilog;
 using Serilog.Core;
 using Serilog.Events;

@@ -9,8 +9,9 @@ namespace Workpapers.Next.Common
 {
     /// <summary>
     /// Reads and writes named ranges, cells and the header columns of a sheet. Each method can be
-    /// called as a static or as an extension. A name that cannot be found gives null (or the
-    /// default value) instead of an error.
+    /// called as a static or as an extension (RangeExtensions holds the extension forms of those
+    /// that are also called unqualified). A name that cannot be found gives null (or the default
+    /// value) instead of an error.
     /// </summary>
     public static class RangeUtils
     {
@@ -18,7 +19,7 @@ namespace Workpapers.Next.Common
         /// The range of a workbook-level name, e.g. "Cl_Name", or of a sheet-qualified name, e.g.
         /// "Index!Tm_Status". Null when the name is missing or refers to nothing (#REF!).
         /// </summary>
-        public static Range GetNamedRange(this Workbook workbook, string name)
+        public static Range GetNamedRange(Workbook workbook, string name)
         {
             if (workbook == null || string.IsNullOrEmpty(name))
             {
@@ -45,7 +46,7 @@ namespace Workpapers.Next.Common
         /// that refers to a range on this sheet. A sheet-qualified name, e.g. "Sheet1!Tm_Status", is
         /// looked up as written.
         /// </summary>
-        public static Range GetNamedRange(this Worksheet sheet, string name)
+        public static Range GetNamedRange(Worksheet sheet, string name)
         {
             if (sheet == null || string.IsNullOrEmpty(name))
             {
@@ -188,7 +189,7 @@ namespace Workpapers.Next.Common
         /// The header columns of a sheet: one entry for each column of the used range, named by its
         /// row 1 text (empty for a blank header).
         /// </summary>
-        public static List<ColumnInfo> GetColumnInfo(this Worksheet sheet)
+        public static List<ColumnInfo> GetColumnInfo(Worksheet sheet)
         {
             var columns = new List<ColumnInfo>();
             if (sheet == null)
@@ -235,7 +236,7 @@ namespace Workpapers.Next.Common
         /// <summary>
         /// The column number of a header, e.g. "Links"; null when the sheet has no such header.
         /// </summary>
-        public static int? GetColumnInt(this List<ColumnInfo> columns, string columnName)
+        public static int? GetColumnInt(List<ColumnInfo> columns, string columnName)
         {
             var column = columns?.FirstOrDefault(c => c.Name == columnName);
             return column?.Value;
@@ -566,7 +567,7 @@ namespace Workpapers.Next.Common
         /// The first cell of the range, top to bottom, whose text is the value (or holds it, when
         /// lookAtWhole is false); null when there is none.
         /// </summary>
-        public static Range FindSubRange(this Range range, string value, bool lookAtWhole = true, bool matchCase = false)
+        public static Range FindSubRange(Range range, string value, bool lookAtWhole = true, bool matchCase = false)
         {
             if (range == null)
             {
@@ -662,5 +663,85 @@ namespace Workpapers.Next.Common
         {
             ComHelper.ReleaseCom(ref range, "range", false);
         }
+    }
+
+    /// <summary>
+    /// Extension forms of the RangeUtils lookups, plus the range and name lookups called only as
+    /// extensions.
+    /// </summary>
+    public static class RangeExtensions
+    {
+        public static Range GetNamedRange(this Workbook workbook, string name) => RangeUtils.GetNamedRange(workbook, name);
+
+        public static Range GetNamedRange(this Worksheet sheet, string name) => RangeUtils.GetNamedRange(sheet, name);
+
+        public static List<ColumnInfo> GetColumnInfo(this Worksheet sheet) => RangeUtils.GetColumnInfo(sheet);
+
+        public static int? GetColumnInt(this List<ColumnInfo> columns, string columnName) => RangeUtils.GetColumnInt(columns, columnName);
+
+        public static Range FindSubRange(this Range range, string value, bool lookAtWhole = true, bool matchCase = false) =>
+            RangeUtils.FindSubRange(range, value, lookAtWhole, matchCase);
+
+        /// <summary>
+        /// The address of the range with its sheet, e.g. "Index!$B$4", so ranges on different
+        /// sheets never compare equal.
+        /// </summary>
+        public static string GetAddress(this Range range)
+        {
+            Worksheet sheet = null;
+            try
+            {
+                sheet = range.Worksheet;
+                return sheet.Name + "!" + range.Address;
+            }
+            finally
+            {
+                ComHelper.ReleaseCom(ref sheet, "sheet", false);
+            }
+        }
+
+        /// <summary>
+        /// The range of the first name on the sheet that starts with the prefix, e.g. a fixed-list
+        /// name whose column numbers have changed; null when there is none.
+        /// </summary>
+        public static Range GetNamedRangeByPrefix(this Worksheet sheet, string prefix)
+        {
+            Names names = null;
+            try
+            {
+                names = sheet.Names;
+                for (var i = 1; i <= names.Count; i++)
+                {
+                    var name = names.Item(i);
+                    try
+                    {
+                        if (RangeUtils.CleanseSheetLevelNamedRange(name.Name).StartsWith(prefix))
+                        {
+                            return name.RefersToRange;
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        // A name that refers to no range is passed over.
+                    }
+                    finally
+                    {
+                        ComHelper.ReleaseCom(ref name, "name", false);
+                    }
+                }
+
+                return null;
+            }
+            finally
+            {
+                ComHelper.ReleaseCom(ref names, "names", false);
+            }
+        }
+
+        /// <summary>
+        /// The range a name stands for on the sheet, as an item records it (e.g. "Go_Item_Fees");
+        /// null when the name is gone.
+        /// </summary>
+        public static Range GetNamedRangeR1C1(this Worksheet sheet, string name) => RangeUtils.GetNamedRange(sheet, name);
     }
 }

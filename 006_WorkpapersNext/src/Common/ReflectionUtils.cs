@@ -79,7 +79,7 @@ namespace Workpapers.Next.Common
             }
         }
 
-        public static object ConvertValue(object value, Type conversionType, DataType type)
+        public static object ConvertValue(this object value, Type conversionType, DataType type)
         {
             if (value == null)
             {
@@ -129,7 +129,7 @@ namespace Workpapers.Next.Common
         }
 
 
-        public static IEnumerable<T> ReadAll<T>(Worksheet sheet, string idColumnName = "Id") where T : new()
+        public static IEnumerable<T> ReadAll<T>(this Worksheet sheet, string idColumnName = "Id") where T : new()
         {
             var list = new List<T>();
             Range used = null;

@@ -12,7 +12,7 @@ namespace Workpapers.Next.Common
     {
         internal static object Missing = Type.Missing;
 
-        internal static string GetSheetId(Excel.Worksheet sheet)
+        internal static string GetSheetId(this Excel.Worksheet sheet)
         {
             var sheetIdProperty = FindCustomProperty(sheet.CustomProperties, "SheetId");
             try
@@ -96,7 +96,7 @@ namespace Workpapers.Next.Common
             return default(TElementType);
         }
 
-        internal static void DeleteSheetId(Excel.Worksheet sheet)
+        internal static void DeleteSheetId(this Excel.Worksheet sheet)
         {
             var customProperties = sheet.CustomProperties;
             var prop = FindCustomProperty(customProperties, "SheetId");
@@ -111,7 +111,7 @@ namespace Workpapers.Next.Common
             }
         }
 
-        internal static Excel.Worksheet GetSheetFromId(Excel.Workbook workbook, string sheetId, Version version = null)
+        internal static Excel.Worksheet GetSheetFromId(this Excel.Workbook workbook, string sheetId, Version version = null)
         {
             if (string.IsNullOrEmpty(sheetId) || workbook == null)
             {
@@ -174,7 +174,7 @@ namespace Workpapers.Next.Common
             });
         }
 
-        internal static Excel.Worksheet GetSheetFromName(Excel.Workbook workbook, string name, bool useCodeName = false)
+        internal static Excel.Worksheet GetSheetFromName(this Excel.Workbook workbook, string name, bool useCodeName = false)
         {
             if (string.IsNullOrEmpty(name) || workbook == null)
             {
@@ -246,7 +246,7 @@ namespace Workpapers.Next.Common
             }
         }
 
-        internal static string[] GetReconcileNamesFromSheet(Excel.Worksheet sheet)
+        internal static string[] GetReconcileNamesFromSheet(this Excel.Worksheet sheet)
         {
             // The combined length of the names plus one separator each may not exceed 255
             // characters. For example, names of 100, 100 and 60 characters count 101 + 101 + 61 =
@@ -312,7 +312,7 @@ namespace Workpapers.Next.Common
             }
         }
 
-        internal static void DeleteWorksheetRows(Excel.Worksheet worksheet, int noOfPreservedRows = 1)
+        internal static void DeleteWorksheetRows(this Excel.Worksheet worksheet, int noOfPreservedRows = 1)
         {
             Excel.Range usedRange = null;
             Excel.Range rows = null;
@@ -384,7 +384,7 @@ namespace Workpapers.Next.Common
             return Version.Parse("1.0.0.0");
         }
 
-        internal static void ProtectSheet(Excel.Worksheet sheet, bool CanEditUnprotectedCells = true)
+        internal static void ProtectSheet(this Excel.Worksheet sheet, bool CanEditUnprotectedCells = true)
         {
             try
             {
@@ -415,7 +415,23 @@ namespace Workpapers.Next.Common
             }
         }
 
-        internal static string GetWorksheetStatus(Excel.Worksheet sheet)
+        /// <summary>
+        /// True when the active workbook is locked: its structure is protected.
+        /// </summary>
+        internal static bool IsWorkbookLocked()
+        {
+            var workbook = AddinModule.CurrentInstance.ExcelApp.ActiveWorkbook;
+            try
+            {
+                return workbook != null && workbook.ProtectStructure;
+            }
+            finally
+            {
+                ComHelper.ReleaseCom(ref workbook, nameof(workbook), false);
+            }
+        }
+
+        internal static string GetWorksheetStatus(this Excel.Worksheet sheet)
         {
             return RangeUtils.GetRangeValue(sheet, "Tm_Status");
         }
@@ -505,7 +521,7 @@ namespace Workpapers.Next.Common
         }
     }
 
-    public struct SheetName
+    public class SheetName
     {
         public string Id { get; set; }
         public string Name { get; set; }

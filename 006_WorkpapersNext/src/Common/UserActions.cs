@@ -23,7 +23,6 @@ using Workpapers.Next.Utilities.TrialBalanceImport;
 using Workpapers.Next.Views;
 using Workpapers.Next.Views.Cirrus.Refresh;
 using Workpapers.Next.Views.Ledger;
-using Workpapers.Next.Views.OpeningBalances;
 using Workpapers.Next.Views.Users;
 using Workpapers.Next.Views.WorkpaperItem;
 using Workpapers.Next.Views.WorkpaperItems;
@@ -101,7 +100,7 @@ namespace Workpapers.Next.Common
 
             try {
                 var wsModel = new WorkpaperRecordRepository(ws);
-                await wsModel.Delete(target.Row, userInitiated: true);
+                await wsModel.Delete(target.Row, confirmationPrompt: true);
             }
             catch {
                 ComHelper.ReleaseCom(ref ws, "ws", true);
@@ -195,7 +194,7 @@ namespace Workpapers.Next.Common
                 var workpapers = new WorkpaperRecordRepository(ws1);
                 var workpaper = workpapers.ReadFromRow(target.Row, true);
 
-                if (workpaper.WPType.GetRefFromType() == ReferenceType.LocalSheetId)
+                if (workpaper.WPType.GetRefFromType() == ReferenceType.Worksheet)
                 {
                     workbook = ws1.Parent as Workbook;
                     gotoSheet = workbook.GetSheetFromId(workpaper.Ref);
@@ -448,7 +447,7 @@ namespace Workpapers.Next.Common
             System.Diagnostics.Process.Start(@"https://support.workpaper-help.example/support/solutions/5000104366");
         }
 
-        public static async Task StartAutoInserts(bool showAiOptions)
+        public static async Task StartAutoInserts(bool showAiOptions = false)
         {
             if (await AppState.Login(false) == false)
             {
@@ -783,7 +782,7 @@ namespace Workpapers.Next.Common
                             {
                                 var source = await cirrusService.GetSource(dataID);
 
-                                if (source.ApiType != DTOs.Cirrus.SourceData.CirrusApiType.MYOB)
+                                if (source.ApiType != DTOs.Cirrus.SourceData.CirrusApiType.Myob)
                                 {
                                     var refreshView = new CirrusRefreshView(source.ApiType) {ShowInTaskbar = true};
                                     if (refreshView.ShowDialog() == true)
@@ -815,7 +814,7 @@ namespace Workpapers.Next.Common
                                 Log.Warning(e, "Error retrieving XPA Import Mode");
                             }
                             
-                            trialBalances = await (service as Services.Connections.Pelvetro.PelvetroService).GetTrialBalance(fileId,
+                            trialBalances = await (service as Services.Connections.PelvetroService).GetTrialBalance(fileId,
                                 beginningDate, endDate, importMode, isRefresh);
                         }
                         else
@@ -1433,7 +1432,7 @@ namespace Workpapers.Next.Common
                     var workpapers = new WorkpaperRecordRepository(ws);
                     var workpaper = workpapers.ReadFromRow(target.Row, true);
 
-                    if (workpaper.WPType.GetRefFromType() == ReferenceType.LocalSheetId)
+                    if (workpaper.WPType.GetRefFromType() == ReferenceType.Worksheet)
                     {
                         gotoSheet = wb.GetSheetFromId(workpaper.Ref);
                         if (gotoSheet == null)
@@ -1968,7 +1967,7 @@ namespace Workpapers.Next.Common
             }
         }
 
-        public static void ShowHideRowsAndColumns(Worksheet ws)
+        public static void ShowHideRowsAndColumns(this Worksheet ws)
         {
             var ur = ws.UsedRange;
             try
@@ -2097,10 +2096,10 @@ namespace Workpapers.Next.Common
                     var sheetId = ws1.GetSheetId();
                     var workpaper = workpapers.FirstOrDefault(r => (r.Ref == sheetId) && !string.IsNullOrEmpty(r.Template));
 
-                    if (Guid.TryParse(workpaper?.Template, out Guid templateId))
+                    if (workpaper != null)
                     {
                         var template = AppState.TemplatesHouse.Worksheets
-                            .FirstOrDefault(s => s.Id == templateId);
+                            .FirstOrDefault(s => s.TemplateId == workpaper.Template);
 
                         if (template != null)
                         {

@@ -99,7 +99,7 @@ namespace Workpapers.Next.Common
         /// <summary>
         /// The Links text for a new workpaper in the section, e.g. "A3".
         /// </summary>
-        internal static string GetLinksText(Worksheet index, string section)
+        internal static string GetLinksText(this Worksheet index, string section)
         {
             return section + GenerateNewSectionNumber(index, section);
         }

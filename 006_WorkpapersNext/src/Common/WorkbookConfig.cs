@@ -5,7 +5,7 @@ using Workpapers.Next.DTOs.Enums;
 using Workpapers.Next.Model;
 using Workpapers.Next.Services;
 using Workpapers.Next.Utilities;
-using static Workpapers.Next.Utilities.Logging;
+using Serilog;
 
 namespace Workpapers.Next.Common
 {
@@ -65,6 +65,12 @@ namespace Workpapers.Next.Common
         public WorkpaperStatus? Status { get; private set; }
 
         public bool LoadingActionsPerformed { get; private set; }
+
+        /// <summary>
+        /// The firm's archived job the workpaper belongs to (BF_ArchiveId on the properties sheet);
+        /// null when it has none.
+        /// </summary>
+        public string ArchiveId { get; private set; }
         #endregion
 
         #region Public Methods
@@ -152,6 +158,7 @@ namespace Workpapers.Next.Common
                     this.Id = WorkpaperService.GetWorkpaperId(properties) ?? Guid.Empty;
                     ProductNumber = Convert.ToInt32(properties.GetValue<int>("BF_ProductNumber"));
                     LocalTemplateSubFolder = properties.GetValue<string>("BF_LocalTemplateLocation");
+                    ArchiveId = properties.GetValue<string>("BF_ArchiveId");
                     StarterVersion = GetStarterVersion(properties);
                     Period = DateUtils.GetWorkbookEndDate(workbook);
                 }
@@ -174,7 +181,7 @@ namespace Workpapers.Next.Common
         public static WorkpaperEntityType GetEntityType(Workbook workbook)
         {
             var cellValue = RangeUtils.GetRangeValue(workbook, "Cl_EntityType");
-            if (string.IsNullOrEmpty(cellValue)) return WorkpaperEntityType.Other;
+            if (string.IsNullOrEmpty(cellValue)) return WorkpaperEntityType.Unspecified;
 
             // If parsing fails, the result is the enum's default value. Spaces are removed first,
             // so "Trust Company" can match TrustCompany.

@@ -4,7 +4,6 @@ using Serilog;
 using Workpapers.Next.Model;
 using Workpapers.Next.Repositories;
 using Workpapers.Next.Common;
-using static Workpapers.Next.Common.Common;
 using Workpapers.Next.Import.General;
 
 namespace Workpapers.Next.Import
@@ -33,9 +32,7 @@ namespace Workpapers.Next.Import
 
         public async Task RunImportCommands(WorkpaperSelectionResult selectionResult, List<string> commandNames = null)
         {
-            var commands = GetCommands(selectionResult);
-            // When names are given, only commands whose class name matches are run, ignoring case.
-            if (commandNames?.Any() == true) commands = commands.Where(command => commandNames.Any(name => string.Equals(name, command.GetType().Name, System.StringComparison.OrdinalIgnoreCase))).ToList();
+            var commands = GetCommands(selectionResult, commandNames);
             // Each command runs in order and its failure is logged without stopping the rest.
             foreach (var command in commands)
                 try
@@ -148,16 +145,23 @@ namespace Workpapers.Next.Import
                 Enumerable.Empty<string>();
         }
 
-        private IEnumerable<IImportCommand> GetCommands(WorkpaperSelectionResult selectionResult)
+        private IEnumerable<IImportCommand> GetCommands(WorkpaperSelectionResult selectionResult, List<string> commandNames = null)
         {
             var defaultCommands = DefaultCommands();
             // Both TemplateDetailedWorkpaper and WorkpaperRecord must be set or this throws.
             var templateCommands = ConvertCommandString(selectionResult.TemplateDetailedWorkpaper.Commands);
             var workpaperCommands = ConvertCommandString(selectionResult.WorkpaperRecord.Commands);
 
+            // When names are given, only commands whose name is among them are run, ignoring case.
+            // The names come split on '.', so they are joined back to match a name such as
+            // "Class.ImportProperty".
+            var names = commandNames?.Any() == true ? "." + string.Join(".", commandNames) + "." : null;
+
             // Defaults run first, then template, then workpaper commands; duplicates keep their
             // first position.
-            return defaultCommands.Union(templateCommands).Union(workpaperCommands).Distinct().Select(GetCommand).Where(c => c != null).ToArray();
+            return defaultCommands.Union(templateCommands).Union(workpaperCommands).Distinct()
+                .Where(c => names == null || names.IndexOf("." + c + ".", System.StringComparison.OrdinalIgnoreCase) >= 0)
+                .Select(GetCommand).Where(c => c != null).ToArray();
         }
     }
 }

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Workpapers.Next.Common;
-using Workpapers.Next.Common.Entities;
 using Workpapers.Next.DTOs.Templates;
 using Workpapers.Next.Model;
 

@@ -32,7 +32,7 @@ namespace Workpapers.Next.Import
             }
 
             var records = new WorkpaperRecordRepository(index).ReadAll()
-                .Where(r => !string.IsNullOrEmpty(r.Ref) && r.WPType.GetRefFromType() == ReferenceType.LocalSheetId)
+                .Where(r => !string.IsNullOrEmpty(r.Ref) && r.WPType.GetRefFromType() == ReferenceType.Worksheet)
                 .Where(r => mode != Mode.TrialBalance || !r.IsTrialBalanceAccount)
                 .ToList();
 

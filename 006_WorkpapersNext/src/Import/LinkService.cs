@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using Microsoft.Office.Interop.Excel;
 using Workpapers.Next.Common;
-using static Workpapers.Next.Common.Common;
 
 namespace Workpapers.Next.Import
 {

@@ -18,10 +18,10 @@ namespace Workpapers.Next.Mappers
                     return "Icon_Xero.jpg";
                 case CirrusApiType.Class:
                     return "Icon_Class.png";
-                case CirrusApiType.MyobAccountright:
+                case CirrusApiType.Myob:
                 case CirrusApiType.MyobEssentials:
                     return "Icon_MYOB.png";
-                case CirrusApiType.QuickBooksOnline:
+                case CirrusApiType.QuickbooksOnline:
                     return "Icon_QBO.png";
                 default:
                     throw new NotImplementedException();

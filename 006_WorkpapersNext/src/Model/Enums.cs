@@ -7,7 +7,8 @@ namespace Workpapers.Next.Model
     {
         Worksheet,
         Standalone,
-        None
+        None,
+        Balance
     }
 
     public enum DataType
@@ -25,7 +26,8 @@ namespace Workpapers.Next.Model
         ActiveLedger,
         ConnectedSmsf,
         Connected,
-        XPA
+        XPA,
+        Starter
     }
 
     /// <summary>
@@ -69,6 +71,17 @@ namespace Workpapers.Next.Model
     {
         None,
         Index,
-        TrialBalance
+        TrialBalance,
+        PropertyOnly
+    }
+
+    /// <summary>
+    /// Where an inserted workpaper goes: the workbook it was added from, or the firm's
+    /// work-in-progress workbook.
+    /// </summary>
+    public enum WorkbookType
+    {
+        Workpaper,
+        Firm
     }
 }

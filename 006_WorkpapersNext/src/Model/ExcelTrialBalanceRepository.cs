@@ -6,16 +6,16 @@ namespace Workpapers.Next.Model
     public class ExcelTrialBalanceRepository : ExcelRepositoryBase<ExcelTrialBalanceRow>
     {
         /// <summary>
-        /// Rows with an empty "Account Name" cell are skipped on read.
+        /// Rows with an empty "AccountName" cell are skipped on read.
         /// </summary>
-        public ExcelTrialBalanceRepository(Worksheet sheet) : base(sheet, "Account Name")
+        public ExcelTrialBalanceRepository(Worksheet sheet) : base(sheet, "AccountName")
         {
         }
 
         /// <summary>
         /// Opens the "Trial Balance Import" sheet and does not create it when missing.
         /// </summary>
-        public ExcelTrialBalanceRepository(Workbook workbook) : base(workbook, "Trial Balance Import", "Account Name")
+        public ExcelTrialBalanceRepository(Workbook workbook) : base(workbook, "Trial Balance Import", "AccountName")
         {
         }
     }

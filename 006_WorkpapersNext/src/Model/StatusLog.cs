@@ -37,7 +37,7 @@ namespace Workpapers.Next.Model
                 switch (LogType)
                 {
                     case LogType.Created:
-                        return ReferenceType != ReferenceType.Workpaper
+                        return ReferenceType != ReferenceType.Worksheet
                             ? $"Created {WorkpaperType.GetDescription().ToLower()} workpaper"
                             : "Created/linked to workpaper";
                     case LogType.StatusUpdate:

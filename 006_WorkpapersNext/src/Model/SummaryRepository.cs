@@ -5,7 +5,6 @@ using Microsoft.Office.Interop.Excel;
 using Serilog;
 using Workpapers.Next.Common;
 using Workpapers.Next.Repositories;
-using static Workpapers.Next.Common.Common;
 
 namespace Workpapers.Next.Model
 {
@@ -40,7 +39,7 @@ namespace Workpapers.Next.Model
 
             foreach (var wpr in wpRecords)
             {
-                if (wpr.WPType.GetRefFromType() != ReferenceType.Workpaper) continue;
+                if (wpr.WPType.GetRefFromType() != ReferenceType.Worksheet) continue;
 
                 Worksheet wpSheet = null;
                 Range namedRange = null;
@@ -57,7 +56,7 @@ namespace Workpapers.Next.Model
                     // Walks every row the named range spans, starting at its first row; only the
                     // first column is read for the category name.
                     if (namedRange != null)
-                        for (int row = namedRange.Row; row <= namedRange.Row + namedRange.Count - 1; row++)
+                        for (int row = namedRange.Row; row <= namedRange.Row + namedRange.Rows.Count - 1; row++)
                         {
                             var rowArray = new object[summaryCols.Count()];
                             
@@ -73,7 +72,7 @@ namespace Workpapers.Next.Model
                             {
                                 AssignValueInArray(rowArray, summaryCols, "CategoryName", summaryCategoryName);
                                 AssignValueInArray(rowArray, summaryCols, "WorkpaperName", wpr.VisibleTitle);
-                                AssignValueInArray(rowArray, summaryCols, "SheetId", wpr.VisibleTitle);
+                                AssignValueInArray(rowArray, summaryCols, "SheetId", wpr.Ref);
                                 AssignValueInArray(rowArray, summaryCols, "Template", wpr.Template);
                                 // The criteria key joins category and template, e.g.
                                 // "Revenue_T12".

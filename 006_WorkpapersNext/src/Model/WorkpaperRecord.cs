@@ -5,7 +5,6 @@ using Workpapers.Next.Repositories;
 using Workpapers.Next.Common;
 using Range = Microsoft.Office.Interop.Excel.Range;
 using Serilog;
-using static Workpapers.Next.Common.Common;
 
 namespace Workpapers.Next.Model
 {

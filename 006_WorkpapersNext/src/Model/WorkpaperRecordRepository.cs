@@ -395,7 +395,7 @@ namespace Workpapers.Next.Model
                             }
                         
                             WorkpaperTemplateDetailed template = AppState.TemplatesHouse.Worksheets
-                                .FirstOrDefault(t => t.Id.ToString() == deletingRecord.Template) ?? throw new Exception("This template is not currently available to you.");
+                                .FirstOrDefault(t => t.TemplateId == deletingRecord.Template) ?? throw new Exception("This template is not currently available to you.");
 
                             result.TemplateDetailedWorkpaper = template;
                             result.WorkpaperRecord = deletingRecord;

@@ -49,5 +49,13 @@ namespace Workpapers.Next.Model
         private bool KeepTargetReference { get; }
         internal Worksheet TargetSheet { get; }
         internal WorkpaperRecord WorkpaperRecord { get; set; }
+        /// <summary>
+        /// Firm when the workpaper goes into the firm's work-in-progress workbook instead of the
+        /// target's.
+        /// </summary>
+        internal WorkbookType WorkbookType { get; set; }
+        internal string Links { get; set; }
+        internal string Title { get; set; }
+        internal WorkpaperType Type { get; set; }
     }
 }

@@ -15,7 +15,7 @@ namespace Workpapers.Next.Repositories
     // templates from the web service
     internal class CloudWorksheetRepository : WorksheetRepository
     {
-        private const string TemplatesUrl = "api/worksheets/templates/byproductnumber/{0}?period={1}";
+        private const string TemplatesUrl = "api/worksheets/byproductnumber/{0}?period={1}";
         private const string MappingsUrl = "api/worksheets/archivedmappings";
         private const string DownloadFileUrl = "api/worksheets/templatewithdownload?id={0}&period={1}";
 

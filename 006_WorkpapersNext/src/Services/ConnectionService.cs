@@ -26,8 +26,9 @@ namespace Workpapers.Next.Services
     /// <summary>
     /// Base of the accounting sources a workbook takes its trial balance from. The API sources
     /// get their files, client details, trial balance and ledgers from the paths below their
-    /// ConnectionEndpointUrl unless they override them; sources that read files themselves
-    /// (SelectsOwnFile) override the file and year members.
+    /// ConnectionEndpointUrl unless they override them, in the pattern BGL 360 uses for its funds
+    /// (files, files/{fileId}, files/{fileId}/trial-balance/..., files/{fileId}/ledger/...);
+    /// sources that read files themselves (SelectsOwnFile) override the file and year members.
     /// </summary>
     public abstract class ConnectionService
     {
@@ -156,7 +157,7 @@ namespace Workpapers.Next.Services
 
         public virtual async Task<ClientDetail> GetClientDetails(ConnectionSelectionDetails details)
         {
-            var endpoint = $"{ConnectionEndpointUrl}/clientdetails?fileId={Uri.EscapeDataString(details.AccountingFile.FileId)}";
+            var endpoint = $"{ConnectionEndpointUrl}/files/{Uri.EscapeDataString(details.AccountingFile.FileId)}";
             return await ApiService.GetHttpResponseAsync<ClientDetail>(endpoint);
         }
 
@@ -178,13 +179,12 @@ namespace Workpapers.Next.Services
 
             var request = new
             {
-                FileId = details.AccountingFile.FileId,
                 Username = username,
                 Password = password
             };
             var content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
 
-            return await ApiService.PostHttpResponseAsync<ClientDetail>($"{ConnectionEndpointUrl}/clientdetails", content);
+            return await ApiService.PostHttpResponseAsync<ClientDetail>($"{ConnectionEndpointUrl}/files/{Uri.EscapeDataString(details.AccountingFile.FileId)}", content);
         }
 
         public virtual async Task<IEnumerable<ITrialBalanceRow>> GetTrialBalance(string fileId, DateTime startDate, DateTime endDate, bool isRefresh)
@@ -192,7 +192,7 @@ namespace Workpapers.Next.Services
             // Usage is reported before the fetch, so failed requests are still counted.
             await UsageReporting.ReportAsync(new TrialBalanceConnectionEvent(ApiType, isRefresh));
 
-            var endpoint = $"{ConnectionEndpointUrl}/trialbalance?fileId={Uri.EscapeDataString(fileId)}&startDate={startDate:yyyy-MM-dd}&endDate={endDate:yyyy-MM-dd}";
+            var endpoint = $"{ConnectionEndpointUrl}/files/{Uri.EscapeDataString(fileId)}/trial-balance/{startDate:yyyy-MM-dd}/{endDate:yyyy-MM-dd}";
             return await ApiService.GetHttpResponseAsync<List<TrialBalanceRow>>(endpoint);
         }
 
@@ -200,7 +200,8 @@ namespace Workpapers.Next.Services
         {
             await UsageReporting.ReportAsync(new GeneralLedgerConnectionEvent(ApiType));
 
-            var endpoint = $"{ConnectionEndpointUrl}/ledger?fileId={Uri.EscapeDataString(fileId)}&accountId={Uri.EscapeDataString(accountId)}&startDate={startDate:yyyy-MM-dd}&endDate={endDate:yyyy-MM-dd}";
+            // As for BGL, the account id goes in the query string, escaped.
+            var endpoint = $"{ConnectionEndpointUrl}/files/{Uri.EscapeDataString(fileId)}/ledger/{startDate:yyyy-MM-dd}/{endDate:yyyy-MM-dd}?accountId={Uri.EscapeDataString(accountId)}";
             return await ApiService.GetHttpResponseAsync<List<LedgerRow>>(endpoint);
         }
 

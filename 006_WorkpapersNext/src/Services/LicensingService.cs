@@ -27,6 +27,11 @@ namespace Workpapers.Next.Services
         public bool LoggedIn { get; private set; }
         public string LoginMessage { get; private set; }
         public string UserDisplay { get; private set; }
+        /// <summary>
+        /// Prefills the login forms: what the signed-in user is shown as (the name, else the
+        /// email); null when nobody is signed in.
+        /// </summary>
+        public string LastLoggedInEmail => this.LoggedIn ? this.UserDisplay : null;
         public Guid? UserId { get; private set; }
         public string Firm { get; private set; }
         public Guid? FirmId { get; private set; }

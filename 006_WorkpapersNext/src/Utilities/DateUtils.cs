@@ -23,7 +23,7 @@ namespace Workpapers.Next.Utilities
             return new DateTime(year - 1, 7, 1);
         }
 
-        public static DateTime GetWorksheetEndDate(Worksheet worksheet)
+        public static DateTime GetWorksheetEndDate(this Worksheet worksheet)
         {
             // Parent is a separate COM reference, so it is released here. The caller still owns
             // the worksheet.
@@ -38,7 +38,7 @@ namespace Workpapers.Next.Utilities
             }
         }
 
-        public static DateTime GetWorkbookEndDate(Workbook workbook)
+        public static DateTime GetWorkbookEndDate(this Workbook workbook)
         {
             try
             {
@@ -56,7 +56,7 @@ namespace Workpapers.Next.Utilities
             return DateTime.Today.PreviousFinancialYearEnd();
         }
 
-        public static DateTime GetWorksheetStartDate(Worksheet worksheet)
+        public static DateTime GetWorksheetStartDate(this Worksheet worksheet)
         {
             // Parent is a separate COM reference, so it is released here. The caller still owns
             // the worksheet.
@@ -71,7 +71,7 @@ namespace Workpapers.Next.Utilities
             }
         }
 
-        public static DateTime GetWorkbookStartDate(Workbook workbook)
+        public static DateTime GetWorkbookStartDate(this Workbook workbook)
         {
             try
             {

@@ -87,7 +87,7 @@ namespace Workpapers.Next.Utilities
 
                                 wpDto.SetTitle(wbConfig.ApplicationType.Mode, template.DefaultTitle);
                                 wpDto.WPType = WorkpaperType.UndownloadedTemplate;
-                                wpDto.Template = template.Id.ToString();
+                                wpDto.Template = template.TemplateId;
                                 wpDto.Links = "q";
                                 wpDto.Mode = $"Add{template.Section.Reference}";
                                 
@@ -142,7 +142,7 @@ namespace Workpapers.Next.Utilities
 
             var wbSelectionResult = new WorkpaperSelectionResult(target, true);
             var document = AppState.TemplatesHouse.Worksheets.FirstOrDefault(t =>
-                t.Id.ToString() == record.Template)
+                t.TemplateId == record.Template)
                 ?? throw new Exception(
                     "This template is not currently available to you, if you have just opened this workpaper, wait a moment before trying again.");
 

@@ -16,7 +16,7 @@ namespace Workpapers.Next.Utilities
         private readonly bool _copyLogToClipboard;
         private readonly List<string> _errors = new List<string>();
 
-        public LogBuilder(string successMessage, string failureMessage, bool copyLogToClipboard)
+        public LogBuilder(string successMessage, string failureMessage, bool copyLogToClipboard = false)
         {
             _successMessage = successMessage;
             _failureMessage = failureMessage;

@@ -53,9 +53,9 @@ namespace Workpapers.Next.Utilities
 
         public string ToUriString()
         {
-            // Percent-encodes line breaks so the text can sit in a URI, e.g. "a\r\nb" becomes
-            // "a%0D%0Ab". Other characters stay as they are.
-            return _plainSb.ToString().Replace("\r\n", "%0D%0A");
+            // Percent-encodes the text so it can sit in a URI, e.g. "a\r\nb & c" becomes
+            // "a%0D%0Ab%20%26%20c".
+            return System.Uri.EscapeDataString(_plainSb.ToString());
         }
 
         public string ToHtmlString()

@@ -43,7 +43,7 @@ namespace Workpapers.Next.Utilities
         /// thread.
         /// </summary>
         [Obsolete]
-        public static void RunLoader(BackgroundMethod method, string methodName)
+        public static void RunLoader(BackgroundMethod method, string methodName = null)
         {
             if (method == null)
             {

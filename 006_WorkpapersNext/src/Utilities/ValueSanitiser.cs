@@ -14,7 +14,7 @@ namespace Workpapers.Next.Utilities
         private const string Pattern = @"^[-=+@]|,[-=+@]|;[-=+@]";
         private const string EscapeQuote = "'";
 
-        public static object Sanitise(object value)
+        public static object Sanitise(this object value)
         {
             if (value is string asString)
             {

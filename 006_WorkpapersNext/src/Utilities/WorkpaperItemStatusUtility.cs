@@ -3,7 +3,6 @@ using System.Linq;
 using Workpapers.Next.Common;
 using Workpapers.Next.DTOs;
 using Workpapers.Next.DTOs.Enums;
-using Workpapers.Next.ServiceClients;
 using WorkpaperItemStatus = Workpapers.Next.DTOs.Enums.WorkpaperItemStatus;
 
 namespace Workpapers.Next.Utilities

@@ -26,7 +26,7 @@ namespace Workpapers.Next.Views
     {
         private readonly ClassConnectionService _classConnectionService;
         private DateTime? _balanceDate;
-        private IEnumerable<AccountingFile> _AccountingFiles;
+        private IEnumerable<AccountingFileDto> _AccountingFiles;
         private bool _IsLoading;
         private string _Error;
         private string _SearchString;
@@ -42,9 +42,9 @@ namespace Workpapers.Next.Views
             }
         }
 
-        public IEnumerable<AccountingFile> AllAccountingFiles { get; set; }
+        public IEnumerable<AccountingFileDto> AllAccountingFiles { get; set; }
 
-        public IEnumerable<AccountingFile> AccountingFiles
+        public IEnumerable<AccountingFileDto> AccountingFiles
         {
             get { return _AccountingFiles; }
             set
@@ -54,7 +54,7 @@ namespace Workpapers.Next.Views
             }
         }
 
-        public AccountingFile SelectedAccountingFile { get; set; }
+        public AccountingFileDto SelectedAccountingFile { get; set; }
 
         public bool IsLoading
         {

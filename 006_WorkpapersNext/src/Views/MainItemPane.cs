@@ -126,8 +126,7 @@ namespace Workpapers.Next.Views
                     break;
                 case PanelType.MultipleSheet:
                 {
-                    var selectWorksheet = new SelectWorksheet();
-                    selectWorksheet.SetList(selectionResult.SheetsToImport);
+                    var selectWorksheet = new SelectWorksheet(selectionResult.SheetsToImport, selectionResult.VisibleSheets);
                     content = selectWorksheet;
                     break;
                 }

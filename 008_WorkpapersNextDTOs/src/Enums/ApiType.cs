@@ -30,6 +30,8 @@ namespace Workpapers.Next.DTOs.Enums
 		MyWorkpapers = 8,
 
 		[Description("Pelvetro APS")]
-		Pelvetro = 9
+		Pelvetro = 9,
+		Cirrus = 10,
+		Melrivex = 11
 	}
 }

@@ -13,6 +13,12 @@ namespace Workpapers.Next.DTOs.Enums
 		Sent,
 		[Description("In Progress")]
 		InProgress,
-		Resolved
+		Resolved,
+		Draft,
+		Manager_Review_Pending,
+		Partner_Review_Pending,
+		Ready_for_USS_ANZ,
+		Review_USS_ANZ,
+		Rejected
 	}
 }

@@ -18,6 +18,7 @@ namespace Workpapers.Next.DTOs.Enums
 		[Description("Review Point")]
 		ReviewPoint = 8,
 		[Description("Item Forward")]
-		ItemForward = 16
+		ItemForward = 16,
+		Comment = 32
 	}
 }

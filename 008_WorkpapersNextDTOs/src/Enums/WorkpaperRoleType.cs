@@ -8,6 +8,7 @@ namespace Workpapers.Next.DTOs.Enums
 		Unspecified = 0,
 		Partner = 1,
 		Manager = 2,
-		Preparer = 4
+		Preparer = 4,
+		QualityReviewer = 8
 	}
 }

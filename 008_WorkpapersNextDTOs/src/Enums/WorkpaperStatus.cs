@@ -17,6 +17,8 @@ namespace Workpapers.Next.DTOs.Enums
 		Review = 32,
 		[Description("Final Review")]
 		FinalReview = 64,
-		Complete = 128
+		Complete = 128,
+		[Description("Uploaded for File Review")]
+		UploadedForFileReview = 256
 	}
 }

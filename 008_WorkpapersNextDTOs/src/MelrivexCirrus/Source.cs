@@ -37,6 +37,8 @@ namespace Workpapers.Next.DTOs.MelrivexCirrus
         [Description("Quickbooks Online")]
         QuickbooksOnline = 4,
 
-        Class = 5
+        Class = 5,
+
+        Transactions = 6
     }
 }

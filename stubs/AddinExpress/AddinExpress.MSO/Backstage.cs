@@ -65,7 +65,7 @@ namespace AddinExpress.MSO
         {
         }
 
-        public Image Glyph { get; set; }
+        public object Glyph { get; set; }
     }
 
     public class ADXBackstageGroupButton : ADXRibbonComponent

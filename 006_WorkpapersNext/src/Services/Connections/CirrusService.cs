@@ -11,7 +11,6 @@ using Workpapers.Central.Model.GST;
 using Workpapers.Central.Model.Payroll;
 using Workpapers.Central.Model.Tax;
 using Workpapers.Next.Common;
-using Workpapers.Next.Common.Api;
 using Workpapers.Next.DTOs;
 using Workpapers.Next.DTOs.Cirrus;
 using Workpapers.Next.DTOs.Cirrus.SourceData;

@@ -5,16 +5,12 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using Workpapers.Next.Common;
-using Workpapers.Next.Common.Api;
 using Workpapers.Next.DTOs;
 using Workpapers.Next.DTOs.Enums;
 using Workpapers.Next.Model;
 using Workpapers.Next.Utilities.Reporting;
-using Workpapers.Next.Services.Messages;
 using Workpapers.Next.Utilities;
-using Workpapers.Next.Common.AXT2;
 using System.Data;
-using Workpapers.Next.Common.Addin;
 using System.Windows;
 
 namespace Workpapers.Next.Services.Connections
@@ -73,7 +69,7 @@ namespace Workpapers.Next.Services.Connections
 			try
 			{
                 activeWorkbook = AddinModule.CurrentInstance.ExcelApp.ActiveWorkbook;
-                var excelTrialBalance = new ExcelTrialBalanceRepository(activeWorkbook).ReadAll(validateAccountingCategory: true);
+                var excelTrialBalance = new ExcelTrialBalanceRepository(activeWorkbook).ReadAll();
                 var trialBalance = new List<ITrialBalanceRow>();
                 int sortOrder = 1;
 				foreach (var row in excelTrialBalance)

@@ -45,9 +45,9 @@ namespace Workpapers.Next.Services.Connections
     /// </summary>
     public override Task<ClientDetail> GetClientDetails(ConnectionSelectionDetails details)
     {
-      // Client details are looked up by dataset, so MelrivexDatasetId must already be set in
+      // Client details are looked up by dataset, so CirrusDatasetId must already be set in
       // details, as LoadCommand does.
-      var url = $"{ConnectionEndpointUrl}/clientdetails/from-dataset/?fileId={details.AccountingFile.FileId}&datasetId={details.MelrivexDatasetId}";
+      var url = $"{ConnectionEndpointUrl}/clientdetails/from-dataset/?fileId={details.AccountingFile.FileId}&datasetId={details.CirrusDatasetId}";
       return ApiService.GetHttpResponseAsync<ClientDetail>(url);
     }
 

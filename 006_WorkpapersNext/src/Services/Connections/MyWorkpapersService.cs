@@ -10,7 +10,7 @@ namespace Workpapers.Next.Services.Connections
     /// </summary>
     public class MyWorkpapersService : ConnectionService
     {
-        public override ApiType ApiType => ApiType.MyWorkPapers;
+        public override ApiType ApiType => ApiType.MyWorkpapers;
 
         public override string ConnectionRoute => throw new NotImplementedException("My Workpapers connection is not implemented.");
 

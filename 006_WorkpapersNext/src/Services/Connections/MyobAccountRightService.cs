@@ -10,7 +10,7 @@ namespace Workpapers.Next.Services.Connections
     /// </summary>
     public class MyobAccountRightService : ConnectionService
     {
-        public override ApiType ApiType => ApiType.MyobAccountRight;
+        public override ApiType ApiType => ApiType.MYOBAccountRight;
 
         public override string ConnectionRoute => "myob-ar";
 

@@ -11,7 +11,7 @@ namespace Workpapers.Next.Services.Connections
     /// </summary>
     public class MyobEssentialService : ConnectionService
     {
-        public override ApiType ApiType => ApiType.MyobEssential;
+        public override ApiType ApiType => ApiType.MYOBEssentials;
 
         public override string ConnectionRoute => "myob-es";
 

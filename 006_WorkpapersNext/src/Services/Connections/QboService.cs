@@ -10,7 +10,7 @@ namespace Workpapers.Next.Services.Connections
     /// </summary>
     public class QboService : ConnectionService
     {
-        public override ApiType ApiType => ApiType.QuickBooksOnline;
+        public override ApiType ApiType => ApiType.QBO;
 
         public override string ConnectionRoute => "qbo";
 

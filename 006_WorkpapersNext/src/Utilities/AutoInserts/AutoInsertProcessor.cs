@@ -276,12 +276,12 @@ namespace Workpapers.Next.Utilities.AutoInserts
                     }
                 }
             }
-            // This is a separate if rather than an else, so the earlier insert modes must not
-            // reach it; each record carries a single InsertMode.
-            if (record.InsertMode == AutoInserts.Model.AutoInsertMode.InsertStandalone)
+            // This is a separate if rather than an else, so a template insert whose template could
+            // not be found (Template cleared above) falls through to copying the prior-year sheet.
+            if (record.InsertMode == AutoInserts.Model.AutoInsertMode.CopySheetFromPriorYear)
             {
                 record.DestinationRecord.Ref = this.CopyWorksheetFromOpeningBalancesWorkbook(record, errorLog);
-                this._insertedSheets.Add(new AutoInserts.Model.InsertedSheet(template: null, record.DestinationRecord.Ref, reconciliationId: null, record.ImportRecord?.Ref));
+                this._insertedSheets.Add(new AutoInserts.Model.InsertedSheet(template: null, record.DestinationRecord.Ref, code: null, record.ImportRecord?.Ref));
             }
         }
 
@@ -414,7 +414,7 @@ namespace Workpapers.Next.Utilities.AutoInserts
                     // The record is marked as rolled over only when the prior-year sheet was
                     // found; a missing sheet returns a null Ref with an error logged.
                     record.DestinationRecord.HasRolledOver = true;
-                    var importedSheet = ImportService.CopyWorksheetFromAnotherWorkbook(this._destinationRepository.GetWorkbook(), sheetToImport, saveAfter: false);
+                    var importedSheet = ImportService.CopyWorksheetFromAnotherWorkbook(this._destinationRepository.GetWorkbook(), sheetToImport);
                     return importedSheet == null ? null : SheetUtils.GetSheetId(importedSheet);
                 }
             }

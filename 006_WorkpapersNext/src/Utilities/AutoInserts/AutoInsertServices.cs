@@ -96,7 +96,7 @@ namespace Workpapers.Next.Utilities.AutoInserts
 
                 // Uses the non-short-circuit &, so the RollOverOption check runs even when
                 // skipping is off.
-                if (template.RollOverOption == RollOverOption.No & skipTemplatesThatDoNotRollOver) return;
+                if (template.RollOverOption == RollOverOption.DoNotRollOver & skipTemplatesThatDoNotRollOver) return;
 
                 string tempfilename = FileUtils.GetTempFilePathWithExtension("xlsx");
 

@@ -141,7 +141,7 @@ namespace Workpapers.Next.Utilities.AutoInserts {
                             // of creating a second copy.
                             var destinationWorkingRef = destinationRecords.FirstOrDefault(r => r.Template == suggestion.DestinationRecord.Template);
                         
-                            if (suggestion.Template.RollOverOption == RollOverOption.Overwrite && destinationWorkingRef is not null) {
+                            if (suggestion.Template.RollOverOption == RollOverOption.SingleInstance && destinationWorkingRef is not null) {
                                 suggestion.Ref = destinationWorkingRef.Ref;
                             }
                         }
@@ -154,7 +154,7 @@ namespace Workpapers.Next.Utilities.AutoInserts {
                 suggestions
                     .Where(s => !string.IsNullOrEmpty(s.DestinationRecord.Template))
                     .Where(s => s.DestinationRecord.WPType.IsOfType(ReferenceType.Worksheet))
-                    .Where(s => s.Template is not null && s.Template.RollOverOption == RollOverOption.Overwrite)
+                    .Where(s => s.Template is not null && s.Template.RollOverOption == RollOverOption.SingleInstance)
                     .GroupBy(s => s.DestinationRecord.Template)
                     .Where(g => g.Count() > 1)
                     .SelectMany(g => g.Skip(1))

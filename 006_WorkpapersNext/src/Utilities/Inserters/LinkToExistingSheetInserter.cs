@@ -34,9 +34,9 @@ namespace Workpapers.Next.Utilities.Inserters
             // source.
             WorkpaperRecord linkedRecord = repo.ReadAll().FirstOrDefault(r => r.Ref == sheetId && !string.IsNullOrEmpty(r.Template));
 
-            if (Guid.TryParse(linkedRecord?.Template, out Guid templateId))
+            if (linkedRecord != null)
             {
-                WorkpaperTemplateDetailed template = AppState.TemplatesHouse.Worksheets.FirstOrDefault(s => s.Id == templateId);
+                WorkpaperTemplateDetailed template = AppState.TemplatesHouse.Worksheets.FirstOrDefault(s => s.TemplateId == linkedRecord.Template);
                 if (template != null)
                 {
                     param.SelectionResult.TemplateDetailedWorkpaper = template;
@@ -61,7 +61,7 @@ namespace Workpapers.Next.Utilities.Inserters
             param.WorkpaperRecord.Ref = sheetId;
             repo.Create(param.WorkpaperRecord, param.InsertRow, param.TemplateRow);
 
-            await LinkService.RunCommands(param.SelectionResult, wb, sheetId);
+            await LinkService.RunCommands(param.SelectionResult, wb, sheetId, false);
         }
     }
 }

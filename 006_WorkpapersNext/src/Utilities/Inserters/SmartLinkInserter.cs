@@ -55,14 +55,14 @@ namespace Workpapers.Next.Utilities.Inserters
             {
                 using (XmlReader reader = XmlReader.Create(new StringReader(insertFileName)))
                 {
-                    // The first attribute of each element becomes the link target, and text nodes
+                    // The href attribute of each element becomes the link target, and text nodes
                     // become the title. If an element or text node repeats, the last one wins.
                     while (reader.Read())
                     {
                         switch (reader.NodeType)
                         {
                             case XmlNodeType.Element:
-                                reader.MoveToFirstAttribute();
+                                reader.MoveToAttribute("href");
                                 linkFileName = reader.Value;
                                 break;
                             case XmlNodeType.Text:

@@ -96,7 +96,7 @@ namespace Workpapers.Next.Utilities.Inserters
             workpaperRecord.Mode = "Add" + selectionResult.Section;
             // "O" only when the template says Override; with no template, or any other option, it
             // is "P".
-            workpaperRecord.RollOver = selectionResult.TemplateDetailedWorkpaper?.RollOverOption == DTOs.Enums.RollOverOption.Override ? "O" : "P";
+            workpaperRecord.RollOver = selectionResult.TemplateDetailedWorkpaper?.RollOverOption == DTOs.Enums.RollOverOption.SingleInstance ? "O" : "P";
 
             if (isTrialBalance)
             {

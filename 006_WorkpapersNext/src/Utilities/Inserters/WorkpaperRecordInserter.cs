@@ -7,6 +7,7 @@ using Microsoft.Office.Interop.Excel;
 using Serilog;
 
 using Workpapers.Next.Common;
+using Workpapers.Next.Import;
 using Workpapers.Next.Model;
 
 namespace Workpapers.Next.Utilities.Inserters
@@ -48,14 +49,14 @@ namespace Workpapers.Next.Utilities.Inserters
                 if (param.SelectionResult.WorkbookType == WorkbookType.Firm)
                 {
                     string wipPath = await WipJobRepository.GetFilePath(AppState.WorkbookConfig.ArchiveId);
-                    wb = WorkbookUtils.OpenWorkbook(wipPath);
-                    ipws = FileSearchHelper.GetIndexWorksheet(wb, true);
+                    wb = WorkbookUtils.OpenWorkbook(AddinModule.CurrentInstance.ExcelApp, wipPath, out _);
+                    ipws = wb.GetSheetFromName("Index");
                 }
                 // Copies the record's links, title and type onto the selection so Execute and the
                 // link setup can use them.
                 param.SelectionResult.Links = param.WorkpaperRecord.Links;
                 param.SelectionResult.Title = param.WorkpaperRecord.VisibleTitle;
-                param.SelectionResult.Type = param.WorkpaperRecord.WorkpaperType;
+                param.SelectionResult.Type = param.WorkpaperRecord.WPType;
 
                 start.TimeLog("LogTimes: Pre-action");
 
@@ -81,7 +82,7 @@ namespace Workpapers.Next.Utilities.Inserters
                 // The workbook is closed only when it was locked at construction.
                 if (_lockedWorkbook)
                 {
-                    WorkbookUtils.CloseWorkbook(wb);
+                    WorkbookUtils.CloseWorkbook(ref wb);
                 }
             }
             catch(Exception ex)

@@ -6,7 +6,6 @@ using System.Text;
 using System.Threading.Tasks;
 using Microsoft.Office.Interop.Excel;
 using Workpapers.Next.Import;
-using Workpapers.Next.Utilities.KeenIO;
 using Common = Workpapers.Next.Common;
 using Model = Workpapers.Next.Model;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Serilog;
-using Workpapers.Central.Model.PackRaw;
 using Workpapers.Next.Common;
 using Workpapers.Next.DTOs;
 

@@ -42,7 +42,7 @@ namespace Workpapers.Next.Utilities.TrialBalanceImport
         {
             // Every column position is read from the sheet's headers on each import, so column
             // positions are not stored between imports.
-            _indexSheet = GetSheetFromName(_workbook, "Index", false);
+            _indexSheet = _workbook.GetSheetFromName("Index", false);
             Columns = GetColumnInfo(_indexSheet);
 
             ColSortId = GetColumnInt(Columns, "SortId") ?? 0;
@@ -487,7 +487,7 @@ namespace Workpapers.Next.Utilities.TrialBalanceImport
                     {
                         var sheetName = existingBackupSheets.ElementAt(softSheetCap);
 
-                        excessSheet = GetSheetFromName(workbook, sheetName.Name, false);
+                        excessSheet = workbook.GetSheetFromName(sheetName.Name, false);
                         excessSheet.Delete();
                         Log.Information($"Reached hard cap of trial balance backups, removing sheet {sheetName.Name} to make room for more.");
                     }

@@ -104,7 +104,7 @@ namespace Workpapers.Next.Views.AutoInsert
             ),
             CreateAutoInsertAccount("Child1a", "Savings Account", "Header1", "Assets", new List<AutoInsertRecord>
                 {
-                    new TestAutoInsertRecord("Child1", "C", SampleTemplates.Single(s => s.Reference == "C1"), linkedToPreviousRecord: true)
+                    new TestAutoInsertRecord("Child1", "C", SampleTemplates.Single(s => s.Reference == "C1"), rollover: true)
                 }
             ),
             CreateAutoInsertAccount("Child2", "Trade Debtors", "Header1", "Assets", new List<AutoInsertRecord>

@@ -13,6 +13,11 @@ namespace Workpapers.Next.Views.Base
     /// </summary>
     public abstract class ViewModelBase : INotifyPropertyChanged, INotifyDataErrorInfo
     {
+        /// <summary>
+        /// The error a required field shows while it is empty.
+        /// </summary>
+        protected const string ErrorStrRequired = "This field is required.";
+
         private readonly Dictionary<string, List<string>> _errors = new Dictionary<string, List<string>>();
 
         public event PropertyChangedEventHandler PropertyChanged;

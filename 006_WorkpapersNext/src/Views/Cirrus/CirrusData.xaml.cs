@@ -20,9 +20,6 @@ namespace Workpapers.Next.Views.Cirrus
             DataContext = _viewModel;
 
             InitializeComponent();
-            // The XAML also wires this handler, so it is attached twice; removing it after the
-            // first run limits the repeat.
-            Loaded += CirrusDataView_OnLoaded;
         }
 
         /// <summary>

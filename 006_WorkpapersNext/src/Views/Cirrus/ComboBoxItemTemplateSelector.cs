@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Workpapers.Next.DTOs.Cirrus.SourceData;
-using Workpapers.Next.WPFLibrary;
 
 namespace Workpapers.Next.Views.Cirrus
 {
@@ -30,7 +29,7 @@ namespace Workpapers.Next.Views.Cirrus
     {
       // Containers inside a ComboBoxItem are drop-down entries, and all others are treated as the
       // selected-item display.
-      if (VisualTreeHelpers.GetVisualParent<ComboBoxItem>(container) != null)
+      if (Utilities.UIUtils.FindVisualParent<ComboBoxItem>(container) != null)
         return DropDownTemplate;
       else
         return SelectedTemplate;

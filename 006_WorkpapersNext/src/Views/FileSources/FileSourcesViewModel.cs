@@ -309,6 +309,7 @@ namespace Workpapers.Next.Views.FileSources
                 ShowVariance = rangeShowIsOngoing;
                 Username = rangeUsername;
                 Password = rangePassword;
+                XpaImportMode = RangeUtils.GetRangeValue<XpaImportMode>(workbook, "Cl_XPAImportMode");
 
                 LoadCommand = new LoadCommand(this);
                 CancelCommand = new CloseCommand(this);

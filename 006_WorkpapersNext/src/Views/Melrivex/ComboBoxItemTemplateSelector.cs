@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Workpapers.Next.WPFLibrary;
 
 namespace Workpapers.Next.Views.Melrivex
 {
@@ -18,7 +17,7 @@ namespace Workpapers.Next.Views.Melrivex
         /// </summary>
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
-            return VisualTreeHelpers.GetVisualParent<ComboBoxItem>(container) == null 
+            return Utilities.UIUtils.FindVisualParent<ComboBoxItem>(container) == null 
                 ? SelectedTemplate 
                 : DropDownTemplate;
         }

@@ -36,8 +36,8 @@ namespace Workpapers.Next.Views.Melrivex
       // with comparatives, so a ticked ShowVariance is ignored when there is none.
       details.ShowComparatives = _viewModel.CompareDataset != null;
       details.ShowVariance = details.ShowComparatives && _viewModel.ShowVariance;
-      details.MelrivexDatasetId = _viewModel.Dataset.Id;
-      details.MelrivexComparativeDatasetId = _viewModel.CompareDataset?.Id;
+      details.CirrusDatasetId = _viewModel.Dataset.Id;
+      details.CirrusComparativeDatasetId = _viewModel.CompareDataset?.Id;
 
       try
       {

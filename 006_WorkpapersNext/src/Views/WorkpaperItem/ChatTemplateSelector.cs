@@ -20,14 +20,14 @@ namespace Workpapers.Next.Views.WorkpaperItem
             
                 switch (message.Type)
                 {
-                    case MessageType.Chat:
+                    case MessageType.User:
                     {
                         // The resource is looked up from the container upward, so "ChatMessage"
                         // and "StatusUpdate" must be defined in a resource dictionary the item can
                         // reach.
                         return frameworkElement.FindResource("ChatMessage") as DataTemplate;
                     }
-                    case MessageType.Update:
+                    case MessageType.System:
                     {
                         return frameworkElement.FindResource("StatusUpdate") as DataTemplate;
                     }

@@ -3,7 +3,6 @@ using Microsoft.Office.Interop.Excel;
 using Serilog;
 using Workpapers.Next.Model;
 using Workpapers.Next.Services;
-using Workpapers.Next.WPFLibrary.HttpServices;
 using Window = System.Windows.Window;
 
 namespace Workpapers.Next.Views.WorkpaperItem

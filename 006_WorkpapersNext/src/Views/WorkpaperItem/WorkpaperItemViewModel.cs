@@ -125,7 +125,7 @@ public class WorkpaperItemViewModel : ViewModelBase
 
     public void CheckItemType(WorkpaperItemType value)
     {
-        if (value == WorkpaperItemType.None)
+        if (value == WorkpaperItemType.Unspecified)
         {
             AddError(nameof(ItemType), ErrorStrRequired);
         }
@@ -283,7 +283,7 @@ public class WorkpaperItemViewModel : ViewModelBase
                 ItemType = WorkpaperItemType.Comment;
                 SheetId = SheetUtils.GetSheetId(ws);
                 _cell = range;
-                Status = WorkpaperItemStatus.None;
+                Status = WorkpaperItemStatus.Created;
             }
             finally
             {
@@ -302,7 +302,7 @@ public class WorkpaperItemViewModel : ViewModelBase
         ItemType = WorkpaperItemType.Comment;
         SheetId = SheetUtils.GetSheetId(sheet);
         Range = null;
-        Status = WorkpaperItemStatus.None;
+        Status = WorkpaperItemStatus.Created;
 
         Initialise(window, Workbook);
     }
@@ -314,7 +314,7 @@ public class WorkpaperItemViewModel : ViewModelBase
         ItemType = WorkpaperItemType.Comment;
         SheetId = sheetId;
         Range = null;
-        Status = WorkpaperItemStatus.None;
+        Status = WorkpaperItemStatus.Created;
 
         Initialise(window, Workbook);
     }
@@ -390,13 +390,13 @@ public class WorkpaperItemViewModel : ViewModelBase
 
         switch (type)
         {
-            case WorkpaperItemType.Approval:
+            case WorkpaperItemType.MatterForPartner:
                 attentionOfRangeName = "Firm_PartnerId";
                 break;
-            case WorkpaperItemType.Review:
+            case WorkpaperItemType.ReviewPoint:
                 attentionOfRangeName = "Firm_ReviewerId";
                 break;
-            case WorkpaperItemType.Query:
+            case WorkpaperItemType.ClientQuery:
                 attentionOfRangeName = "Firm_PreparerId";
                 break;
         }
@@ -582,9 +582,9 @@ public class WorkpaperItemViewModel : ViewModelBase
     {
         var showForTypes = new List<WorkpaperItemType>
         {
-            WorkpaperItemType.Review,
-            WorkpaperItemType.Approval,
-            WorkpaperItemType.Query
+            WorkpaperItemType.ReviewPoint,
+            WorkpaperItemType.MatterForPartner,
+            WorkpaperItemType.ClientQuery
         };
         ShowAttentionOf = showForTypes.Contains(type);
     }

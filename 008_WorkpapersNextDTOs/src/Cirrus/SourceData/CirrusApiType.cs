@@ -16,6 +16,7 @@ namespace Workpapers.Next.DTOs.Cirrus.SourceData
         /// Values 1 to 5 match the same members in DataverseApiType, so casting one enum to the
         /// other keeps the meaning for these values.
         /// </summary>
-        Class = 5
+        Class = 5,
+        ActiveLedger = 6
     }
 }

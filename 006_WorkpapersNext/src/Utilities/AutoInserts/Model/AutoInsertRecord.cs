@@ -79,7 +79,7 @@ namespace Workpapers.Next.Utilities.AutoInserts.Model
         
         public AutoInsertRecord(AutoInsertAccount account, WorkpaperTemplateDetailed template, Worksheet destinationIndex, WorkbookConfig config, AutoInsertSuggestionSource suggestion)
         {
-            Source = suggestion == AutoInsertSuggestionSource.PriorYear ? AutoInsertSource.PriorYear : AutoInsertSource.OpeningBalance;
+            Source = suggestion == AutoInsertSuggestionSource.ArtificialIntelligence ? AutoInsertSource.AutoInsertAi : AutoInsertSource.AutoInsertRule;
             DestinationRecord = new WorkpaperRecord
             {
                 WPType = WorkpaperType.Worksheet, Mode = "Add" + account.Section, SortId = account.SortId,

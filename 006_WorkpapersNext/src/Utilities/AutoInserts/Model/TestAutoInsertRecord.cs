@@ -39,15 +39,12 @@ namespace Workpapers.Next.Utilities.AutoInserts.Model
         public TestAutoInsertRecord(string sortId, string section, WorkpaperTemplateDetailed template,
             bool rollover = false)
         {
-            // Assigned before DestinationRecord exists, which works only because the protected
-            // setter path is skipped here? No; the setter writes DestinationRecord, which is null
-            // at this point.
-            Template = template;
             DestinationRecord = new WorkpaperRecord
             {
                 SortId = sortId, WPType = WorkpaperType.Worksheet, Mode = "Add" + section,
                 Template = template.Id.ToString(), Links = "{"
             };
+            Template = template;
             DestinationRecord.SetTitle(Mode.TrialBalance, Template.DefaultTitle);
             // Passing rollover makes IsRollOver true by reusing the destination as the import
             // record.
@@ -57,12 +54,12 @@ namespace Workpapers.Next.Utilities.AutoInserts.Model
         public TestAutoInsertRecord(string section, WorkpaperTemplateDetailed template,
             bool rollover = false)
         {
-            Template = template;
             DestinationRecord = new WorkpaperRecord
             {
                 WPType = WorkpaperType.Worksheet, Mode = "Add" + section,
                 Template = template.Id.ToString(), Links = "{"
             };
+            Template = template;
             DestinationRecord.SetTitle(Mode.TrialBalance, Template.DefaultTitle);
             if (rollover) ImportRecord = DestinationRecord;
         }

@@ -58,7 +58,7 @@ namespace Workpapers.Next.Views.Melrivex.Refresh
         Name = "Melrivex";
       }
 
-      Icon = $"/Workpapers.Next.Addin;component/Resources/Thumbnails/{CirrusApiTypeToIconSourceMapper.Map(apiType)}";
+      Icon = $"/Workpapers.Next.Addin;component/Resources/Thumbnails/{CirrusApiTypeToIconSourceMapper.Map((DTOs.Cirrus.SourceData.CirrusApiType)apiType)}";
     }
   }
 }

@@ -2,7 +2,6 @@ using Microsoft.Office.Interop.Excel;
 using Serilog;
 using System;
 using System.Windows;
-using Workpapers.Next.Addin;
 using Workpapers.Next.Common;
 using Workpapers.Next.Model;
 using Workpapers.Next.Services;

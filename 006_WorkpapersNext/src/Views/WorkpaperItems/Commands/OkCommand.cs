@@ -1,6 +1,5 @@
 using Microsoft.Office.Interop.Excel;
 using System;
-using Workpapers.Next.Addin;
 using Workpapers.Next.Common;
 using Workpapers.Next.Model;
 using Workpapers.Next.Services;
