@@ -17,12 +17,16 @@ namespace Workpapers.Next
     /// </summary>
     public class MainItemPane : ADXExcelTaskPane
     {
-        private ElementHost _elementHost;
+        /// <summary>
+        /// The ElementHost showing the panel, while one is shown. Typed as a control, so the pane
+        /// loads where WPF interop is missing (Mono) until a panel is shown.
+        /// </summary>
+        private Control _host;
 
         /// <summary>
         /// The panel on show; null while the pane is hidden.
         /// </summary>
-        internal UIElement Panel => _elementHost?.Child;
+        internal UIElement Panel => (_host as ElementHost)?.Child;
 
         /// <summary>
         /// Shows the panel of the type; a selection result is handed to the panel, and a record to
@@ -86,13 +90,13 @@ namespace Workpapers.Next
                 return;
             }
 
-            if (_elementHost == null)
+            if (_host == null)
             {
-                _elementHost = new ElementHost { Name = "elementHost1", Dock = DockStyle.Fill };
-                Controls.Add(_elementHost);
+                _host = new ElementHost { Name = "elementHost1", Dock = DockStyle.Fill };
+                Controls.Add(_host);
             }
 
-            _elementHost.Child = content;
+            ((ElementHost)_host).Child = content;
             Visible = true;
         }
 
@@ -100,14 +104,14 @@ namespace Workpapers.Next
         {
             Visible = false;
 
-            if (_elementHost == null)
+            if (_host == null)
             {
                 return;
             }
 
-            Controls.Remove(_elementHost);
-            _elementHost.Dispose();
-            _elementHost = null;
+            Controls.Remove(_host);
+            _host.Dispose();
+            _host = null;
         }
 
         /// <summary>

@@ -36,6 +36,7 @@ namespace ExcelHost
         private static readonly TimeSpan SettleTimeout = TimeSpan.FromMinutes(2);
         private static readonly Queue<DialogResult> MessageBoxAnswers = new Queue<DialogResult>();
         private static HostSynchronizationContext _context;
+        private static string _ribbon;
 
         [STAThread]
         private static int Main(string[] args)
@@ -92,6 +93,7 @@ namespace ExcelHost
             Log.Information("Host: opening {Path}", path);
             var workbook = excel.Workbooks.Open(path);
             Settle();
+            LogRibbon(module);
 
             foreach (var action in actions)
             {
@@ -110,6 +112,7 @@ namespace ExcelHost
                 }
 
                 Settle();
+                LogRibbon(module);
             }
 
             Log.Information("Host: saving {Path}", saveAs ?? path);
@@ -236,13 +239,26 @@ namespace ExcelHost
                     return false;
             }
 
-            foreach (var label in module.GetContainer().Components.OfType<ADXRibbonComponent>()
-                         .Where(c => c is ADXBackstageLabelControl || c is ADXRibbonLabel))
-            {
-                Log.Information("Host: label {Id} {Visible} {Caption}", label.Id, label.Visible ? "shown" : "hidden", label.Caption);
-            }
-
             return true;
+        }
+
+        /// <summary>
+        /// Logs what the ribbon and the File tab show when it has changed: the groups shown, the
+        /// controls hidden and the labels' captions.
+        /// </summary>
+        private static void LogRibbon(AddinModule module)
+        {
+            var components = module.GetContainer().Components.Cast<Component>().ToList();
+            var ribbon = "groups shown: " + string.Join(", ", components.OfType<ADXRibbonGroup>().Where(g => g.Visible).Select(g => g.Caption))
+                         + "; hidden: " + string.Join(", ", components.OfType<ADXRibbonComponent>().Where(c => !c.Visible && !(c is ADXRibbonGroup)).Select(c => c.Caption ?? c.Id)
+                             .Concat(components.OfType<ADXCommandBarButton>().Where(b => !b.Visible).Select(b => b.Caption)))
+                         + "; captions: " + string.Join(", ", components.OfType<ADXRibbonComponent>().Where(c => c is ADXRibbonLabel || c is ADXBackstageLabelControl || c is ADXRibbonMenu)
+                             .Select(c => c.Caption));
+            if (ribbon != _ribbon)
+            {
+                Log.Information("Host: ribbon {Ribbon}", ribbon);
+                _ribbon = ribbon;
+            }
         }
 
         /// <summary>
