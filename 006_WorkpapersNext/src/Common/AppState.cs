@@ -6,7 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows;
+using MessageBox = System.Windows.Forms.MessageBox;
 using Microsoft.Office.Interop.Excel;
 using IxsaLia.AutoUpdate;
 using Serilog;

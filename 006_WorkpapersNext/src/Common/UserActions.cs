@@ -6,7 +6,8 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using System.Windows;
+using Clipboard = System.Windows.Forms.Clipboard;
+using MessageBox = System.Windows.Forms.MessageBox;
 using Microsoft.Office.Interop.Excel;
 using Serilog;
 using Workpapers.Central.Model.Tax;
@@ -2041,9 +2042,9 @@ namespace Workpapers.Next.Common
             var result = MessageBox.Show(
                 "This action will insert a record into your index for every worksheet available for this product, are you sure you want to proceed?",
                 "Confirm",
-                MessageBoxButton.YesNo);
+                System.Windows.Forms.MessageBoxButtons.YesNo);
 
-            if (result == MessageBoxResult.Yes)
+            if (result == System.Windows.Forms.DialogResult.Yes)
             {
                 using (new ExcelUiPauser().Pause())
                 {
