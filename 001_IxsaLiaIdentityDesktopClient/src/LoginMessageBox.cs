@@ -249,10 +249,10 @@ namespace IxsaLia.Identity.DesktopClient
             // UTF-8 bytes are counted, not characters, so ContentLength64 matches what is written.
             byte[] buffer = Encoding.UTF8.GetBytes(responseString);
             response.ContentLength64 = buffer.Length;
-            var output = response.OutputStream;
-            await output.WriteAsync(buffer, 0, buffer.Length);
             response.StatusCode = (int)HttpStatusCode.OK;
             response.ContentType = "text/html";
+            var output = response.OutputStream;
+            await output.WriteAsync(buffer, 0, buffer.Length);
             output.Close();
         }
 

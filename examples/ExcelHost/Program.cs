@@ -12,7 +12,7 @@
 //   dblclick:<Sheet!A1>    selects the cell and double-clicks it
 //   follow:<Sheet!A1>      follows the cell's hyperlink
 //   edit:<Sheet!A1>=<text> types text (a number, or a formula starting with =) into the cell
-//   copy:<Sheet!A1>        copies the range (Ctrl+C)
+//   clipboard:<text>       puts text on the clipboard, as copying it in another program does
 //   input:<answer>         queues the answer to the next InputBox
 //   dialog:<answer>        queues the answer to the next built-in dialog
 //   msgbox:<Yes|No|OK|...> queues the button pressed on the next message box (unanswered ones
@@ -37,6 +37,7 @@ namespace ExcelHost
         private static readonly Queue<DialogResult> MessageBoxAnswers = new Queue<DialogResult>();
         private static HostSynchronizationContext _context;
         private static string _ribbon;
+        private static string _active;
 
         [STAThread]
         private static int Main(string[] args)
@@ -66,7 +67,7 @@ namespace ExcelHost
             if (path == null)
             {
                 Console.Error.WriteLine("Usage: ExcelHost.exe book.xlsx [--save-as other.xlsx] click:<id> shortcut:<keys> select:<Sheet!A1> "
-                                        + "dblclick:<Sheet!A1> follow:<Sheet!A1> edit:<Sheet!A1>=<text> copy:<Sheet!A1> input:<answer> "
+                                        + "dblclick:<Sheet!A1> follow:<Sheet!A1> edit:<Sheet!A1>=<text> clipboard:<text> input:<answer> "
                                         + "dialog:<answer> msgbox:<button>");
                 return 2;
             }
@@ -93,7 +94,7 @@ namespace ExcelHost
             Log.Information("Host: opening {Path}", path);
             var workbook = excel.Workbooks.Open(path);
             Settle();
-            LogRibbon(module);
+            LogState(excel, module);
 
             foreach (var action in actions)
             {
@@ -112,7 +113,7 @@ namespace ExcelHost
                 }
 
                 Settle();
-                LogRibbon(module);
+                LogState(excel, module);
             }
 
             Log.Information("Host: saving {Path}", saveAs ?? path);
@@ -187,8 +188,8 @@ namespace ExcelHost
                     }
 
                     return true;
-                case "copy":
-                    Select(excel, argument).Copy();
+                case "clipboard":
+                    Clipboard.SetText(argument);
                     return true;
                 case "input":
                     excel.InputBoxAnswers.Enqueue(argument);
@@ -243,11 +244,18 @@ namespace ExcelHost
         }
 
         /// <summary>
-        /// Logs what the ribbon and the File tab show when it has changed: the groups shown, the
-        /// controls hidden and the labels' captions.
+        /// Logs what Excel shows when it has changed: the active cell, the status bar, the ribbon's
+        /// and the File tab's groups shown, controls hidden and captions.
         /// </summary>
-        private static void LogRibbon(AddinModule module)
+        private static void LogState(Excel.Application excel, AddinModule module)
         {
+            var active = excel.ActiveCell == null ? "none" : ((Excel.Worksheet)excel.ActiveSheet).Name + "!" + excel.ActiveCell.get_Address(false, false);
+            if (active + excel.StatusBar != _active)
+            {
+                Log.Information("Host: active cell {Active}, status bar {StatusBar}", active, excel.StatusBar);
+                _active = active + excel.StatusBar;
+            }
+
             var components = module.GetContainer().Components.Cast<Component>().ToList();
             var ribbon = "groups shown: " + string.Join(", ", components.OfType<ADXRibbonGroup>().Where(g => g.Visible).Select(g => g.Caption))
                          + "; hidden: " + string.Join(", ", components.OfType<ADXRibbonComponent>().Where(c => !c.Visible && !(c is ADXRibbonGroup)).Select(c => c.Caption ?? c.Id)
