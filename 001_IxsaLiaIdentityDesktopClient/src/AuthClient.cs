@@ -269,9 +269,6 @@ namespace IxsaLia.Identity.DesktopClient
 
         public async Task LogoutAsync(bool isSingleSignOut = false)
         {
-            // The stored token and cached user are cleared before the browser sign-out, so a
-            // failed sign-out still leaves the app signed out locally.
-            ClearStoredToken();
             LogoutRequest logoutRequest;
             if (isSingleSignOut)
             {
@@ -289,6 +286,9 @@ namespace IxsaLia.Identity.DesktopClient
                 logoutRequest = new LogoutRequest();
             }
 
+            // The stored token and cached user are cleared before the browser sign-out, so a
+            // failed sign-out still leaves the app signed out locally.
+            ClearStoredToken();
             await _tokenClient.LogoutAsync(logoutRequest);
         }
 

@@ -195,7 +195,9 @@ namespace IxsaLia.Identity.DesktopClient
                     _waiter.Dispose();
                     _waiter = null;
                     responseHtml = string.Format(responseHtml, LogoutMessage);
-                    await SendResponseAsync(_context.Response, responseHtml);
+                    // As in SystemBrowser, the continuation must not return to this thread's
+                    // unpumped WinForms context.
+                    await SendResponseAsync(_context.Response, responseHtml).ConfigureAwait(false);
                     _context = null;
                     brResult = new BrowserResult
                     {
@@ -252,7 +254,7 @@ namespace IxsaLia.Identity.DesktopClient
             response.StatusCode = (int)HttpStatusCode.OK;
             response.ContentType = "text/html";
             var output = response.OutputStream;
-            await output.WriteAsync(buffer, 0, buffer.Length);
+            await output.WriteAsync(buffer, 0, buffer.Length).ConfigureAwait(false);
             output.Close();
         }
 

@@ -31,7 +31,9 @@ namespace IxsaLia.Identity.DesktopClient
             {
                 if (options.StartUrl.Contains("id_token"))
                 {
-                    result = await frm.PerformLogoutAsync(options, RedirectUri, _responseHtml);
+                    // Creating the form installed a WinForms context on this thread that nothing
+                    // pumps, so the continuation must not return to it.
+                    result = await frm.PerformLogoutAsync(options, RedirectUri, _responseHtml).ConfigureAwait(false);
                 }
                 else
                 {

@@ -292,7 +292,8 @@ namespace ExcelHost
 
         /// <summary>
         /// Plays the user in front of a message box: logs it and presses the next queued button, or
-        /// closes it (Cancel) when none is queued. Runs inside the box's own message loop.
+        /// closes it (Cancel) when none is queued. Runs inside the box's own message loop; under Mono
+        /// a message box is a form, with its text in msgbox_text.
         /// </summary>
         private static void AnswerMessageBoxes()
         {

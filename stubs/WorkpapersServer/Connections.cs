@@ -64,6 +64,20 @@ public static class Connections
                     .Where(f => string.IsNullOrEmpty(search) || (Store.Str(f, "FileName") ?? string.Empty).Contains(search, StringComparison.OrdinalIgnoreCase))
                     .ToList()));
                 group.MapGet("/" + files + "/{fileId}", (string fileId) => With(Load(fileId), l => ClientOf(l)));
+                // Sources that sign in with the user's own password (MYOB AccountRight): a file
+                // holding a Username and Password answers only to those.
+                group.MapPost("/" + files + "/{fileId}", async (HttpRequest r, string fileId) =>
+                {
+                    var ledger = Load(fileId);
+                    var login = await Store.ReadBody(r);
+                    if (ledger != null && Store.Str(ledger.Node, "Password") is string password
+                        && (Store.Str(login, "Username") != Store.Str(ledger.Node, "Username") || Store.Str(login, "Password") != password))
+                    {
+                        return Results.Json(new { Message = "The user name or password for this file is wrong." }, statusCode: 401);
+                    }
+
+                    return With(ledger, l => ClientOf(l));
+                });
                 group.MapGet("/" + files + "/{fileId}/trial-balance/{start:datetime}/{end:datetime}", (string fileId, DateTime start, DateTime end) =>
                     With(Load(fileId), l => TrialBalance(l, null, null, start, end)));
                 group.MapGet("/" + files + "/{fileId}/trial-balance/{end:datetime}", (string fileId, DateTime end) =>

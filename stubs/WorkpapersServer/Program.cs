@@ -7,7 +7,7 @@ var app = builder.Build();
 
 var store = new Store(builder.Configuration["data"] ?? Path.Combine(Path.GetTempPath(), "WorkpapersServer"));
 Users.Seed(store);
-var identity = new Identity(store, builder.Configuration);
+var identity = new Identity(store);
 app.Logger.LogInformation("Data folder {DataFolder}", store.Root);
 
 // A bearer token, when one is sent to api/..., must be one this server signed and still valid;

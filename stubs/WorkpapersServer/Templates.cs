@@ -1,6 +1,7 @@
 // Stands in for the Smart Workpapers web API's template catalogue and template downloads:
 // templates/catalogue.json in the data folder lists the templates (the WorkpaperTemplate fields
-// plus ProductNumber and File), and templates/<File> holds each workbook.
+// plus ProductNumber and File), templates/<File> holds each workbook and
+// templates/archived-mappings.json the replacements of archived templates.
 using System.Text.Json.Nodes;
 using ClosedXML.Excel;
 
@@ -27,6 +28,9 @@ public static class Templates
 
         app.MapGet("/api/worksheets/templatewithdownload", (HttpContext c, Guid id) =>
             Store.Json(Catalogue(store).Where(t => Store.GuidOf(t, "Id") == id).Select(t => WithDownloadPath(c, t)).FirstOrDefault()));
+
+        // Replacements of archived templates, as kept in templates/archived-mappings.json.
+        app.MapGet("/api/worksheets/archivedmappings", () => Store.Json(store.ReadArray("templates/archived-mappings.json")));
 
         // Maps the templates' old numeric ids (Int64Id or RolloverCode) or Guid ids to the Guid ids.
         app.MapPost("/api/worksheets/legacyworksheetsmapper", async (HttpRequest r) =>

@@ -1,6 +1,6 @@
 // Stands in for the add-in's update server: updates/<track>/track.json (Version, File, RunParams)
 // and the installer file beside it, in the data folder. An installer is published by POSTing it to
-// /updates/<track>/<file>?version=...; /updates/version.json lists every track.
+// /files/updates/<track>/<file>?version=...; /files/workpapers-version.json lists every track.
 using System.Text.Json.Nodes;
 
 namespace WorkpapersServer;
@@ -9,7 +9,7 @@ public static class Updates
 {
     public static void Map(WebApplication app, Store store)
     {
-        app.MapGet("/updates/version.json", (HttpContext c) =>
+        app.MapGet("/files/workpapers-version.json", (HttpContext c) =>
         {
             var tracks = new JsonObject();
             var root = store.PathOf("updates");
@@ -25,7 +25,7 @@ public static class Updates
                 tracks[name] = new JsonObject
                 {
                     ["Version"] = Store.Str(track, "Version"),
-                    ["Url"] = $"{c.Request.Scheme}://{c.Request.Host}/updates/{name}/{Uri.EscapeDataString(Store.Str(track, "File") ?? string.Empty)}",
+                    ["Url"] = $"{c.Request.Scheme}://{c.Request.Host}/files/updates/{name}/{Uri.EscapeDataString(Store.Str(track, "File") ?? string.Empty)}",
                     ["RunParams"] = Store.Str(track, "RunParams")
                 };
             }
@@ -33,13 +33,13 @@ public static class Updates
             return Store.Json(tracks);
         });
 
-        app.MapGet("/updates/{track}/{file}", (string track, string file) =>
+        app.MapGet("/files/updates/{track}/{file}", (string track, string file) =>
         {
             var path = store.PathOf($"updates/{Path.GetFileName(track)}/{Path.GetFileName(file)}");
             return File.Exists(path) ? Results.File(path, "application/octet-stream", file) : Results.NotFound();
         });
 
-        app.MapPost("/updates/{track}/{file}", async (HttpRequest r, string track, string file, string version, string? runParams) =>
+        app.MapPost("/files/updates/{track}/{file}", async (HttpRequest r, string track, string file, string version, string? runParams) =>
         {
             if (!Version.TryParse(version, out _))
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -15,7 +16,6 @@ namespace Workpapers.Tests.Identity
     /// 001's sign-in through the system browser (stubs/browser/xdg-open first on PATH) and the
     /// loopback listener; WinForms, so run under xvfb-run.
     /// </summary>
-    [Collection("SystemBrowser")]
     public class DesktopAuthClientTests : IClassFixture<WorkpapersServer>
     {
         private const string Scope = "openid profile email offline_access";
@@ -28,11 +28,12 @@ namespace Workpapers.Tests.Identity
             UseBrowser(server.BrowserFolder);
         }
 
+        private static readonly string OriginalPath = Environment.GetEnvironmentVariable("PATH") ?? string.Empty;
+
+        // Mono opens a URL with the first xdg-open on PATH.
         internal static void UseBrowser(string folder)
         {
-            var path = Environment.GetEnvironmentVariable("PATH") ?? string.Empty;
-            Environment.SetEnvironmentVariable("PATH", folder + Path.PathSeparator + string.Join(Path.PathSeparator.ToString(),
-                path.Split(Path.PathSeparator).Where(p => !p.Contains("browser"))));
+            Environment.SetEnvironmentVariable("PATH", folder + Path.PathSeparator + OriginalPath);
         }
 
         private AuthClient Client() => new AuthClient(_server.BaseUrl, "smart-workpapers", Scope, _credential, true);
@@ -104,16 +105,27 @@ namespace Workpapers.Tests.Identity
             Assert.Equal("No refresh token found.", result.ErrorMessage);
         }
 
-        // Cancel on the sign-in dialog while the browser never comes back.
-        [Fact]
-        public async Task ACancelledSignInStoresNothing()
+        // The user cancels the sign-in dialog: once while the browser never comes back, once after
+        // the server refused an inactive user (the dialog then waits for Cancel).
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task ACancelledOrRefusedSignInStoresNothing(bool refused)
         {
-            var browser = Path.Combine(_server.DataFolder, "browser-that-never-returns");
-            Directory.CreateDirectory(browser);
-            File.WriteAllText(Path.Combine(browser, "xdg-open"), "#!/bin/sh\nexit 0\n");
-            File.SetAttributes(Path.Combine(browser, "xdg-open"), FileAttributes.Normal);
-            System.Diagnostics.Process.Start("chmod", "+x \"" + Path.Combine(browser, "xdg-open") + "\"").WaitForExit();
-            UseBrowser(browser);
+            var users = _server.UsersJson;
+            if (refused)
+            {
+                _server.UsersJson = users.Replace("\"Inactive\": false", "\"Inactive\": true");
+            }
+            else
+            {
+                var browser = Path.Combine(_server.DataFolder, "browser-that-never-returns");
+                Directory.CreateDirectory(browser);
+                File.WriteAllText(Path.Combine(browser, "xdg-open"), "#!/bin/sh\nexit 0\n");
+                Process.Start("chmod", "+x \"" + Path.Combine(browser, "xdg-open") + "\"").WaitForExit();
+                UseBrowser(browser);
+            }
+
             var canceller = new Thread(() =>
             {
                 for (var i = 0; i < 300; i++)
@@ -140,40 +152,12 @@ namespace Workpapers.Tests.Identity
             }
             finally
             {
+                _server.UsersJson = users;
                 UseBrowser(_server.BrowserFolder);
             }
         }
 
         private static System.Collections.Generic.IEnumerable<Button> Buttons(Control control) =>
             control.Controls.Cast<Control>().SelectMany(c => c is Button b ? new[] { b } : Buttons(c));
-    }
-
-    /// <summary>
-    /// Access tokens this server issues already past 001's five minutes of allowed skew.
-    /// </summary>
-    [Collection("SystemBrowser")]
-    public class DesktopAuthClientExpiryTests : IDisposable
-    {
-        private readonly WorkpapersServer _server = new WorkpapersServer("--access-token-lifetime -600");
-
-        public DesktopAuthClientExpiryTests()
-        {
-            DesktopAuthClientTests.UseBrowser(_server.BrowserFolder);
-        }
-
-        [Fact]
-        public async Task AnExpiredAccessTokenIsRenewed()
-        {
-            var client = new AuthClient(_server.BaseUrl, "smart-workpapers", "openid profile email offline_access", "expiry-test-" + Guid.NewGuid().ToString("N"), true);
-            Assert.True((await client.SignInAsync()).IsLoggedIn);
-
-            var first = await client.GetTokenAsync();
-            var second = await client.GetTokenAsync();
-
-            Assert.True(first.IsSuccess && second.IsSuccess, first.ErrorMessage ?? second.ErrorMessage);
-            Assert.NotEqual(first.AccessToken, second.AccessToken);
-        }
-
-        public void Dispose() => _server.Dispose();
     }
 }

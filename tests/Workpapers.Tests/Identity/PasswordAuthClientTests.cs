@@ -41,15 +41,26 @@ namespace Workpapers.Tests.Identity
             Assert.Equal(string.Empty, await silent.GetTokenAsync());
         }
 
-        [Fact]
-        public async Task RefusesAWrongPassword()
+        [Theory]
+        [InlineData("wrong", false, "Invalid username or password")]
+        [InlineData("password", true, "The user may not sign in.")]
+        public async Task RefusesAWrongPasswordOrAnInactiveUser(string password, bool inactive, string message)
         {
-            var client = new AuthClient(_server.BaseUrl, "smart-workpapers", _credential);
+            var users = _server.UsersJson;
+            _server.UsersJson = users.Replace("\"Inactive\": false", "\"Inactive\": " + (inactive ? "true" : "false"));
+            try
+            {
+                var client = new AuthClient(_server.BaseUrl, "smart-workpapers", _credential);
 
-            Assert.False(await client.LoginAsync("sam@example.com", "wrong"));
-            Assert.False(client.LoggedIn);
-            Assert.Equal("Invalid username or password", client.LoginMessage);
-            Assert.Equal(string.Empty, await client.GetTokenAsync());
+                Assert.False(await client.LoginAsync("sam@example.com", password));
+                Assert.False(client.LoggedIn);
+                Assert.Equal(message, client.LoginMessage);
+                Assert.Equal(string.Empty, await client.GetTokenAsync());
+            }
+            finally
+            {
+                _server.UsersJson = users;
+            }
         }
 
         // The refresh token is used once; a client holding a spent one is signed out.

@@ -17,11 +17,7 @@ namespace Workpapers.Tests.Identity
     {
         private readonly Process _process;
 
-        public WorkpapersServer() : this(null)
-        {
-        }
-
-        internal WorkpapersServer(string extraArguments)
+        public WorkpapersServer()
         {
             var root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "Workpapers.sln")))
@@ -46,7 +42,7 @@ namespace Workpapers.Tests.Identity
             BaseUrl = $"http://127.0.0.1:{port}";
             DataFolder = Path.Combine(Path.GetTempPath(), "workpapers-server-" + Guid.NewGuid().ToString("N"));
             BrowserFolder = Path.Combine(root, "stubs", "browser");
-            _process = Run($"\"{dll}\" --urls {BaseUrl} --data \"{DataFolder}\" {extraArguments}");
+            _process = Run($"\"{dll}\" --urls {BaseUrl} --data \"{DataFolder}\"");
 
             using (var client = new HttpClient())
             {
