@@ -214,9 +214,8 @@ namespace ExcelHost
         {
             var equals = argument.LastIndexOf('=');
             var id = equals < 0 ? argument : argument.Substring(0, equals);
-            var control = module.FindControl(id)
-                          ?? module.GetContainer().Components.OfType<ADXRibbonComponent>().FirstOrDefault(c => c.Caption == id)
-                          ?? (Component)module.GetContainer().Components.OfType<ADXCommandBarButton>().FirstOrDefault(c => c.Caption == id);
+            var control = module.FindControl(id) ?? module.GetContainer().Components.Cast<Component>().FirstOrDefault(c =>
+                (c as ADXRibbonComponent)?.Caption == id && !(c is ADXRibbonGroup) || (c as ADXCommandBarButton)?.Caption == id);
 
             switch (control)
             {
