@@ -258,7 +258,7 @@ namespace IxsaLia.Identity.DesktopClient
             output.Close();
         }
 
-        private static Process OpenBrowser(string url)
+        internal static Process OpenBrowser(string url)
         {
             try
             {

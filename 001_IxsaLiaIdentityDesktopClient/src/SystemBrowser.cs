@@ -39,7 +39,7 @@ namespace IxsaLia.Identity.DesktopClient
                 {
                     // Without an id_token hint, no callback is awaited; the browser is opened and
                     // success is reported straight away.
-                    Process.Start(options.StartUrl);
+                    LoginMessageBox.OpenBrowser(options.StartUrl);
                     frm.Destroy();
                     return new BrowserResult
                     {

@@ -926,9 +926,16 @@ namespace Workpapers.Next
             try
             {
                 obj = ExcelApp.AddIns;
-                // get_Item throws when the name is not registered. That error is recognised by its
+                // get_Item throws when the name is not registered. On unload that means not found
+                // yet, so the retry below runs; on load the error is recognised by its
                 // "Invalid index" message in the catch below and is not logged.
-                workpapersAddin = obj.get_Item("GalsaLia Smart Workpapers Formulas");
+                try
+                {
+                    workpapersAddin = obj.get_Item("GalsaLia Smart Workpapers Formulas");
+                }
+                catch (COMException ex) when (e.Message == _wmOff && ex.Message.Contains("Invalid index"))
+                {
+                }
 
                 if (e.Message == _wmOff)
                 {
@@ -1667,7 +1674,7 @@ namespace Workpapers.Next
                 }
                 
                 // The reconciliation dropdown is built only for the Index sheet, and only when the
-                // selected cell is in the "Reconcile To" column of a valid reconciliation record.
+                // selected cell is in the "ReconcileTo" column of a valid reconciliation record.
                 if (target != null && targetWorksheet.Name == "Index")
                 {
                     string property;
@@ -1676,7 +1683,7 @@ namespace Workpapers.Next
                     {
                         property = repo.PropertySelected(target);
 
-                        if (new[] { "Reconcile To" }.Any(c => c == property))
+                        if (new[] { "ReconcileTo" }.Any(c => c == property))
                         {
                             WorkpaperRecord record = repo.ReadFromRow(target.Row);
 
@@ -1687,7 +1694,7 @@ namespace Workpapers.Next
                                 {
                                     // If its reconcile to we need to show options for reconciling
                                     // Check if reconciliation names is populated on the source reconciliation
-                                    if (property == "Reconcile To")
+                                    if (property == "ReconcileTo")
                                     {
                                         // record.Ref identifies the source sheet whose reconcile
                                         // names fill the dropdown.
@@ -1920,7 +1927,7 @@ namespace Workpapers.Next
                             "Status",
                             "GL Code",
                             "Sub Acc",
-                            "Reconcile To"
+                            "ReconcileTo"
                             }.Any(c => c == property))
                         {
                             var record = repo.ReadFromRow(r.Row);
@@ -1951,7 +1958,7 @@ namespace Workpapers.Next
                                             r.Formula, UpdateValueType.Formula);
                                         }
                                         break;
-                                    case "Reconcile To":
+                                    case "ReconcileTo":
                                         Log.Debug("Updating rec field");
 
                                         if (AppState.ApplicationType.Mode == Mode.TrialBalance)

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Microsoft.Office.Interop.Excel;
+using Serilog;
 using Workpapers.Next.Common;
 using Workpapers.Next.Model;
 using Workpapers.Next.Services;
@@ -23,7 +24,7 @@ namespace Workpapers.Next
 			// workbook being clicked.
 			AppState.AssignActiveWorkbookConfig();
 
-			if (AppState.ApplicationType.Mode == ApplicationModes.CentralWorkpaper)
+			if (AppState.ApplicationType.Mode == Mode.None)
 			{
 				Log.Debug("BeforeDoubleClick: Not a Smart Workpaper workbook, exiting.");
 				return;
@@ -77,7 +78,7 @@ namespace Workpapers.Next
 								return;
 							}
 
-							var colIndex = Utils.GetTemplateRowColumnIndex(activeRange.Worksheet, TemplateRowColumnType.Links);
+							var colIndex = RangeUtils.GetColumnInt(RangeUtils.GetColumnInfo(activeRange.Worksheet), "Links");
 							if (activeRange.Column == colIndex && cellValue != "Add")
 							{
 								Log.Debug("BeforeDoubleClick: Executing code to follow hyperlink");
@@ -99,7 +100,7 @@ namespace Workpapers.Next
 							if (op != null && activeRange.get_Address() == op.get_Address())
 							{
 								e.Cancel = true;
-								UserActions.StartOpeningBalances();
+								UserActions.StartAutoInserts();
 							}
 						}
 						finally
@@ -142,7 +143,7 @@ namespace Workpapers.Next
 		{
 			// Unlike the double-click handler, the config is not reassigned first, so the mode
 			// comes from whichever workbook was last assigned.
-			if (AppState.ApplicationType.Mode == ApplicationModes.CentralWorkpaper)
+			if (AppState.ApplicationType.Mode == Mode.None)
 			{
 				return;
 			}
@@ -217,20 +218,20 @@ namespace Workpapers.Next
 					// UpdateDetails more than once.
 					if (IsLocatedInNamedRange(target, "Cl_Name"))
 					{
-						new WorkpaperService().UpdateDetails(activeSheet);
+						WorkpaperService.UpdateDetails(activeSheet);
 					}
 
 					if (IsLocatedInNamedRange(target, "Cl_Code"))
 					{
-						new WorkpaperService().UpdateDetails(activeSheet);
+						WorkpaperService.UpdateDetails(activeSheet);
 					}
 
 					if (IsLocatedInNamedRange(target, "PeriodEndDate"))
 					{
 						// The period is updated before UpdateDetails so the refreshed details use
 						// the new end date.
-						AppState.WorkbookConfig.UpdatePeriod(DateUtils.GetWorksheetEndDate(activeSheet));
-						new WorkpaperService().UpdateDetails(activeSheet);
+						AppState.WorkbookConfig.UpdatePeriod(DateUtils.GetWorksheetEndDate(activeSheet), DateUtils.GetWorksheetStartDate(activeSheet));
+						WorkpaperService.UpdateDetails(activeSheet);
 					}
 				}
 				else if (IsLocatedInNamedRange(target, "Tm_Status", false))
@@ -336,7 +337,7 @@ namespace Workpapers.Next
 		{
 			AppState.AssignActiveWorkbookConfig();
 
-			if (AppState.ApplicationType.Mode == ApplicationModes.CentralWorkpaper)
+			if (AppState.ApplicationType.Mode == Mode.None)
 			{
 				return;
 			}
@@ -385,7 +386,7 @@ namespace Workpapers.Next
 				switch (parts.Last())
 				{
 					case "Go_Calculate":
-						UserActions.Calculate();
+						UserActions.Calculate(AddinModule.CurrentInstance.ExcelApp);
 						break;
 					case "Go_AddWorkpaper":
 						UserActions.AddWorkpaper(activeCell);
@@ -415,7 +416,7 @@ namespace Workpapers.Next
 						UserActions.Help();
 						break;
 					case "Go_OpeningBalance":
-						UserActions.StartOpeningBalances();
+						UserActions.StartAutoInserts();
 						break;
 					case "Go_Index":
 						UserActions.GoToIndex(activeCell);
@@ -516,7 +517,7 @@ namespace Workpapers.Next
 			{
 				// The mode check is guarded because this event can fire before app state exists;
 				// any failure there simply skips the event.
-				if (AppState.ApplicationType.Mode == ApplicationModes.CentralWorkpaper)
+				if (AppState.ApplicationType.Mode == Mode.None)
 				{
 					return;
 				}

@@ -2,8 +2,9 @@
 // add-in's module as Add-in Express would, raises start-up, opens the workbook given, performs the
 // user's actions given on the command line in order, saves the workbook and shuts down.
 //
-//   ExcelHost.exe book.xlsx [--save-as other.xlsx] action...
+//   ExcelHost.exe book.xlsx [--save-as other.xlsx] [--addin file[=title]]... action...
 //
+//   --addin                registers an Excel add-in (not installed), as Excel's add-in list holds it
 //   click:<control>        ribbon, backstage or cell-menu control by id (or caption): clicks a
 //                          button, opens a backstage view
 //   click:<control>=<n>    backstage radio group: chooses item n (0-based)
@@ -48,11 +49,16 @@ namespace ExcelHost
             string path = null;
             string saveAs = null;
             var actions = new List<string>();
+            var addIns = new List<string>();
             for (var i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--save-as" && i + 1 < args.Length)
                 {
                     saveAs = args[++i];
+                }
+                else if (args[i] == "--addin" && i + 1 < args.Length)
+                {
+                    addIns.Add(args[++i]);
                 }
                 else if (path == null)
                 {
@@ -83,6 +89,12 @@ namespace ExcelHost
 
             var failed = 0;
             var excel = new Excel.Application();
+            foreach (var addIn in addIns)
+            {
+                var equals = addIn.IndexOf('=');
+                var registered = excel.AddIns.Add(equals < 0 ? addIn : addIn.Substring(0, equals));
+                registered.Title = equals < 0 ? registered.Title : addIn.Substring(equals + 1);
+            }
 
             Log.Information("Host: loading the add-in");
             var module = new AddinModule();

@@ -7,6 +7,7 @@
 //                   (its header row and one workpaper row) and a Bank sheet
 //   older.xlsx      the same sheets, with the properties kept as custom document properties as
 //                   older workpapers did; the add-in moves them to the properties sheet on open
+//   template.xlsx   a one-sheet template (its Tm_Status cell named on the sheet), for Reset Template
 using System;
 using System.IO;
 using ClosedXML.Excel;
@@ -46,7 +47,16 @@ namespace SampleWorkbook
                 older.SaveAs(Path.Combine(folder, "older.xlsx"));
             }
 
-            Console.WriteLine("Wrote workpaper.xlsx and older.xlsx to " + Path.GetFullPath(folder));
+            using (var template = new XLWorkbook())
+            {
+                var sheet = template.AddWorksheet("Template");
+                sheet.Cell("A1").Value = "Status";
+                sheet.Cell("B1").Value = "In Progress";
+                sheet.DefinedNames.Add("Tm_Status", "Template!$B$1");
+                template.SaveAs(Path.Combine(folder, "template.xlsx"));
+            }
+
+            Console.WriteLine("Wrote workpaper.xlsx, older.xlsx and template.xlsx to " + Path.GetFullPath(folder));
             return 0;
         }
 
@@ -59,6 +69,8 @@ namespace SampleWorkbook
             AddValue(home, 2, "Client code", "Cl_Code", "SAMPLE01");
             AddValue(home, 3, "Period end", "PeriodEndDate", new DateTime(2026, 6, 30));
             AddValue(home, 4, "Firm", "Firm_Name", "");
+            AddValue(home, 5, "Software username", "Cl_SoftwareUsername", "sample.user");
+            AddValue(home, 6, "Software password", "Cl_SoftwarePassword", "sample.password");
 
             var index = book.AddWorksheet("Index");
             for (var i = 0; i < IndexHeaders.Length; i++)

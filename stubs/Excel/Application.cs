@@ -123,13 +123,14 @@ namespace Microsoft.Office.Interop.Excel
             Calculate();
         }
 
-        /// <summary>Activates the sheet holding Reference (a Range or an "Sheet!A1" address) and selects it.</summary>
+        /// <summary>Activates the sheet holding Reference (a Range, or an address: "Sheet!A1" or, as Excel takes it, "Sheet!R1C1") and selects it.</summary>
         public void Goto(object Reference = null, object Scroll = null)
         {
             Range range = Reference as Range;
             if (range == null && Reference is string address)
             {
-                range = ResolveReference(address);
+                range = ResolveReference(System.Text.RegularExpressions.Regex.Replace(address, @"\bR(\d+)C(\d+)\b",
+                    m => ClosedXML.Excel.XLHelper.GetColumnLetterFromNumber(int.Parse(m.Groups[2].Value)) + m.Groups[1].Value));
             }
 
             if (range == null)

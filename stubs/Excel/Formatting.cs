@@ -12,7 +12,8 @@ namespace Microsoft.Office.Interop.Excel
     {
         internal static XLColor FromBgr(object value)
         {
-            var bgr = Convert.ToInt32(value);
+            // A System.Drawing.Color reaches Excel as its OLE colour, as COM interop converts it.
+            var bgr = value is System.Drawing.Color color ? System.Drawing.ColorTranslator.ToOle(color) : Convert.ToInt32(value);
             return XLColor.FromArgb(bgr & 0xFF, (bgr >> 8) & 0xFF, (bgr >> 16) & 0xFF);
         }
 
@@ -233,9 +234,9 @@ namespace Microsoft.Office.Interop.Excel
         {
             var r = _range;
             void Edge(int row, int column, Action<IXLBorder> apply) => apply(r.Cell(row, column).Style.Border);
-            for (var row = r.R1; row <= Math.Min(r.R2, Math.Max(r.R1, r.LastUsedRow())); row++)
+            for (var row = r.R1; row <= (r.IsEntireColumns ? Math.Min(r.R2, Math.Max(r.R1, r.LastUsedRow())) : r.R2); row++)
             {
-                for (var column = r.C1; column <= Math.Min(r.C2, Math.Max(r.C1, r.LastUsedColumn())); column++)
+                for (var column = r.C1; column <= (r.IsEntireRows ? Math.Min(r.C2, Math.Max(r.C1, r.LastUsedColumn())) : r.C2); column++)
                 {
                     switch (_index)
                     {

@@ -965,7 +965,9 @@ namespace Microsoft.Office.Interop.Excel
                     cell.Clear(XLClearOptions.Contents);
                     break;
                 case string text when text.Length > 1 && text[0] == '=':
-                    cell.FormulaA1 = text.Substring(1);
+                    // Formula (not Formula2) already intersects implicitly, so Excel takes an "@"
+                    // there as written; ClosedXML's parser has no "@", so it is dropped outside quotes.
+                    cell.FormulaA1 = System.Text.RegularExpressions.Regex.Replace(text.Substring(1), "(\"[^\"]*\"|'[^']*')|@", m => m.Groups[1].Value);
                     break;
                 case string text when text.StartsWith("'"):
                     cell.Value = text.Substring(1);

@@ -66,9 +66,18 @@ namespace Microsoft.Office.Interop.Excel
                     throw new COMException("Unable to set the Visible property of the Worksheet class");
                 }
 
+                var wasActive = Workbook.ActiveWorksheet == this;
                 Xl.Visibility = value == XlSheetVisibility.xlSheetHidden ? XLWorksheetVisibility.Hidden
                     : value == XlSheetVisibility.xlSheetVeryHidden ? XLWorksheetVisibility.VeryHidden
                     : XLWorksheetVisibility.Visible;
+
+                // As Excel does, hiding the active sheet activates the next visible sheet (else
+                // the one before).
+                if (wasActive && value != XlSheetVisibility.xlSheetVisible)
+                {
+                    Workbook.SetActiveSheet(Workbook.SheetList().SkipWhile(s => s != this).FirstOrDefault(s => s.Xl.Visibility == XLWorksheetVisibility.Visible)
+                                            ?? Workbook.SheetList().Last(s => s.Xl.Visibility == XLWorksheetVisibility.Visible));
+                }
             }
         }
 
@@ -261,7 +270,7 @@ namespace Microsoft.Office.Interop.Excel
         /// </summary>
         public void Copy(object Before = null, object After = null)
         {
-            var anchor = (Before ?? After) as Worksheet;
+            var anchor = Before as Worksheet ?? After as Worksheet;
             var target = anchor?.Workbook ?? Application.Workbooks.Add();
             var newBook = anchor == null;
             var name = Xl.Name;
@@ -280,7 +289,7 @@ namespace Microsoft.Office.Interop.Excel
             }
             else
             {
-                copy.Position = Before != null ? anchor.Xl.Position : anchor.Xl.Position + 1;
+                copy.Position = Before is Worksheet ? anchor.Xl.Position : anchor.Xl.Position + 1;
             }
 
             copy.Visibility = XLWorksheetVisibility.Visible;

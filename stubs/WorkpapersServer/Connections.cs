@@ -110,10 +110,11 @@ public static class Connections
                 return With(Find(Store.Str(request, "FileId"), Store.Str(request, "DatasetId")),
                     l => TrialBalance(l, Store.Str(request, "DatasetId"), Store.Str(request, "ComparativeDatasetId"), start, end));
             });
-            group.MapGet("/ledger/{datasetId}", (string datasetId, string? fileId, string accountId, DateTime? startDate, DateTime? endDate) =>
+            group.MapGet("/ledger/{datasetId}", (HttpContext c, string datasetId, string? fileId, string accountId, DateTime? startDate, DateTime? endDate) =>
                 With(Find(fileId, datasetId), l => LedgerRows(l, datasetId, accountId,
                     startDate ?? DateTime.Parse(Store.Str(l.Dataset(datasetId), "StartDate") ?? DateTime.MinValue.ToString("s")),
-                    endDate ?? DateTime.Parse(Store.Str(l.Dataset(datasetId), "EndDate") ?? DateTime.MaxValue.ToString("s")))));
+                    endDate ?? DateTime.Parse(Store.Str(l.Dataset(datasetId), "EndDate") ?? DateTime.MaxValue.ToString("s")),
+                    $"{c.Request.Scheme}://{c.Request.Host}/connections/{name}/journal?fileId={Uri.EscapeDataString(l.FileId)}&datasetId={Uri.EscapeDataString(datasetId)}")));
             group.MapGet("/journal-url", (HttpContext c, string fileId, string datasetId) =>
                 With(Load(fileId), l => new { Data = $"{c.Request.Scheme}://{c.Request.Host}/connections/{name}/journal?fileId={Uri.EscapeDataString(fileId)}&datasetId={Uri.EscapeDataString(datasetId)}" }));
         }
@@ -155,8 +156,8 @@ public static class Connections
             {
                 Id = r.Account.Id,
                 SortOrder = i + 1,
-                Level = 0,
-                Format = (string?)null,
+                Level = Store.Str(r.Account.Node, "Level") is string level ? int.Parse(level) : 2,
+                Format = Store.Str(r.Account.Node, "Format") ?? "Line_2",
                 Section = r.Account.Section,
                 AccountName = r.Account.Name,
                 CurrentBalance = r.Current,
@@ -165,7 +166,10 @@ public static class Connections
             }).ToList();
     }
 
-    private static object? LedgerRows(Ledger ledger, string? datasetId, string accountId, DateTime start, DateTime end)
+    /// <summary>
+    /// A dataset's ledger (journalUrl given) links each line to its journal.
+    /// </summary>
+    private static object? LedgerRows(Ledger ledger, string? datasetId, string accountId, DateTime start, DateTime end, string? journalUrl = null)
     {
         var account = ledger.Accounts.FirstOrDefault(a => a.Id == accountId);
         if (account == null)
@@ -178,11 +182,11 @@ public static class Connections
         var opening = lines.Where(l => l.Date < start).Sum(l => l.Amount);
         if (BalanceSheetClasses.Contains(account.Class) && opening != 0)
         {
-            rows.Add(new { Date = start, TransactionId = (string?)null, Description = (string?)"Opening Balance", Quantity = 0m, Balance = opening });
+            rows.Add(new { Date = start, TransactionId = (string?)null, Description = (string?)"Opening Balance", JournalUrl = (string?)null, Quantity = 0m, Balance = opening });
         }
 
         rows.AddRange(lines.Where(l => l.Date >= start && l.Date <= end).OrderBy(l => l.Date)
-            .Select(l => new { l.Date, l.TransactionId, l.Description, l.Quantity, Balance = l.Amount }));
+            .Select(l => new { l.Date, l.TransactionId, l.Description, JournalUrl = journalUrl == null || l.TransactionId == null ? null : journalUrl + "&transactionId=" + Uri.EscapeDataString(l.TransactionId), l.Quantity, Balance = l.Amount }));
         return rows;
     }
 

@@ -250,6 +250,14 @@ namespace Workpapers.Next.Common
                 return;
             }
 
+            SwitchTickBox(target);
+        }
+
+        /// <summary>
+        /// The tick box once the user is licensed: an editable cell switches between P and O.
+        /// </summary>
+        internal static void SwitchTickBox(Range target)
+        {
             Worksheet sheet = null;
             try
             {
@@ -279,6 +287,14 @@ namespace Workpapers.Next.Common
                 return;
             }
 
+            SwitchToggle(target);
+        }
+
+        /// <summary>
+        /// The toggle once the user is licensed: an editable cell goes P, W, O and back to P.
+        /// </summary>
+        internal static void SwitchToggle(Range target)
+        {
             Worksheet sheet = null;
             try
             {
@@ -320,6 +336,15 @@ namespace Workpapers.Next.Common
                 return;
             }
 
+            SwitchCustomToggle(target, hyperlink);
+        }
+
+        /// <summary>
+        /// The custom toggle once the user is licensed: an editable cell steps through the values
+        /// named after "Go_Toggle_", e.g. Go_Toggle_Yes_No; a number there means the plain toggle.
+        /// </summary>
+        internal static void SwitchCustomToggle(Range target, string hyperlink)
+        {
             Worksheet sheet = null;
             try
             {
@@ -336,7 +361,7 @@ namespace Workpapers.Next.Common
 
             if (customToggleValues.IsEmpty() || int.TryParse(customToggleValues.First(), out _))
             {
-                await Toggle(target);
+                SwitchToggle(target);
                 return;
             }
 
@@ -445,7 +470,7 @@ namespace Workpapers.Next.Common
         /// </summary>
         public static void Help()
         {
-            System.Diagnostics.Process.Start(@"https://support.workpaper-help.example/support/solutions/5000104366");
+            Utils.OpenInBrowser(@"https://support.workpaper-help.example/support/solutions/5000104366");
         }
 
         public static async Task StartAutoInserts(bool showAiOptions = false)
@@ -664,17 +689,26 @@ namespace Workpapers.Next.Common
                     return;
                 }
 
-                var view = new SumRangeDetailsWindow(nameRanges);
-
-                var container = new WPFContainerWindow(view);
-
-                UIUtils.OpenWindow(container);
+                OpenSumRangeDetails(nameRanges);
             }
             finally
             {
                 ComHelper.ReleaseCom(ref wb, "wb", true);
                 ComHelper.ReleaseCom(ref ws, "ws", true);
             }
+        }
+
+        /// <summary>
+        /// Lists the ranges of that name to choose from. Kept apart from SumRangeDetails, so a
+        /// single range is gone to without loading WPF (which Mono lacks).
+        /// </summary>
+        private static void OpenSumRangeDetails(List<RangeDetail> nameRanges)
+        {
+            var view = new SumRangeDetailsWindow(nameRanges);
+
+            var container = new WPFContainerWindow(view);
+
+            UIUtils.OpenWindow(container);
         }
 
         internal static async Task ConfigureFileSource() {
@@ -1636,8 +1670,8 @@ namespace Workpapers.Next.Common
                     RangeUtils.UpdateRange(activeWorkbook, "Firm_ReviewerId", string.Empty, UpdateValueType.Value);
                     RangeUtils.UpdateRange(activeWorkbook, "Firm_PreparerId", string.Empty, UpdateValueType.Value);
                     RangeUtils.UpdateRange(activeWorkbook, "Cl_FileId", null, UpdateValueType.Value);
-                    RangeUtils.UpdateRange(activeWorkbook, "Software_Username", null, UpdateValueType.Value);
-                    RangeUtils.UpdateRange(activeWorkbook, "Software_Password", null, UpdateValueType.Value);
+                    RangeUtils.UpdateRange(activeWorkbook, "Cl_SoftwareUsername", null, UpdateValueType.Value);
+                    RangeUtils.UpdateRange(activeWorkbook, "Cl_SoftwarePassword", null, UpdateValueType.Value);
 
                     var clNameRange = RangeUtils.GetNamedRange(activeWorkbook, "Cl_Name");
                     try

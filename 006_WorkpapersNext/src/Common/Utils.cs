@@ -28,6 +28,22 @@ namespace Workpapers.Next.Common
         }
 
         /// <summary>
+        /// Opens a page in the system browser. Mono cannot start a URL itself, so off Windows the
+        /// URL is handed to xdg-open, as the sign-in does.
+        /// </summary>
+        internal static void OpenInBrowser(string url)
+        {
+            try
+            {
+                Process.Start(new ProcessStartInfo(url));
+            }
+            catch (System.ComponentModel.Win32Exception) when (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                Process.Start("xdg-open", url);
+            }
+        }
+
+        /// <summary>
         /// The file version of the assembly, followed by its product version when that differs,
         /// e.g. "5.4.12.0 (5.4.12-beta)".
         /// </summary>

@@ -29,8 +29,8 @@ namespace Workpapers.Next.Model
         /// </summary>
         ~WorkpaperSelectionResult()
         {
-            if (Target != null && !KeepTargetReference) Marshal.ReleaseComObject(Target);
-            if (TargetSheet != null) Marshal.ReleaseComObject(TargetSheet);
+            if (Target != null && !KeepTargetReference && Marshal.IsComObject(Target)) Marshal.ReleaseComObject(Target);
+            if (TargetSheet != null && Marshal.IsComObject(TargetSheet)) Marshal.ReleaseComObject(TargetSheet);
         }
 
         internal WorkpaperTemplateDetailed TemplateDetailedWorkpaper { get; set; }

@@ -17,7 +17,7 @@ namespace Workpapers.Next.Repositories
     public abstract class ExcelRepositoryBase<T> : IDisposable where T : new()
     {
         // BEWARE: do not release as Range. Workbook is of type Workbook not range.
-        protected Workbook Workbook;
+        protected internal Workbook Workbook;
         protected Worksheet Sheet;
         
         /// <summary>

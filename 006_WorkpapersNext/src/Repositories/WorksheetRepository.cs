@@ -79,9 +79,9 @@ namespace Workpapers.Next.Repositories
         private string GetIxsaLiaTemplatesPath(TemplatesHouse house)
         {
             // With no subfolder set, templates come straight from the configured localPath.
-            return string.IsNullOrEmpty(AppState.LocalTemplateSubFolder) 
+            return (string.IsNullOrEmpty(AppState.LocalTemplateSubFolder) 
                 ? AppState.Settings.AppSettings.Settings["localPath"].Value + @"\BusFit Templates\"
-                : AppState.Settings.AppSettings.Settings["localPath"].Value + @"\" + house.SubFolder + @"\BusFit Templates\"; 
+                : AppState.Settings.AppSettings.Settings["localPath"].Value + @"\" + house.SubFolder + @"\BusFit Templates\").Replace('\\', System.IO.Path.DirectorySeparatorChar); 
         }
 
         private string GetFirmTemplatesPath(TemplatesHouse house)

@@ -363,6 +363,8 @@ namespace Workpapers.Next.Services
                 this.ClearLicensingInfo(string.Empty);
                 // Clearing the task and flags lets the next AttemptSilentLoginAsync start fresh.
                 this._silentLoginTask = null;
+                this.AttemptedLogin = false;
+                this.LoggedIn = false;
                 this.CurrentlyPromptedForLogin = false;
             }
             catch (Exception e)

@@ -76,7 +76,7 @@ namespace Workpapers.Next.Services
 
         /// <summary>
         /// Registers the workbook with the service and stores the returned id both in the
-        /// properties sheet and in the current WorkbookConfig.
+        /// properties sheet and in the workbook's WorkbookConfig.
         /// </summary>
         public static async Task<Guid> CreateWorkpaperId(Microsoft.Office.Interop.Excel.Workbook workbook)
         {
@@ -105,7 +105,7 @@ namespace Workpapers.Next.Services
             // without an id.
             PropertyUtils.SetValueFromPropertiesSheet(id.ToString(), workbook, "BF_WorkpaperId");
 
-            AppState.WorkbookConfig.Id = id;
+            AppState.GetWorkbookConfig(workbook).Id = id;
 
             return id;
         }

@@ -22,6 +22,12 @@ namespace Workpapers.Next.Utilities
             {
                 app = Marshal.GetActiveObject("Outlook.Application") as Microsoft.Office.Interop.Outlook.Application;
             }
+            else if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                // Mono has no COM activation: creating the object aborts the process instead of
+                // throwing, so Outlook cannot be started here.
+                throw new PlatformNotSupportedException("Outlook cannot be started on this platform.");
+            }
             else  //If Outlook is not active, start it
             {
 
@@ -73,7 +79,7 @@ namespace Workpapers.Next.Utilities
         private void DraftSystemEmail(string to, string subject, TextBuilder body)
         {
             // create email message (doesn't work for hyperlinks to cannnot include full body text from config)
-            Process.Start(
+            Utils.OpenInBrowser(
                 "mailto:" + to + "?subject=" + subject + "&body=" + body.ToUriString());
         }
 

@@ -64,18 +64,24 @@ namespace Workpapers.Next.Utilities
             var thread = new Thread(
                 () =>
                 {
-                    loaderInstance = new LoaderInstance(loaderId, windowCentre, windowTop, methodName);
-                    // Blocks this thread until the window closes. Closing triggers the dispatcher
-                    // shutdown set up in LoaderInstance.
-                    loaderInstance.ShowDialog();
-
                     try
                     {
+                        ShowLoader();
                         Dispatcher.Run();
                     }
                     catch (Exception ex)
                     {
-                        Log.Warning(ex, "Error running dispatcher");
+                        Log.Warning(ex, "Error running loader");
+                    }
+
+                    // A method of its own, so where WPF is missing (Mono) the window's load fails
+                    // inside the try above rather than ending the process.
+                    void ShowLoader()
+                    {
+                        loaderInstance = new LoaderInstance(loaderId, windowCentre, windowTop, methodName);
+                        // Blocks this thread until the window closes. Closing triggers the dispatcher
+                        // shutdown set up in LoaderInstance.
+                        loaderInstance.ShowDialog();
                     }
                 });
 
@@ -117,16 +123,21 @@ namespace Workpapers.Next.Utilities
             var thread = new Thread(
                 () =>
                 {
-                    loaderInstance = new LoaderInstance(loaderId, windowCentre, windowTop, methodName);
-                    loaderInstance.ShowDialog();
-
                     try
                     {
+                        ShowLoader();
                         Dispatcher.Run();
                     }
                     catch (Exception ex)
                     {
-                        Log.Warning(ex, "Error running dispatcher");
+                        Log.Warning(ex, "Error running loader");
+                    }
+
+                    // As in RunLoader: the window's load fails inside the try where WPF is missing.
+                    void ShowLoader()
+                    {
+                        loaderInstance = new LoaderInstance(loaderId, windowCentre, windowTop, methodName);
+                        loaderInstance.ShowDialog();
                     }
                 });
 

@@ -31,6 +31,7 @@ namespace Workpapers.Next.DTOs.Enums
 
 		[Description("Pelvetro APS")]
 		Pelvetro = 9,
+		[Description("Active Ledger & Reporting")]
 		Cirrus = 10,
 		Melrivex = 11
 	}

@@ -116,7 +116,7 @@ namespace Workpapers.Next.Utilities.AutoInserts {
                 // Iterates a snapshot copy because matching suggestions are removed from the list
                 // inside the loop; enumerating the list itself would throw on modification.
                 foreach (var suggestion in suggestions.ToList().Where(s => s.DestinationRecord.WPType.IsOfType(ReferenceType.Worksheet))) {
-                    var destinationWorksheetTemplate = _templatesHouse.Worksheets.FirstOrDefault(t => t.Id.ToString() == suggestion.DestinationRecord.Template);
+                    var destinationWorksheetTemplate = _templatesHouse.Worksheets.FirstOrDefault(t => t.TemplateId == suggestion.DestinationRecord.Template);
 
                     // When no worksheet template has the record's template id, the template
                     // mapping is tried, and its mapped template's commands replace the record's

@@ -28,12 +28,12 @@ namespace Workpapers.Next.Views.FileSources
                 {
                     // The siteBaseUrl setting is read on each call, so a missing key throws here
                     // and is reported through ErrorMessage.
-                    Process.Start(
+                    Utils.OpenInBrowser(
                         $@"{AppState.Settings.AppSettings.Settings["siteBaseUrl"].Value}/user/connections/manage/{connectionService.ConnectionRoute}");
                 }
                 else
                 {
-                    Process.Start(
+                    Utils.OpenInBrowser(
                         $@"{AppState.Settings.AppSettings.Settings["siteBaseUrl"].Value}/user/connections");
                 }
             }

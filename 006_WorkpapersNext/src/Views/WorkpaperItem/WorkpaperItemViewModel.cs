@@ -330,7 +330,7 @@ public class WorkpaperItemViewModel : ViewModelBase
         // Blank first entry lets the sheet list show "no sheet"; its Id is the default.
         sheets.Insert(0, new SheetName { Visible = true });
 
-        var sheet = sheets.FirstOrDefault(s => s.Id == SheetId);
+        var sheet = sheets.FirstOrDefault(s => s.Id == SheetId) ?? sheets[0];
         // When SheetId matches no visible sheet, the blank entry is found instead; a hidden or
         // missing sheet is then added under a placeholder label so the item keeps its sheet.
         if (string.IsNullOrEmpty(sheet.Id) && !string.IsNullOrEmpty(SheetId))

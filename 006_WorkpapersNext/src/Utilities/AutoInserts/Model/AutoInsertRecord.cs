@@ -19,7 +19,7 @@ namespace Workpapers.Next.Utilities.AutoInserts.Model
                 _template = value;
                 // Keeps the destination record's template id in step with this property;
                 // DestinationRecord must already be set before it is assigned.
-                DestinationRecord.Template = value?.Id.ToString();
+                DestinationRecord.Template = value?.TemplateId;
             }
         }
 

@@ -1,0 +1,218 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using Workpapers.Next.Common;
+using Workpapers.Next.Model;
+using Workpapers.Tests.Identity;
+using Xunit;
+using Excel = Microsoft.Office.Interop.Excel;
+
+namespace Workpapers.Tests.Workpapers
+{
+    /// <summary>
+    /// W1-W7 through the add-in's own code, in the stand-in Excel, against the stand-in server.
+    /// Jobs behind the licence start from the code that runs after the refused check.
+    /// </summary>
+    [Collection("Addin")]
+    public class WorkpaperJobsTests : IClassFixture<WorkpapersServer>
+    {
+        private readonly WorkpapersServer _server;
+
+        public WorkpaperJobsTests(WorkpapersServer server)
+        {
+            _server = server;
+        }
+
+        private static WorkpaperSelectionResult Selection(Excel.Worksheet index, int row, WorkpaperType type, WorkpaperTemplateDetailed template = null) =>
+            new WorkpaperSelectionResult((Excel.Range)index.Cells[row, 3], true)
+            {
+                WorkpaperRecord = new WorkpaperRecordRepository(index).ReadFromRow(row),
+                WorkpaperType = type,
+                TemplateDetailedWorkpaper = template
+            };
+
+        private static string Formula(Excel.Worksheet sheet, string name) => Convert.ToString(sheet.GetNamedRange("Tm_WorksheetTitle").Formula);
+
+        // W1 (cloud), W2 (template), W7: the catalogue comes from the server; the template chosen
+        // is downloaded, copied in under a unique name with an index row in its section and its
+        // command run; a Go_Command hyperlink on the sheet runs that command again.
+        [Fact]
+        public void W1_W2_W7_cloud_template_inserted_and_its_command_rerun()
+        {
+            using (var session = new WorkpapersSession(_server))
+            {
+                session.WriteCloudCatalogue();
+                session.Open(session.CreateWorkpaper("cloud.xlsx", b => b.AddWorksheet("A1 Bank Rec")));
+                WorkpapersSession.Run(session.SignIn);
+                WorkpapersSession.Run(session.LoadCatalogue);
+
+                var house = AppState.TemplatesHouse;
+                Assert.True(string.IsNullOrEmpty(house.ErrorLoadingWorksheets), house.ErrorLoadingWorksheets);
+                Assert.Equal(new[] { "Bank Reconciliation", "Trade Debtors" }, house.Worksheets.Select(t => t.Title));
+
+                var index = session.Index;
+                Assert.True(WorkpapersSession.Run(() => Utils.HandleUiResponse(Selection(index, 2, WorkpaperType.Worksheet, house.Worksheets[0]))));
+
+                // "A1 Bank Rec" is taken, so the copy is coded A1-2.
+                var sheet = (Excel.Worksheet)session.Workbook.Worksheets["A1-2 Bank Rec"];
+                Assert.Equal("Worksheet", session.Cell(index, 2, "WPType"));
+                Assert.Equal("A1-2 Bank Reconciliation", session.Cell(index, 2, "Title"));
+                Assert.Equal(WorkpapersSession.BankId.ToString(), session.Cell(index, 2, "Template"));
+                Assert.Equal(sheet.GetSheetId(), session.Cell(index, 2, "Ref"));
+                Assert.Equal("AddA", session.Cell(index, 3, "Mode"));
+                Assert.Equal("='Index'!B2", Formula(sheet, "Tm_WorksheetTitle"));
+
+                // W7: the index row moves down; the command run again follows it.
+                ((Excel.Range)index.Rows[2]).EntireRow.Insert();
+                sheet.GetNamedRange("Tm_WorksheetTitle").Formula = "";
+                sheet.Names.Add("Go_Command.LinkWorksheetTitle", "='A1-2 Bank Rec'!$A$5");
+                sheet.Hyperlinks.Add(sheet.Range["A5"], "", "'A1-2 Bank Rec'!Go_Command.LinkWorksheetTitle");
+                sheet.Activate();
+                ((Excel.Range)sheet.Range["A5"]).Select();
+                sheet.Range["A5"].Hyperlinks[1].Follow();
+                WorkpapersSession.Pump(() => Formula(sheet, "Tm_WorksheetTitle") != "");
+                Assert.Equal("='Index'!B3", Formula(sheet, "Tm_WorksheetTitle"));
+            }
+        }
+
+        // W1 (local), W2 (template): the catalogue is the SQLite list beside the .xlsx templates
+        // under localPath, and its template is inserted from there.
+        [Fact]
+        public void W1_W2_local_catalogue_and_template_inserted()
+        {
+            using (var session = new WorkpapersSession(_server, cloud: false))
+            {
+                var folder = Path.Combine(session.Folder, "local", "BusFit Templates");
+                Directory.CreateDirectory(folder);
+                WorkpapersSession.CreateTemplate(Path.Combine(folder, "Bank.xlsx"), "Bank Rec");
+                using (var connection = new SQLiteConnection("Data Source=" + Path.Combine(folder, "_IxsaLia List.sqlite")))
+                {
+                    connection.Open();
+                    new SQLiteCommand("CREATE TABLE TemplateWorksheets (TemplateId TEXT, WorkbookName TEXT, Section TEXT, LongTitle TEXT, ShortTitle TEXT, Commands TEXT);" +
+                                      "INSERT INTO TemplateWorksheets VALUES ('A1', 'Bank', 'A', 'Bank Reconciliation', 'Bank Rec', 'LinkWorksheetTitle');", connection).ExecuteNonQuery();
+                }
+
+                session.Open(session.CreateWorkpaper("local.xlsx"));
+                WorkpapersSession.Run(session.LoadCatalogue);
+
+                var house = AppState.TemplatesHouse;
+                Assert.True(string.IsNullOrEmpty(house.ErrorLoadingWorksheets), house.ErrorLoadingWorksheets);
+                var template = Assert.Single(house.Worksheets);
+                Assert.Equal("A1", template.TemplateId);
+
+                var index = session.Index;
+                Assert.True(WorkpapersSession.Run(() => Utils.HandleUiResponse(Selection(index, 2, WorkpaperType.Worksheet, template))));
+
+                var sheet = (Excel.Worksheet)session.Workbook.Worksheets["A1 Bank Rec"];
+                Assert.Equal("A1", session.Cell(index, 2, "Template"));
+                Assert.Equal(sheet.GetSheetId(), session.Cell(index, 2, "Ref"));
+                Assert.Equal("='Index'!B2", Formula(sheet, "Tm_WorksheetTitle"));
+            }
+        }
+
+        // W2: a hyperlink, a SmartLink, an existing sheet and an external workbook's sheet each
+        // get their index row in the section.
+        [Fact]
+        public void W2_links_existing_and_external_sheets_added()
+        {
+            using (var session = new WorkpapersSession(_server))
+            {
+                var external = Path.Combine(session.Folder, "Loan schedule.xlsx");
+                WorkpapersSession.CreateTemplate(external, "Loans");
+                session.Open(session.CreateWorkpaper("links.xlsx", b => b.AddWorksheet("Bank")));
+                var index = session.Index;
+
+                session.Excel.DialogAnswers.Enqueue("http://127.0.0.1/docs/engagement.pdf");
+                Assert.True(WorkpapersSession.Run(() => Utils.HandleUiResponse(Selection(index, 2, WorkpaperType.Link))));
+                Assert.Equal("Link", session.Cell(index, 2, "WPType"));
+                Assert.Equal("http://127.0.0.1/docs/engagement.pdf", ((Excel.Range)index.Cells[2, 1]).Hyperlinks[1].Address);
+
+                var smart = Selection(index, 3, WorkpaperType.SmartLink);
+                smart.FileName = "<a id=\"x\" href=\"http://127.0.0.1/workpapers/7\">Bank statement</a>";
+                Assert.True(WorkpapersSession.Run(() => Utils.HandleUiResponse(smart)));
+                Assert.Equal("SmartLink", session.Cell(index, 3, "WPType"));
+                Assert.Equal("Bank statement", session.Cell(index, 3, "Title"));
+                Assert.Equal("http://127.0.0.1/workpapers/7", ((Excel.Range)index.Cells[3, 1]).Hyperlinks[1].Address);
+
+                var bank = (Excel.Worksheet)session.Workbook.Worksheets["Bank"];
+                Assert.True(WorkpapersSession.Run(() => Utils.HandleUiResponse(Selection(index, 4, WorkpaperType.LinkSheet,
+                    new WorkpaperTemplateDetailed { Title = "Bank", ShortName = "Bank" }))));
+                Assert.Equal("LinkSheet", session.Cell(index, 4, "WPType"));
+                Assert.Equal(bank.GetSheetId(), session.Cell(index, 4, "Ref"));
+
+                var outside = Selection(index, 5, WorkpaperType.ExternalSheet, new WorkpaperTemplateDetailed { Title = "Loan schedule", ShortName = "Loan schedule" });
+                outside.FileName = external;
+                Assert.True(WorkpapersSession.Run(() => Utils.HandleUiResponse(outside)));
+                var loans = (Excel.Worksheet)session.Workbook.Worksheets["Loan schedule"];
+                Assert.Equal("ExternalSheet", session.Cell(index, 5, "WPType"));
+                Assert.Equal(loans.GetSheetId(), session.Cell(index, 5, "Ref"));
+                Assert.Equal("AddA", session.Cell(index, 6, "Mode"));
+            }
+        }
+
+        // W3: deleting a workpaper row removes the row and the sheet only it pointed at.
+        [Fact]
+        public void W3_deleting_a_row_removes_its_sheet()
+        {
+            using (var session = new WorkpapersSession(_server))
+            {
+                session.Open(session.CreateWorkpaper("delete.xlsx", b => b.AddWorksheet("Bank")));
+                var index = session.Index;
+                var bank = (Excel.Worksheet)session.Workbook.Worksheets["Bank"];
+                Assert.True(WorkpapersSession.Run(() => Utils.HandleUiResponse(Selection(index, 2, WorkpaperType.LinkSheet,
+                    new WorkpaperTemplateDetailed { Title = "Bank", ShortName = "Bank" }))));
+                ((Excel.Range)index.Cells[2, 2]).Select();
+
+                WorkpapersSession.Run(() => new WorkpaperRecordRepository(index).Delete(2, confirmationPrompt: false));
+
+                Assert.Equal("AddA", session.Cell(index, 2, "Mode"));
+                Assert.DoesNotContain("Bank", session.Workbook.Worksheets.Cast<Excel.Worksheet>().Select(w => w.Name));
+            }
+        }
+
+        // W4: double-clicking a row's link goes to its sheet; on an undownloaded template's row
+        // the template is downloaded and put in the row's place.
+        [Fact]
+        public void W4_following_links_and_downloading_a_template()
+        {
+            using (var session = new WorkpapersSession(_server))
+            {
+                session.WriteCloudCatalogue();
+                session.Open(session.CreateWorkpaper("follow.xlsx", b =>
+                {
+                    b.AddWorksheet("Bank");
+                    var index = b.Worksheet("Index");
+                    index.Row(2).InsertRowsAbove(2);
+                    index.Cell(2, 1).Value = "B1";
+                    index.Cell(2, 2).Value = "Trade Debtors";
+                    index.Cell(2, 3).Value = "AddB";
+                    index.Cell(2, 4).Value = "UndownloadedTemplate";
+                    index.Cell(2, 6).Value = WorkpapersSession.DebtorsId.ToString();
+                }));
+                WorkpapersSession.Run(session.SignIn);
+                WorkpapersSession.Run(session.LoadCatalogue);
+                var index = session.Index;
+                var bank = (Excel.Worksheet)session.Workbook.Worksheets["Bank"];
+                Assert.True(WorkpapersSession.Run(() => Utils.HandleUiResponse(Selection(index, 3, WorkpaperType.LinkSheet,
+                    new WorkpaperTemplateDetailed { Title = "Bank", ShortName = "Bank" }))));
+
+                index.Activate();
+                ((Excel.Range)index.Cells[3, 1]).Select();
+                session.Excel.DoubleClick();
+                WorkpapersSession.Pump(() => session.Excel.ActiveSheet is Excel.Worksheet s && s.Name == "Bank");
+                Assert.Equal("Bank", ((Excel.Worksheet)session.Excel.ActiveSheet).Name);
+
+                index.Activate();
+                ((Excel.Range)index.Cells[2, 1]).Select();
+                session.Excel.DoubleClick();
+                WorkpapersSession.Pump(() => session.Cell(index, 2, "WPType") == "Worksheet");
+                Assert.Equal("Worksheet", session.Cell(index, 2, "WPType"));
+                Assert.Equal(WorkpapersSession.DebtorsId.ToString(), session.Cell(index, 2, "Template"));
+                Assert.Equal("LinkSheet", session.Cell(index, 3, "WPType"));
+                var debtors = session.Workbook.Worksheets.Cast<Excel.Worksheet>().Single(w => w.Name.EndsWith("Debtors"));
+                Assert.Equal(debtors.GetSheetId(), session.Cell(index, 2, "Ref"));
+            }
+        }
+    }
+}
