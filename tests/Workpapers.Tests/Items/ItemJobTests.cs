@@ -219,7 +219,7 @@ namespace Workpapers.Tests.Items
             await viewModel.LoadData();
             viewModel.PrintItemsCommand.Execute(null);
             var items = (Excel.Worksheet)_workbook.Worksheets["Items"];
-            await WaitFor(() => ((Excel.Range)items.Cells[6, 1]).Value2 != null);
+            await WaitFor(() => ((Excel.Range)items.Cells[6, 2]).Value2 != null);
 
             var lines = Enumerable.Range(5, 3).Select(r => string.Join("|", Enumerable.Range(1, 4).Select(c => Convert.ToString(((Excel.Range)items.Cells[r, c]).Value2)))).ToList();
             Assert.Equal(new[] { "Fees|Check fees||In Progress", "|Statement attached|Sam Preparer|", "|||" }, lines);

@@ -42,7 +42,9 @@ namespace Workpapers.Tests.Items
         [InlineData("Fees", WorkpaperItemType.Unspecified, "ItemType")]
         public void Item_form_requires_a_title_and_a_type(string title, WorkpaperItemType type, string field)
         {
+            // A sheet id no visible sheet has, as Manage Items passes for a workpaper not in this file.
             var viewModel = new WorkpaperItemViewModel(new Window(), _workbook, "sheet") { Title = title, ItemType = type };
+            Assert.Equal("Current Item (Index)", viewModel.SheetName.Name);
 
             Assert.True(viewModel.TestErrors());
             Assert.Equal(new[] { "This field is required." }, viewModel.GetErrors(field).Cast<string>());

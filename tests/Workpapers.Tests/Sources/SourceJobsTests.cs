@@ -132,7 +132,7 @@ namespace Workpapers.Tests.Sources
                 Assert.Equal("Harbour Street Trading", panel.AccountingFiles.Single().FileName);
                 panel.SelectedAccountingFile = panel.AccountingFiles.Single();
                 SourcesServer.T("s1 step 5");
-                Assert.True(panel.LoadCommand.CanExecute(null));
+                Assert.True(panel.LoadCommand.CanExecute(null)); SourcesServer.T("canexec");
 
                 var details = new ConnectionSelectionDetails
                 {
