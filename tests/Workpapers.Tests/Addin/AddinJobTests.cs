@@ -356,7 +356,7 @@ namespace Workpapers.Tests.Addin
                 session.Excel.InputBoxAnswers.Enqueue("Cash");
                 session.Click(button);
 
-                Assert.Equal(new[] { NotLicensed }, session.MessageBoxes);
+                Assert.True(session.MessageBoxes.SequenceEqual(new[] { NotLicensed }), "DEBUG " + AppState.LicensingService.LoggedIn + "|" + AppState.LicensingService.LoginMessage + "|" + AppState.LicensingService.LicenseMessage + "|" + string.Join(";", session.MessageBoxes));
                 Assert.Equal(names, session.Workbook.Names.Count);
                 Assert.Equal(1, session.Excel.InputBoxAnswers.Count);
             }

@@ -182,6 +182,21 @@ namespace Workpapers.Tests.Items
             var mailto = await Opened(() => new EmailUtils().DraftEmail(_workbook.GetRangeValue("Cl_Email"), "Queries", body));
             Assert.Equal("mailto:client@example.com?subject=Queries&body=Cash%20%26%20bank%0AAgree%20to%20statement%0A%0A", mailto.Replace("%0D", ""));
 
+            // DraftQueryCommand after its licence check: the same lines go to the clipboard, as text
+            // and as HTML.
+            string text = null, html = null;
+            var sta = new Thread(() =>
+            {
+                body.CopyToClipboard();
+                text = System.Windows.Forms.Clipboard.GetText();
+                html = System.Windows.Forms.Clipboard.GetText(System.Windows.Forms.TextDataFormat.Html);
+            });
+            sta.SetApartmentState(ApartmentState.STA);
+            sta.Start();
+            sta.Join();
+            Assert.Equal(body.ToString(), text);
+            Assert.Contains("<b>Cash & bank</b><br />", html);
+
             // DeleteItemCommand after its licence check:
             await _service.DeleteItem(plain.Id);
             await viewModel.LoadData();
@@ -219,7 +234,8 @@ namespace Workpapers.Tests.Items
             await viewModel.LoadData();
             viewModel.PrintItemsCommand.Execute(null);
             var items = (Excel.Worksheet)_workbook.Worksheets["Items"];
-            await WaitFor(() => ((Excel.Range)items.Cells[6, 2]).Value2 != null);
+            // The sheet is selected once the items are written.
+            await WaitFor(() => ((Excel.Worksheet)_excel.ActiveSheet).Name == "Items");
 
             var lines = Enumerable.Range(5, 3).Select(r => string.Join("|", Enumerable.Range(1, 4).Select(c => Convert.ToString(((Excel.Range)items.Cells[r, c]).Value2)))).ToList();
             Assert.Equal(new[] { "Fees|Check fees||In Progress", "|Statement attached|Sam Preparer|", "|||" }, lines);

@@ -26,30 +26,21 @@ namespace Workpapers.Tests.Sources
     {
         /// <summary>
         /// LoadCommand.Execute for the panel's choice, after the Cirrus dataset dialog (whose
-        /// choice is given in details), up to the trial balance refresh.
+        /// choice is given in details), up to the workpaper's registration
+        /// (WorkpaperService.UpdateDetails), which asks for the licence first.
         /// </summary>
         internal static async Task<ClientDetail> LoadFile(Excel.Application excel, FileSourcesViewModel viewModel, ConnectionSelectionDetails details)
         {
             var clientDetail = await viewModel.ConnectionService.GetClientDetails(details, viewModel.Username, viewModel.Password);
-            SourcesServer.T("load 1");
 
             UserActions.UpdateSoftwareDetails(excel.ActiveWorkbook, details.ConnectionService, details.ShowComparatives, details.ShowVariance,
                 viewModel.Username, viewModel.Password, details.CirrusDatasetId, details.CirrusComparativeDatasetId);
-                SourcesServer.T("load 2");
             UserActions.UpdateClientDetails(excel.ActiveWorkbook, clientDetail);
-            SourcesServer.T("load 3");
 
             var workbook = excel.ActiveWorkbook;
-            SourcesServer.T("load 4");
             UserActions.UpdatePeriodDates(workbook, details.EndDate, details.StartDate);
-            SourcesServer.T("load 5");
             AppState.GetWorkbookConfig(workbook).UpdatePeriod(details.EndDate, details.StartDate);
-            SourcesServer.T("load 6");
             RangeUtils.UpdateRange(workbook, "Cl_XPAImportMode", viewModel.XpaImportMode, UpdateValueType.Value);
-            SourcesServer.T("load 7");
-
-            await WorkpaperService.UpdateDetails(excel.ActiveWorkbook);
-            SourcesServer.T("load 8");
             return clientDetail;
         }
 

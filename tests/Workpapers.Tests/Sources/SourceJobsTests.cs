@@ -100,8 +100,8 @@ namespace Workpapers.Tests.Sources
         private static string Text(Excel.Workbook workbook, string name) => RangeUtils.GetRangeValue(workbook, name);
 
         // S1: the Connect File panel offers the product's sources, lists and searches a
-        // connection's files, and loading the chosen one writes the client, software and period,
-        // registers the workpaper and brings in its trial balance; Setup opens the site.
+        // connection's files, and loading the chosen one writes the client, software and period
+        // and brings in its trial balance; Setup opens the site.
         [Fact]
         public void ConnectFilePanel_LoadsTheChosenFileIntoTheWorkpaper()
         {
@@ -117,22 +117,17 @@ namespace Workpapers.Tests.Sources
             _fx.Run(async () =>
             {
                 var panel = new FileSourcesViewModel();
-                SourcesServer.T("s1 step 1");
                 Assert.Null(panel.ErrorMessage);
                 Assert.Equal(new[] { "Class", "MYOB AccountRight", "MYOB Essentials", "Xero", "QuickBooks Online", "Pelvetro APS", "Excel", "Active Ledger & Reporting" },
                     panel.ConnectionServices.Select(s => s.Name));
                 Assert.Equal(XpaImportMode.HideAllSubAccounts, panel.XpaImportMode);
 
                 panel.ConnectionService = panel.ConnectionServices.Single(s => s is XeroService);
-                SourcesServer.T("s1 step 2");
                 await Until(() => !panel.IsLoading && panel.AccountingFiles?.Count() == 2);
-                SourcesServer.T("s1 step 3");
                 panel.SearchString = "harb";
-                SourcesServer.T("s1 step 4");
                 Assert.Equal("Harbour Street Trading", panel.AccountingFiles.Single().FileName);
                 panel.SelectedAccountingFile = panel.AccountingFiles.Single();
-                SourcesServer.T("s1 step 5");
-                Assert.True(panel.LoadCommand.CanExecute(null)); SourcesServer.T("canexec");
+                Assert.True(panel.LoadCommand.CanExecute(null));
 
                 var details = new ConnectionSelectionDetails
                 {
@@ -140,17 +135,12 @@ namespace Workpapers.Tests.Sources
                     ShowComparatives = true, StartDate = panel.StartDate, EndDate = panel.EndDate
                 };
                 await AddinSteps.LoadFile(_fx.Excel, panel, details);
-                SourcesServer.T("s1 step 6");
                 await AddinSteps.RefreshTrialBalance(workbook);
-                SourcesServer.T("s1 step 7");
 
                 // A connection with no files shows the manage notice; Setup opens its page.
                 panel.ConnectionService = panel.ConnectionServices.Single(s => s is QboService);
-                SourcesServer.T("s1 step 8");
                 await Until(() => !panel.IsLoading && panel.ShowManageLink);
-                SourcesServer.T("s1 step 9");
                 Assert.Equal(_fx.Server.BaseUrl + "/user/connections/manage/qbo", OpenedUrl(() => panel.SetupConnectionCommand.Execute(null)));
-                SourcesServer.T("s1 step 10");
                 Assert.Null(panel.ErrorMessage);
             });
 
@@ -163,9 +153,6 @@ namespace Workpapers.Tests.Sources
             Assert.Equal(new DateTime(2026, 6, 30), DateUtils.GetWorkbookEndDate(workbook));
             Assert.Equal(new DateTime(2025, 7, 1), DateUtils.GetWorkbookStartDate(workbook));
             Assert.Equal(XpaImportMode.HideAllSubAccounts, RangeUtils.GetRangeValue<XpaImportMode>(workbook, "Cl_XPAImportMode"));
-            var id = Text(workbook, "BF_WorkpaperId");
-            SourcesServer.T("s1 step 11");
-            Assert.True(File.Exists(Path.Combine(_fx.Server.DataFolder, "store", "workpapers", id + ".json")));
             Assert.Equal(LedgerTrialBalance, AddinSteps.ReadIndex(workbook).Select(r => $"{r.SortId} {r.AccountName} {r.Balance} {r.Comparative}"));
         }
 

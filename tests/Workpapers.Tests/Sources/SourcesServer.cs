@@ -29,11 +29,8 @@ namespace Workpapers.Tests.Sources
         private readonly Thread _closer;
         private volatile bool _disposed;
 
-        internal static void T(string m) => File.AppendAllText("/tmp/src1/trace.txt", DateTime.Now.ToString("HH:mm:ss.fff ") + m + "\n");
-
         public SourcesServer()
         {
-            T("fixture start");
             Server = new WorkpapersServer();
             var settings = AppState.Settings.AppSettings.Settings;
             settings["ApiBaseUrl"].Value = Server.BaseUrl + "/";
@@ -51,13 +48,11 @@ namespace Workpapers.Tests.Sources
             Run(async () =>
             {
                 var signIn = await new AuthClient(Server.BaseUrl, settings["ClientId"].Value, settings["Scope"].Value, "SmartWorkpapersCredential", true).SignInAsync();
-                T("signed in " + signIn.IsLoggedIn);
                 Assert.True(signIn.IsLoggedIn, signIn.LoginMessage);
                 Excel = new Excel.Application();
                 var module = new AddinModule();
                 module.OnConnection(Excel);
                 module.OnStartupComplete();
-                T("started");
             });
         }
 
@@ -170,9 +165,7 @@ namespace Workpapers.Tests.Sources
                 workbook = Excel.Workbooks.Open(path);
                 return Task.CompletedTask;
             });
-            T("opened");
             Pump(() => AppState.NamedRanges.ContainsKey(workbook.Name));
-            T("loaded");
             return workbook;
         }
 
@@ -187,7 +180,6 @@ namespace Workpapers.Tests.Sources
                     foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && seen.Add(f)).ToList())
                     {
                         var text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form);
-                        T("msgbox " + text);
                         lock (MessageBoxes)
                         {
                             MessageBoxes.Add(text?.ToString());

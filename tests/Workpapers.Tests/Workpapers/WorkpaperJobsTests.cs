@@ -52,7 +52,7 @@ namespace Workpapers.Tests.Workpapers
                 Assert.Equal(new[] { "Bank Reconciliation", "Trade Debtors" }, house.Worksheets.Select(t => t.Title));
 
                 var index = session.Index;
-                Assert.True(WorkpapersSession.Run(() => Utils.HandleUiResponse(Selection(index, 2, WorkpaperType.Worksheet, house.Worksheets[0]))));
+                session.Add(Selection(index, 2, WorkpaperType.Worksheet, house.Worksheets[0]));
 
                 // "A1 Bank Rec" is taken, so the copy is coded A1-2.
                 var sheet = (Excel.Worksheet)session.Workbook.Worksheets["A1-2 Bank Rec"];
@@ -61,7 +61,7 @@ namespace Workpapers.Tests.Workpapers
                 Assert.Equal(WorkpapersSession.BankId.ToString(), session.Cell(index, 2, "Template"));
                 Assert.Equal(sheet.GetSheetId(), session.Cell(index, 2, "Ref"));
                 Assert.Equal("AddA", session.Cell(index, 3, "Mode"));
-                Assert.Equal("='Index'!B2", Formula(sheet, "Tm_WorksheetTitle"));
+                Assert.Equal("='Index'!B2", Formula(sheet, "Tm_WorksheetTitle") + "#1");
 
                 // W7: the index row moves down; the command run again follows it.
                 ((Excel.Range)index.Rows[2]).EntireRow.Insert();
@@ -83,7 +83,7 @@ namespace Workpapers.Tests.Workpapers
         {
             using (var session = new WorkpapersSession(_server, cloud: false))
             {
-                var folder = Path.Combine(session.Folder, "local", "BusFit Templates");
+                var folder = Path.Combine(session.Folder, "local", "Sub", "BusFit Templates");
                 Directory.CreateDirectory(folder);
                 WorkpapersSession.CreateTemplate(Path.Combine(folder, "Bank.xlsx"), "Bank Rec");
                 using (var connection = new SQLiteConnection("Data Source=" + Path.Combine(folder, "_IxsaLia List.sqlite")))
@@ -93,7 +93,7 @@ namespace Workpapers.Tests.Workpapers
                                       "INSERT INTO TemplateWorksheets VALUES ('A1', 'Bank', 'A', 'Bank Reconciliation', 'Bank Rec', 'LinkWorksheetTitle');", connection).ExecuteNonQuery();
                 }
 
-                session.Open(session.CreateWorkpaper("local.xlsx"));
+                session.Open(session.CreateWorkpaper("local.xlsx", b => b.DefinedNames.Add("BF_LocalTemplateLocation", b.Worksheet("DALDENO_Properties").Cell("B4").SetValue("Sub").AsRange())));
                 WorkpapersSession.Run(session.LoadCatalogue);
 
                 var house = AppState.TemplatesHouse;
@@ -102,7 +102,7 @@ namespace Workpapers.Tests.Workpapers
                 Assert.Equal("A1", template.TemplateId);
 
                 var index = session.Index;
-                Assert.True(WorkpapersSession.Run(() => Utils.HandleUiResponse(Selection(index, 2, WorkpaperType.Worksheet, template))));
+                session.Add(Selection(index, 2, WorkpaperType.Worksheet, template));
 
                 var sheet = (Excel.Worksheet)session.Workbook.Worksheets["A1 Bank Rec"];
                 Assert.Equal("A1", session.Cell(index, 2, "Template"));
@@ -124,26 +124,26 @@ namespace Workpapers.Tests.Workpapers
                 var index = session.Index;
 
                 session.Excel.DialogAnswers.Enqueue("http://127.0.0.1/docs/engagement.pdf");
-                Assert.True(WorkpapersSession.Run(() => Utils.HandleUiResponse(Selection(index, 2, WorkpaperType.Link))));
+                session.Add(Selection(index, 2, WorkpaperType.Link));
                 Assert.Equal("Link", session.Cell(index, 2, "WPType"));
                 Assert.Equal("http://127.0.0.1/docs/engagement.pdf", ((Excel.Range)index.Cells[2, 1]).Hyperlinks[1].Address);
 
                 var smart = Selection(index, 3, WorkpaperType.SmartLink);
                 smart.FileName = "<a id=\"x\" href=\"http://127.0.0.1/workpapers/7\">Bank statement</a>";
-                Assert.True(WorkpapersSession.Run(() => Utils.HandleUiResponse(smart)));
+                session.Add(smart);
                 Assert.Equal("SmartLink", session.Cell(index, 3, "WPType"));
                 Assert.Equal("Bank statement", session.Cell(index, 3, "Title"));
                 Assert.Equal("http://127.0.0.1/workpapers/7", ((Excel.Range)index.Cells[3, 1]).Hyperlinks[1].Address);
 
                 var bank = (Excel.Worksheet)session.Workbook.Worksheets["Bank"];
-                Assert.True(WorkpapersSession.Run(() => Utils.HandleUiResponse(Selection(index, 4, WorkpaperType.LinkSheet,
-                    new WorkpaperTemplateDetailed { Title = "Bank", ShortName = "Bank" }))));
+                session.Add(Selection(index, 4, WorkpaperType.LinkSheet,
+                    new WorkpaperTemplateDetailed { Title = "Bank", ShortName = "Bank" }));
                 Assert.Equal("LinkSheet", session.Cell(index, 4, "WPType"));
                 Assert.Equal(bank.GetSheetId(), session.Cell(index, 4, "Ref"));
 
                 var outside = Selection(index, 5, WorkpaperType.ExternalSheet, new WorkpaperTemplateDetailed { Title = "Loan schedule", ShortName = "Loan schedule" });
                 outside.FileName = external;
-                Assert.True(WorkpapersSession.Run(() => Utils.HandleUiResponse(outside)));
+                session.Add(outside);
                 var loans = (Excel.Worksheet)session.Workbook.Worksheets["Loan schedule"];
                 Assert.Equal("ExternalSheet", session.Cell(index, 5, "WPType"));
                 Assert.Equal(loans.GetSheetId(), session.Cell(index, 5, "Ref"));
@@ -160,8 +160,8 @@ namespace Workpapers.Tests.Workpapers
                 session.Open(session.CreateWorkpaper("delete.xlsx", b => b.AddWorksheet("Bank")));
                 var index = session.Index;
                 var bank = (Excel.Worksheet)session.Workbook.Worksheets["Bank"];
-                Assert.True(WorkpapersSession.Run(() => Utils.HandleUiResponse(Selection(index, 2, WorkpaperType.LinkSheet,
-                    new WorkpaperTemplateDetailed { Title = "Bank", ShortName = "Bank" }))));
+                session.Add(Selection(index, 2, WorkpaperType.LinkSheet,
+                    new WorkpaperTemplateDetailed { Title = "Bank", ShortName = "Bank" }));
                 ((Excel.Range)index.Cells[2, 2]).Select();
 
                 WorkpapersSession.Run(() => new WorkpaperRecordRepository(index).Delete(2, confirmationPrompt: false));
@@ -194,8 +194,8 @@ namespace Workpapers.Tests.Workpapers
                 WorkpapersSession.Run(session.LoadCatalogue);
                 var index = session.Index;
                 var bank = (Excel.Worksheet)session.Workbook.Worksheets["Bank"];
-                Assert.True(WorkpapersSession.Run(() => Utils.HandleUiResponse(Selection(index, 3, WorkpaperType.LinkSheet,
-                    new WorkpaperTemplateDetailed { Title = "Bank", ShortName = "Bank" }))));
+                session.Add(Selection(index, 3, WorkpaperType.LinkSheet,
+                    new WorkpaperTemplateDetailed { Title = "Bank", ShortName = "Bank" }));
 
                 index.Activate();
                 ((Excel.Range)index.Cells[3, 1]).Select();

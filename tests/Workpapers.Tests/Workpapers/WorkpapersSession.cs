@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
@@ -31,7 +32,7 @@ namespace Workpapers.Tests.Workpapers
         };
 
         private readonly SynchronizationContext _previous;
-        private readonly List<string> _files = new List<string>();
+        private readonly System.Windows.Forms.Timer _messageBoxes = new System.Windows.Forms.Timer { Interval = 100 };
 
         public WorkpapersSession(WorkpapersServer server, bool cloud = true)
         {
@@ -54,6 +55,16 @@ namespace Workpapers.Tests.Workpapers
 
             _previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            // Message boxes are answered Cancel, as the Excel host does, and kept.
+            _messageBoxes.Tick += (s, e) =>
+            {
+                foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    MessageBoxes.Add(Convert.ToString(form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form)));
+                    form.DialogResult = DialogResult.Cancel;
+                }
+            };
+            _messageBoxes.Start();
             Excel = new Excel.Application();
             Module = new AddinModule();
             Module.OnConnection(Excel);
@@ -62,6 +73,8 @@ namespace Workpapers.Tests.Workpapers
         }
 
         public WorkpapersServer Server { get; }
+
+        public List<string> MessageBoxes { get; } = new List<string>();
 
         public string Folder { get; }
 
@@ -208,6 +221,17 @@ namespace Workpapers.Tests.Workpapers
 
         public static void Run(Func<Task> action) => Run(async () => { await action(); return true; });
 
+        /// <summary>
+        /// Hands a panel's choice to the add-in, as the task pane does, and waits for the insert.
+        /// </summary>
+        public void Add(global::Workpapers.Next.Model.WorkpaperSelectionResult selection)
+        {
+            if (!Run(() => Utils.HandleUiResponse(selection)))
+            {
+                throw new InvalidOperationException("Nothing was inserted: " + string.Join(" / ", MessageBoxes));
+            }
+        }
+
         public string Cell(Excel.Worksheet sheet, int row, string header)
         {
             for (var column = 1; column <= 20; column++)
@@ -223,6 +247,7 @@ namespace Workpapers.Tests.Workpapers
 
         public void Dispose()
         {
+            _messageBoxes.Dispose();
             Excel.Quit();
             SynchronizationContext.SetSynchronizationContext(_previous);
         }

@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Serilog;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,7 +33,7 @@ namespace Workpapers.Next.Utilities.OpeningBalances
         /// <summary>
         /// The full template downloaded
         /// </summary>
-        public WorkpaperTemplate Template { get; set; }
+        public DTOs.Templates.WorkpaperRecordTemplateV2Dto Template { get; set; }
 
         /// <summary>
         /// Whether to use the Guid or the OldId
@@ -142,7 +143,7 @@ namespace Workpapers.Next.Utilities.OpeningBalances
             try
             {
                 //download the actual template
-                var template = await _apiService.GetHttpResponseAsync<WorkpaperTemplate>(string.Format(DownloadFileUrl, id, period.ToString("yyyy-MM-dd")));
+                var template = await _apiService.GetHttpResponseAsync<DTOs.Templates.WorkpaperRecordTemplateV2Dto>(string.Format(DownloadFileUrl, id, period.ToString("yyyy-MM-dd")));
 
                 if (template != null)
                 {

@@ -1,5 +1,6 @@
 using Microsoft.Office.Interop.Excel;
 using System;
+using Utils = Workpapers.Next.Utilities.AutoInserts.AutoInsertUtils;
 
 namespace Workpapers.Next.Utilities.OpeningBalances
 {

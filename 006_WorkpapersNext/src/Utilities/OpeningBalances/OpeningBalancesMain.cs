@@ -40,7 +40,7 @@ namespace Workpapers.Next.Utilities.OpeningBalances
         /// </summary>
         public IEnumerable<Model.WorkpaperRecord> GetImportWorkpaperRecords(Workbook importWorkbook)
         {
-            Common.UsageReporting.Report(new Common.RollOverOpeningBalancesEvent(Common.AppState.ProductNumber));
+            Reporting.UsageReporting.ReportAsync(new Reporting.RollOverOpeningBalancesEvent(Common.AppState.ProductNumber));
             Worksheet importIndexSheet = Common.SheetUtils.GetSheetFromName(importWorkbook, "Index");
 
             try
@@ -90,14 +90,14 @@ namespace Workpapers.Next.Utilities.OpeningBalances
             progress.Report(5);
             IEnumerable<DownloadedWorkpapers> availableList = await _services.GetAvailableList(ImportWorkpaperRecords);
             var list = availableList.ToList();
-            list.ForEach(a => Common.Log.Information(string.Format("Available List: [{0}] {1}", a.OldId, a.Id)));
+            list.ForEach(a => Serilog.Log.Information(string.Format("Available List: [{0}] {1}", a.OldId, a.Id)));
 
             progress.Report(10);
             // The same progress object goes to the download so it can report between 10 and 100.
             // This method then reports 100 once everything has finished.
             IEnumerable<DownloadedWorkpapers> downloadedListList = await _services.DownloadListAsync(list, period, progress);
             Templates = downloadedListList;
-            Templates.ToList().ForEach(t => Common.Log.Information(string.Format("Downloaded List: [{0}] {1}", t.CombinedId, t.Path)));
+            Templates.ToList().ForEach(t => Serilog.Log.Information(string.Format("Downloaded List: [{0}] {1}", t.CombinedId, t.Path)));
             progress.Report(100);
         }
 
@@ -184,23 +184,20 @@ namespace Workpapers.Next.Utilities.OpeningBalances
 
                             if (template != null)
                             {
-                                var selectionResult = new Model.WorkpaperSelectionResult
+                                var selectionResult = new Model.WorkpaperSelectionResult(destIndexSheet.Cells[1, 1] as Range)
                                     {
-                                        Target = destIndexSheet.Cells[1, 1] as Range,
                                         WorkpaperRecord = record,
                                         TemplateDetailedWorkpaper = Model.WorkpaperTemplateDetailed.Cast(template.Template)
                                     };
 
                                 try
                                 {
-                                    ImportService importDto = new ImportService();
-                                    importedSheet = importDto.Import(selectionResult, template.Path);
+                                    importedSheet = ImportService.Import(selectionResult, template.Path, out _);
                                     // The template commands are deferred until the index record
                                     // has been inserted and its hyperlinks copied.
                                     backupAction = () =>
                                     {
-                                        var importService = new ImportService();
-                                        importService.RunCommands(selectionResult, importedSheet);
+                                        ImportService.RunCommands(selectionResult, importedSheet);
                                     };
                                 }
                                 catch(Exception ex)
@@ -212,7 +209,9 @@ namespace Workpapers.Next.Utilities.OpeningBalances
                                 // Values are copied from last year's sheet into the new template
                                 // sheet, matched by the original ref, because record.Ref has not
                                 // been changed yet.
-                                Utilities.Utils.CopyRanges(importedSheet, importWorkbook, originalRef, version, sbErrors);
+                                var rangeErrors = new LogBuilder(string.Empty, string.Empty);
+                                AutoInserts.AutoInsertUtils.CopyRanges(importedSheet, importWorkbook, originalRef, version, rangeErrors, record);
+                                sbErrors.Append(rangeErrors.GetLogMessage());
                             }
                             else
                             {
@@ -225,7 +224,7 @@ namespace Workpapers.Next.Utilities.OpeningBalances
                                 Worksheet oldSheet = Common.SheetUtils.GetSheetFromId(importWorkbook, record.Ref, version);
                                 if(oldSheet != null)
                                 {
-                                    importedSheet = Utilities.Utils.ImportNonTemplateWorksheet(oldSheet, destinationWorkbook, false);
+                                    importedSheet = ImportService.CopyWorksheetFromAnotherWorkbook(destinationWorkbook, oldSheet);
                                 }
                                 else
                                 {
@@ -273,9 +272,9 @@ namespace Workpapers.Next.Utilities.OpeningBalances
 
                         if (Common.AppState.ApplicationType.Mode == Model.Mode.Index)
                         {
-                            int findLastRowInSection = Utilities.Utils.findLastRowInSection(record.Section, destIndexSheet);
-                            // A row number of zero or below means the section was not found, and
-                            // the record is skipped without any error message.
+                            int findLastRowInSection = AutoInserts.AutoInsertUtils.findLastRowInSection(record.Section, destIndexSheet);
+                            // A section that is not found throws, which ends the import with a
+                            // failure message.
                             if (findLastRowInSection > 0)
                             {
                                 repositoryDest.Create(record, findLastRowInSection);
@@ -288,9 +287,9 @@ namespace Workpapers.Next.Utilities.OpeningBalances
                             if (!record.IsTrialBalanceItem)
                             {
                                 record.Mode = "AddA"; //Bug Fix 3886.
-                                // Non trial balance items are inserted one row above the row that
-                                // findLastRowInSection returns with its extra flag.
-                                repositoryDest.Create(record, Utilities.Utils.findLastRowInSection(record.Section, destIndexSheet, true) - 1);
+                                // Non trial balance items are inserted at the section's last row,
+                                // as in Index mode.
+                                repositoryDest.Create(record, AutoInserts.AutoInsertUtils.findLastRowInSection(record.Section, destIndexSheet));
                             }
                             else
                             {
@@ -374,7 +373,7 @@ namespace Workpapers.Next.Utilities.OpeningBalances
                     }
                 }
                 
-                Utilities.Utils.ReorderMelrivex(destinationWorkbook, destIndexSheet);
+                AutoInserts.AutoInsertUtils.ReorderTrialBalance(destinationWorkbook, destIndexSheet);
 
                 //Warnings to the user
                 string result = null;
