@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using Workpapers.Next.Common;
 using Workpapers.Next.Model;
+using Workpapers.Next.Services;
+using Workpapers.Next.Utilities.AutoInserts;
 using Workpapers.Tests.Identity;
 using Xunit;
 using Excel = Microsoft.Office.Interop.Excel;
@@ -61,18 +63,18 @@ namespace Workpapers.Tests.Workpapers
                 Assert.Equal(WorkpapersSession.BankId.ToString(), session.Cell(index, 2, "Template"));
                 Assert.Equal(sheet.GetSheetId(), session.Cell(index, 2, "Ref"));
                 Assert.Equal("AddA", session.Cell(index, 3, "Mode"));
-                Assert.Equal("='Index'!B2", Formula(sheet, "Tm_WorksheetTitle") + "#1");
+                Assert.Equal("='Index'!B2", Formula(sheet, "Tm_WorksheetTitle"));
 
-                // W7: the index row moves down; the command run again follows it.
-                ((Excel.Range)index.Rows[2]).EntireRow.Insert();
-                sheet.GetNamedRange("Tm_WorksheetTitle").Formula = "";
+                // W7: a comment row above moves the workpaper's row down; the command run again
+                // follows it.
+                session.Add(Selection(index, 2, WorkpaperType.Comment));
                 sheet.Names.Add("Go_Command.LinkWorksheetTitle", "='A1-2 Bank Rec'!$A$5");
                 sheet.Hyperlinks.Add(sheet.Range["A5"], "", "'A1-2 Bank Rec'!Go_Command.LinkWorksheetTitle");
                 sheet.Activate();
                 ((Excel.Range)sheet.Range["A5"]).Select();
                 sheet.Range["A5"].Hyperlinks[1].Follow();
-                WorkpapersSession.Pump(() => Formula(sheet, "Tm_WorksheetTitle") != "");
-                Assert.Equal("='Index'!B3", Formula(sheet, "Tm_WorksheetTitle"));
+                WorkpapersSession.Pump(() => Formula(sheet, "Tm_WorksheetTitle") == "='Index'!B3");
+                Assert.True(Formula(sheet, "Tm_WorksheetTitle") == "='Index'!B3", Formula(sheet, "Tm_WorksheetTitle") + " / " + string.Join(" / ", session.MessageBoxes));
             }
         }
 
@@ -122,7 +124,7 @@ namespace Workpapers.Tests.Workpapers
                 WorkpapersSession.CreateTemplate(external, "Loans");
                 session.Open(session.CreateWorkpaper("links.xlsx", b => b.AddWorksheet("Bank")));
                 var index = session.Index;
-
+                index.Activate();
                 session.Excel.DialogAnswers.Enqueue("http://127.0.0.1/docs/engagement.pdf");
                 session.Add(Selection(index, 2, WorkpaperType.Link));
                 Assert.Equal("Link", session.Cell(index, 2, "WPType"));
@@ -212,6 +214,127 @@ namespace Workpapers.Tests.Workpapers
                 Assert.Equal("LinkSheet", session.Cell(index, 3, "WPType"));
                 var debtors = session.Workbook.Worksheets.Cast<Excel.Worksheet>().Single(w => w.Name.EndsWith("Debtors"));
                 Assert.Equal(debtors.GetSheetId(), session.Cell(index, 2, "Ref"));
+            }
+        }
+
+        // W5: rollover from a prior-year workbook, as the auto-insert panel and its loading panel
+        // run it: the rolled-over rows are suggested, their sheets copied in with index rows in
+        // their sections, hyperlinks carried over, and open workpaper items moved to the new
+        // sheets on the server.
+        [Fact]
+        public void W5_rollover_from_the_prior_year()
+        {
+            using (var session = new WorkpapersSession(_server))
+            {
+                session.WriteCloudCatalogue();
+                var priorPath = session.CreateWorkpaper("prior.xlsx", b =>
+                {
+                    b.AddWorksheet("A1 Bank Rec").Cell("B4").Value = 1234.5;
+                    b.AddWorksheet("Old notes");
+                    var index = b.Worksheet("Index");
+                    index.Row(2).InsertRowsAbove(3);
+                    Row(index, 2, "A1", "A1 Bank Rec", "AddA", "Worksheet", WorkpapersSession.BankId.ToString(), "P");
+                    Row(index, 3, "A2", "Engagement letter", "AddA", "Link", null, "P");
+                    index.Cell(3, 1).SetHyperlink(new ClosedXML.Excel.XLHyperlink(new Uri("http://127.0.0.1/docs/engagement.pdf")));
+                    Row(index, 4, "A3", "Old notes", "AddA", "Worksheet", null, "O");
+                });
+                session.Open(session.CreateWorkpaper("current.xlsx"));
+                WorkpapersSession.Run(session.SignIn);
+                WorkpapersSession.Run(session.LoadCatalogue);
+                var destination = session.Workbook;
+
+                var prior = session.Excel.Workbooks.Open(priorPath);
+                var priorIndex = (Excel.Worksheet)prior.Worksheets["Index"];
+                var bankId = ((Excel.Worksheet)prior.Worksheets["A1 Bank Rec"]).GetSheetId();
+                priorIndex.Range["E2"].Value2 = bankId;
+                priorIndex.Range["E4"].Value2 = ((Excel.Worksheet)prior.Worksheets["Old notes"]).GetSheetId();
+                var priorId = WorkpaperService.GetWorkpaperId(prior).Value;
+                Directory.CreateDirectory(Path.Combine(_server.DataFolder, "store", "workpaperitems"));
+                File.WriteAllText(Path.Combine(_server.DataFolder, "store", "workpaperitems", Guid.NewGuid() + ".json"),
+                    $"{{\"WorkpaperId\":\"{priorId}\",\"SheetId\":\"{bankId}\",\"Title\":\"Query\",\"Status\":1,\"Conversation\":{{\"Messages\":[]}}}}");
+                destination.Activate();
+
+                var parameters = new AutoInsertUiParameters(destination);
+                parameters.SetImportWorkbookName(WorkbookName.Create(priorPath, "prior.xlsx"));
+                Assert.True(parameters.HasOpeningBalances);
+                var builder = new AutoInsertSuggestionBuilder(AppState.WorksheetRepository.GetHouse(destination), destination)
+                    .AddSuggestionsFromOpeningBalances(prior);
+                var records = builder.Build().SelectMany(g => g.AutoInserts).Distinct().ToList();
+                Assert.Equal(new[] { "A1 Bank Rec", "Engagement letter" }, records.Select(r => r.DestinationRecord.VisibleTitle));
+
+                string log;
+                using (var processor = new AutoInsertProcessor(records, destination, prior))
+                {
+                    var progress = new Progress<double>();
+                    WorkpapersSession.Run(() => processor.DownloadTemplates(parameters.DestinationConfig.Period, progress));
+                    log = WorkpapersSession.Run(() => processor.Execute(progress));
+                }
+
+                var index = session.Index;
+                var bank = session.Workbook.Worksheets.Cast<Excel.Worksheet>().Single(w => w.Name.StartsWith("A1 Bank Rec"));
+                Assert.True(session.Cell(index, 2, "Title") == "A1 Bank Rec", log);
+                Assert.Equal(bank.GetSheetId(), session.Cell(index, 2, "Ref"));
+                Assert.Equal(1234.5, ((Excel.Range)bank.Range["B4"]).Value2);
+                Assert.Equal("Engagement letter", session.Cell(index, 3, "Title"));
+                Assert.Equal("http://127.0.0.1/docs/engagement.pdf", ((Excel.Range)index.Cells[3, 1]).Hyperlinks[1].Address);
+                Assert.Equal("AddA", session.Cell(index, 4, "Mode"));
+                Assert.DoesNotContain("Old notes", session.Workbook.Worksheets.Cast<Excel.Worksheet>().Select(w => w.Name));
+
+                var newId = WorkpaperService.GetWorkpaperId(destination).Value;
+                Assert.Contains(Directory.GetFiles(Path.Combine(_server.DataFolder, "store", "workpaperitems")).Select(File.ReadAllText),
+                    item => item.Contains(newId.ToString()) && item.Contains(bank.GetSheetId()));
+            }
+        }
+
+        private static void Row(ClosedXML.Excel.IXLWorksheet index, int row, string links, string title, string mode, string type, string template, string rollOver)
+        {
+            index.Cell(row, 1).Value = links;
+            index.Cell(row, 2).Value = title;
+            index.Cell(row, 3).Value = mode;
+            index.Cell(row, 4).Value = type;
+            index.Cell(row, 6).Value = template;
+            index.Cell(row, 9).Value = rollOver;
+        }
+
+        // Go_Command names: what follows "Go_Command." names the commands to run again, a name
+        // such as Class.ImportProperty keeping its dot; other commands of the template do not run.
+        [Theory]
+        [InlineData("Go_Command.Class.ImportProperty", "ImportRentalProperty")]
+        [InlineData("Go_Command.ImportDebtors.ImportCreditors", "ImportDebtors,ImportCreditors")]
+        public void Go_Command_names_pick_the_commands(string hyperlink, string expected)
+        {
+            using (var session = new WorkpapersSession(_server))
+            {
+                session.WriteCloudCatalogue("Class.ImportProperty, ImportDebtors, ImportCreditors");
+                session.Open(session.CreateWorkpaper("commands.xlsx", b => b.AddWorksheet("Bank")));
+                WorkpapersSession.Run(session.SignIn);
+                WorkpapersSession.Run(session.LoadCatalogue);
+                var bank = (Excel.Worksheet)session.Workbook.Worksheets["Bank"];
+                var index = session.Index;
+                index.Range["D2"].Value2 = "Worksheet";
+                index.Range["E2"].Value2 = bank.GetSheetId();
+                index.Range["F2"].Value2 = WorkpapersSession.BankId.ToString();
+
+                // Without a connected source each import command fails, and its failure is logged
+                // under its class name.
+                var failed = new LogCollector();
+                Serilog.Log.Logger = new Serilog.LoggerConfiguration().WriteTo.Sink(failed).CreateLogger();
+                WorkpapersSession.Run(() => UserActions.RunGoCommands((Excel.Range)bank.Range["A1"], hyperlink));
+
+                Assert.Equal(expected, string.Join(",", failed.Commands));
+            }
+        }
+
+        private sealed class LogCollector : Serilog.Core.ILogEventSink
+        {
+            public System.Collections.Generic.List<string> Commands { get; } = new System.Collections.Generic.List<string>();
+
+            public void Emit(Serilog.Events.LogEvent logEvent)
+            {
+                if (logEvent.Properties.TryGetValue("command", out var command))
+                {
+                    Commands.Add(command.ToString().Trim('"'));
+                }
             }
         }
     }

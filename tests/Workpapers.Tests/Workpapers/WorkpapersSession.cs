@@ -69,7 +69,6 @@ namespace Workpapers.Tests.Workpapers
             Module = new AddinModule();
             Module.OnConnection(Excel);
             Module.OnStartupComplete();
-            Serilog.Log.Logger = new Serilog.LoggerConfiguration().MinimumLevel.Debug().WriteTo.Sink(new DebugSink()).CreateLogger(); // DEBUG
         }
 
         public WorkpapersServer Server { get; }
@@ -95,6 +94,10 @@ namespace Workpapers.Tests.Workpapers
             Workbook = Excel.Workbooks.Open(path);
             var name = Workbook.Name;
             Pump(() => AppState.NamedRanges.ContainsKey(name) && AppState.WorkbookConfig.WorkbookName == name);
+            // The rest of the first-load steps (going to Home among them) are let finish.
+            var settled = DateTime.UtcNow.AddSeconds(1);
+            Pump(() => DateTime.UtcNow > settled);
+            Workbook.Activate();
             return Workbook;
         }
 
@@ -189,6 +192,8 @@ namespace Workpapers.Tests.Workpapers
                 book.DefinedNames.Add("BF_DocumentType", properties.Range("B1"));
                 book.DefinedNames.Add("BF_ProductNumber", properties.Range("B2"));
                 book.DefinedNames.Add("BF_StarterVersion", properties.Range("B3"));
+                properties.Cell("B5").Value = Guid.NewGuid().ToString();
+                book.DefinedNames.Add("BF_WorkpaperId", properties.Range("B5"));
                 more?.Invoke(book);
                 book.SaveAs(path);
             }
@@ -251,10 +256,5 @@ namespace Workpapers.Tests.Workpapers
             Excel.Quit();
             SynchronizationContext.SetSynchronizationContext(_previous);
         }
-    }
-
-    internal class DebugSink : Serilog.Core.ILogEventSink // DEBUG
-    {
-        public void Emit(Serilog.Events.LogEvent e) { lock (this) File.AppendAllText("/tmp/wpw.log", e.Timestamp.ToString("HH:mm:ss ") + e.Level + " " + e.RenderMessage() + (e.Exception == null ? "" : " EX " + e.Exception) + "\n"); }
     }
 }
