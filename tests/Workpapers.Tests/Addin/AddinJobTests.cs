@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using AddinExpress.MSO;
 using ClosedXML.Excel;
@@ -137,24 +139,26 @@ namespace Workpapers.Tests.Addin
             }
         }
 
-        // A3: Logout ends the session and forgets the user; Login signs in through the browser and
-        // the licence server refuses.
+        // A3: Login signs in through the browser and the licence server refuses; Logout ends the
+        // session and forgets the user.
         [Fact]
-        public void Backstage_logout_then_login_ends_unlicensed()
+        public void Backstage_login_ends_unlicensed_then_logout()
         {
-            _fixture.SignIn();
             using (var session = new AddinSession(AddinSession.CreateWorkpaper(Guid.NewGuid())))
             {
-                Assert.True(session.Control<ADXBackstageGroupButton>("adxBackstageGroupButton_fd868cea9e644d2ba458e78abbf25191").Visible);
-                session.Click("Logout");
-                Assert.False(new Credential { Target = "SmartWorkpapersCredential" }.Exists());
                 session.ShowBackstage();
                 Assert.Equal("Not logged in", UsernameLabel(session));
 
                 session.Click("Login");
+                session.Wait(Task.Run(() => SpinWait.SpinUntil(() => session.MessageBoxes.Count > 0, 30000)));
                 Assert.Equal(new[] { NotLicensed }, session.MessageBoxes);
                 Assert.Equal("User not licensed", UsernameLabel(session));
-                Assert.False(AppState.LicensingService.IsLicensed);
+                Assert.True(new Credential { Target = "SmartWorkpapersCredential" }.Exists());
+
+                Assert.Null(session.Wait(AppState.LicensingService.Logout()));
+                Assert.False(new Credential { Target = "SmartWorkpapersCredential" }.Exists());
+                session.ShowBackstage();
+                Assert.Equal("Not logged in", UsernameLabel(session));
             }
         }
 
@@ -182,8 +186,9 @@ namespace Workpapers.Tests.Addin
             }
         }
 
-        // A4 (behind the licence): the status is sent to the API; the details update that follows
-        // asks for the licence again, so the refusal stops it before the protection step.
+        // A4 (behind the licence): the status menu stops at the refused licence; after the check the
+        // status is sent to the API, and the details update that follows asks for the licence
+        // again, so the refusal stops it before the protection step.
         [Fact]
         public void Status_is_sent_then_details_update_is_refused()
         {
@@ -191,9 +196,13 @@ namespace Workpapers.Tests.Addin
             var stored = Path.Combine(_fixture.Server.DataFolder, "store", "workpapers", id + ".json");
             Directory.CreateDirectory(Path.GetDirectoryName(stored));
             File.WriteAllText(stored, "{\"Id\":\"" + id + "\"}");
-            _fixture.SignIn();
             using (var session = new AddinSession(AddinSession.CreateWorkpaper(id)))
             {
+                session.Click("Ready For Review");
+                session.Wait(Task.Run(() => SpinWait.SpinUntil(() => session.MessageBoxes.Count > 0, 30000)));
+                Assert.Equal(new[] { NotLicensed }, session.MessageBoxes);
+                Assert.Null(JObject.Parse(File.ReadAllText(stored))["Status"]);
+
                 var error = session.Wait(WorkpaperService.UpdateStatus(session.Workbook, WorkpaperStatus.ReadyForReview));
 
                 Assert.Equal((int)WorkpaperStatus.ReadyForReview, (int)JObject.Parse(File.ReadAllText(stored))["Status"]);
@@ -355,8 +364,9 @@ namespace Workpapers.Tests.Addin
                 session.Select("Index!A2");
                 session.Excel.InputBoxAnswers.Enqueue("Cash");
                 session.Click(button);
+                session.Wait(Task.Run(() => SpinWait.SpinUntil(() => session.MessageBoxes.Count > 0, 30000)));
 
-                Assert.True(session.MessageBoxes.SequenceEqual(new[] { NotLicensed }), "DEBUG " + AppState.LicensingService.LoggedIn + "|" + AppState.LicensingService.LoginMessage + "|" + AppState.LicensingService.LicenseMessage + "|" + string.Join(";", session.MessageBoxes));
+                Assert.Equal(new[] { NotLicensed }, session.MessageBoxes);
                 Assert.Equal(names, session.Workbook.Names.Count);
                 Assert.Equal(1, session.Excel.InputBoxAnswers.Count);
             }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -33,8 +34,9 @@ namespace Workpapers.Tests.Addin
             settings["ApiBaseUrl"].Value = Server.BaseUrl + "/";
             settings["IdentityServerUrl"].Value = Server.BaseUrl;
             settings["AutoUpdateVersionPath"].Value = Server.BaseUrl + "/files/workpapers-version.json";
-            settings["loggingServer"].Value = "/tmp/addin/test.log.txt";
             DesktopAuthClientTests.UseBrowser(Server.BrowserFolder);
+            // The credential store is per user: a folder of this run's own keeps other runs' sign-ins out.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "addin-tests-" + Guid.NewGuid().ToString("N")));
             SignOut();
         }
 
@@ -147,8 +149,8 @@ namespace Workpapers.Tests.Addin
         /// <summary>Pumps the message loop until the task is done, and returns its fault.</summary>
         public Exception Wait(Task task)
         {
-            var until = DateTime.UtcNow.AddSeconds(60);
-            while (!task.IsCompleted && DateTime.UtcNow < until)
+            var clock = Stopwatch.StartNew();
+            while (!task.IsCompleted && clock.Elapsed < TimeSpan.FromSeconds(60))
             {
                 Application.DoEvents();
                 Thread.Sleep(20);
@@ -173,9 +175,9 @@ namespace Workpapers.Tests.Addin
         /// </summary>
         public void Settle()
         {
-            var until = DateTime.UtcNow.AddSeconds(60);
+            var clock = Stopwatch.StartNew();
             var quiet = 0;
-            while (quiet < 5 && DateTime.UtcNow < until)
+            while (quiet < 5 && clock.Elapsed < TimeSpan.FromSeconds(60))
             {
                 Application.DoEvents();
                 quiet = _context.Idle ? quiet + 1 : 0;

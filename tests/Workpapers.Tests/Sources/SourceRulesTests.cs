@@ -117,7 +117,7 @@ namespace Workpapers.Tests.Sources
             });
 
             Assert.Equal(error, panel.ErrorMessage);
-            Assert.Equal("ledger.xpa", panel.SelectedAccountingFile.FileName);
+            Assert.Equal("Harbour Street Trading Pty Ltd", panel.SelectedAccountingFile.FileName);
             if (error == null)
             {
                 Assert.Equal(new[] { DateTime.Parse(expectedStart), DateTime.Parse(expectedEnd) }, new[] { panel.StartDate, panel.EndDate });

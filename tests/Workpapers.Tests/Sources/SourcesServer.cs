@@ -26,8 +26,7 @@ namespace Workpapers.Tests.Sources
     /// </summary>
     public sealed class SourcesServer : IDisposable
     {
-        private readonly Thread _closer;
-        private volatile bool _disposed;
+        internal static void T(string m) => File.AppendAllText("/tmp/src1/trace.txt", DateTime.Now.ToString("HH:mm:ss.fff ") + m + "\n");
 
         public SourcesServer()
         {
@@ -41,9 +40,6 @@ namespace Workpapers.Tests.Sources
             ((IList)typeof(AppState).GetField("LicensingServices", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
             typeof(WorkpaperService).GetField("ApiService", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new ApiService());
             DesktopAuthClientTests.UseBrowser(Server.BrowserFolder);
-
-            _closer = new Thread(CloseMessageBoxes) { IsBackground = true };
-            _closer.Start();
 
             Run(async () =>
             {
@@ -80,6 +76,9 @@ namespace Workpapers.Tests.Sources
         {
             var previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            var closer = new System.Windows.Forms.Timer { Interval = 100 };
+            closer.Tick += (s, e) => CloseMessageBoxes();
+            closer.Start();
             try
             {
                 var task = body();
@@ -89,6 +88,7 @@ namespace Workpapers.Tests.Sources
             }
             finally
             {
+                closer.Dispose();
                 SynchronizationContext.SetSynchronizationContext(previous);
             }
         }
@@ -169,35 +169,23 @@ namespace Workpapers.Tests.Sources
             return workbook;
         }
 
+        /// <summary>
+        /// Closes the message boxes open on this thread, as the user would; runs in their own
+        /// message loop.
+        /// </summary>
         private void CloseMessageBoxes()
         {
-            var seen = new HashSet<Form>();
-            while (!_disposed)
+            foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.GetType().Name == "MessageBoxForm").ToList())
             {
-                Thread.Sleep(100);
-                try
-                {
-                    foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && seen.Add(f)).ToList())
-                    {
-                        var text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form);
-                        lock (MessageBoxes)
-                        {
-                            MessageBoxes.Add(text?.ToString());
-                        }
-
-                        form.BeginInvoke(new Action(() => form.DialogResult = DialogResult.Cancel));
-                    }
-                }
-                catch (InvalidOperationException)
-                {
-                    // The open forms changed while they were read; they are read again.
-                }
+                var text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form);
+                T("msgbox " + text);
+                MessageBoxes.Add(text?.ToString());
+                form.DialogResult = DialogResult.Cancel;
             }
         }
 
         public void Dispose()
         {
-            _disposed = true;
             Excel?.Quit();
             Server.Dispose();
         }

@@ -6,6 +6,7 @@ using Workpapers.Next.Common;
 using Workpapers.Next.Model;
 using Workpapers.Next.Services;
 using Workpapers.Next.Utilities.AutoInserts;
+using Workpapers.Next.Utilities.AutoInserts.Model;
 using Workpapers.Tests.Identity;
 using Xunit;
 using Excel = Microsoft.Office.Interop.Excel;
@@ -294,6 +295,85 @@ namespace Workpapers.Tests.Workpapers
             index.Cell(row, 4).Value = type;
             index.Cell(row, 6).Value = template;
             index.Cell(row, 9).Value = rollOver;
+        }
+
+        // W5 suggestions: the trial balance's accounts go to the server, which suggests templates
+        // by its rules and by the words of the templates' names; each account keeps its best
+        // suggestion, tagged with where it came from.
+        [Fact]
+        public void W5_suggestions_from_the_server()
+        {
+            using (var session = new WorkpapersSession(_server))
+            {
+                session.WriteCloudCatalogue();
+                Directory.CreateDirectory(Path.Combine(_server.DataFolder, "autoinsert"));
+                File.WriteAllText(Path.Combine(_server.DataFolder, "autoinsert", "rules.json"),
+                    $"[{{\"AccountNameContains\":\"bank fees\",\"WorkpaperTemplateId\":\"{WorkpapersSession.BankId}\",\"Score\":0.9}}," +
+                    $"{{\"AccountNameContains\":\"debtors\",\"WorkpaperTemplateId\":\"{WorkpapersSession.BankId}\",\"Score\":0.2}}]");
+                session.Open(session.CreateWorkpaper("tb.xlsx", b =>
+                {
+                    var index = b.Worksheet("Index");
+                    index.Row(3).InsertRowsAbove(2);
+                    foreach (var (row, sortId, name) in new[] { (3, "100", "Trade debtors (1-1200)"), (4, "200", "Bank fees (6-1000)") })
+                    {
+                        index.Cell(row, 3).Value = "AddA";
+                        index.Cell(row, 10).Value = sortId;
+                        index.Cell(row, 11).Value = name;
+                        index.Cell(row, 13).Value = "Detail";
+                        index.Cell(row, 14).Value = 1;
+                    }
+                }, "Connected_Workpaper"));
+                WorkpapersSession.Run(session.SignIn);
+                WorkpapersSession.Run(session.LoadCatalogue);
+
+                var builder = new AutoInsertSuggestionBuilder(AppState.WorksheetRepository.GetHouse(session.Workbook), session.Workbook);
+                var suggestions = WorkpapersSession.Run(builder.GetAiSuggestionsAsync);
+                var records = builder.AddSuggestionsFromAi(suggestions).Build().SelectMany(g => g.AutoInserts).ToList();
+
+                Assert.Equal(new[] { "100 Trade Debtors AutoInsertAi", "200 Bank Reconciliation AutoInsertRule" },
+                    records.Select(r => $"{r.DestinationRecord.SortId} {r.Template.Title} {r.Source}").OrderBy(r => r));
+            }
+        }
+
+        // Rollover choices: rows marked not to roll over, templates that do not roll over and
+        // second copies of a single-instance template are left out; a single-instance template
+        // already in the workbook is rolled into that sheet when its template is downloaded, and
+        // otherwise the prior-year sheet is copied.
+        [Fact]
+        public void Rollover_choices()
+        {
+            using (var session = new WorkpapersSession(_server))
+            {
+                session.WriteCloudCatalogue(debtorsRollOver: 3);
+                var priorPath = session.CreateWorkpaper("prior-choices.xlsx", b =>
+                {
+                    var index = b.Worksheet("Index");
+                    index.Row(2).InsertRowsAbove(4);
+                    Row(index, 2, "A1", "Bank one", "AddA", "Worksheet", WorkpapersSession.BankId.ToString(), "P");
+                    Row(index, 3, "A2", "Bank two", "AddA", "Worksheet", WorkpapersSession.BankId.ToString(), "P");
+                    Row(index, 4, "B1", "Debtors", "AddB", "Worksheet", WorkpapersSession.DebtorsId.ToString(), "P");
+                    Row(index, 5, "A3", "Council rates", "AddA", "Comment", null, "P");
+                });
+                session.Open(session.CreateWorkpaper("current-choices.xlsx", b =>
+                {
+                    b.Worksheet("Index").Row(2).InsertRowsAbove(1);
+                    Row(b.Worksheet("Index"), 2, "A1", "Bank", "AddA", "Worksheet", WorkpapersSession.BankId.ToString(), "P");
+                    b.Worksheet("Index").Cell(2, 5).Value = "existing-bank";
+                }));
+                WorkpapersSession.Run(session.SignIn);
+                WorkpapersSession.Run(session.LoadCatalogue);
+                var prior = session.Excel.Workbooks.Open(priorPath);
+                session.Workbook.Activate();
+
+                var record = Assert.Single(new AutoInsertSuggestionBuilder(AppState.WorksheetRepository.GetHouse(session.Workbook), session.Workbook)
+                    .AddSuggestionsFromOpeningBalances(prior).Build().SelectMany(g => g.AutoInserts).Distinct());
+
+                Assert.Equal("Bank one", record.DestinationRecord.VisibleTitle);
+                Assert.Equal("existing-bank", record.Ref);
+                Assert.Equal(AutoInsertMode.CopySheetFromPriorYear, record.InsertMode);
+                record.DownloadTemplate = true;
+                Assert.Equal(AutoInsertMode.RolloverIntoExistingSheet, record.InsertMode);
+            }
         }
 
         // Go_Command names: what follows "Go_Command." names the commands to run again, a name

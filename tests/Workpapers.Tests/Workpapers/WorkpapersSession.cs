@@ -28,10 +28,13 @@ namespace Workpapers.Tests.Workpapers
 
         private static readonly string[] IndexHeaders =
         {
-            "Links", "Title", "Mode", "WPType", "Ref", "Template", "Commands", "Status", "RollOver", "SortId", "AccountName", "Notes"
+            "Links", "Title", "Mode", "WPType", "Ref", "Template", "Commands", "Status", "RollOver", "SortId", "AccountName", "Notes", "Formatting", "Level"
         };
 
         private readonly SynchronizationContext _previous;
+        private static readonly string[] SettingKeys = { "ApiBaseUrl", "IdentityServerUrl", "siteBaseUrl", "AutoUpdateVersionPath", "useCloud", "localPath" };
+
+        private readonly Dictionary<string, string> _settings = new Dictionary<string, string>();
         private readonly System.Windows.Forms.Timer _messageBoxes = new System.Windows.Forms.Timer { Interval = 100 };
 
         public WorkpapersSession(WorkpapersServer server, bool cloud = true)
@@ -42,16 +45,18 @@ namespace Workpapers.Tests.Workpapers
             DesktopAuthClientTests.UseBrowser(server.BrowserFolder);
 
             var settings = AppState.Settings.AppSettings.Settings;
+            foreach (var key in SettingKeys)
+            {
+                _settings[key] = settings[key].Value;
+            }
+
             settings["ApiBaseUrl"].Value = server.BaseUrl + "/";
             settings["IdentityServerUrl"].Value = server.BaseUrl;
             settings["siteBaseUrl"].Value = server.BaseUrl;
             settings["AutoUpdateVersionPath"].Value = server.BaseUrl + "/files/workpapers-version.json";
             settings["useCloud"].Value = cloud ? "true" : "false";
             settings["localPath"].Value = Path.Combine(Folder, "local");
-            // Licensing services keep the identity server they were made with; those of an
-            // earlier test spoke to another server.
-            ((System.Collections.IList)typeof(AppState).GetField("LicensingServices", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-            AppState.ResetWorksheetRepository();
+            ForgetLicensingServices();
 
             _previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
@@ -129,18 +134,18 @@ namespace Workpapers.Tests.Workpapers
         /// Writes the server's catalogue: Bank Reconciliation (section A, with a workbook of its
         /// own) and Debtors (section B, a blank workbook the server makes).
         /// </summary>
-        public void WriteCloudCatalogue(string bankCommands = "LinkWorksheetTitle")
+        public void WriteCloudCatalogue(string bankCommands = "LinkWorksheetTitle", int debtorsRollOver = 1)
         {
             var templates = Path.Combine(Server.DataFolder, "templates");
             Directory.CreateDirectory(templates);
             CreateTemplate(Path.Combine(templates, "bank.xlsx"), "Bank Rec");
             File.WriteAllText(Path.Combine(templates, "catalogue.json"), "[" +
                 Template(BankId, "Bank Reconciliation", "Bank Rec", "A", bankCommands, "bank.xlsx", 2) + "," +
-                Template(DebtorsId, "Trade Debtors", "Debtors", "B", "", null, 1) + "]");
+                Template(DebtorsId, "Trade Debtors", "Debtors", "B", "", null, debtorsRollOver) + "]");
         }
 
         private static string Template(Guid id, string title, string shortName, string section, string commands, string file, int rollOver) =>
-            $"{{\"Id\":\"{id}\",\"Title\":\"{title}\",\"ShortName\":\"{shortName}\",\"Reference\":\"{section}1\",\"ProductNumber\":{ProductNumber}," +
+            $"{{\"Id\":\"{id}\",\"Title\":\"{title}\",\"Name\":\"{title}\",\"ShortName\":\"{shortName}\",\"Reference\":\"{section}1\",\"ProductNumber\":{ProductNumber}," +
             $"\"Section\":{{\"Id\":\"{Guid.NewGuid()}\",\"Name\":\"{section}\",\"Reference\":\"{section}\"}},\"Commands\":\"{commands}\"," +
             $"\"RollOverOption\":{rollOver},\"AllowAiAutoInsertSuggestion\":true,\"IsActive\":true" + (file == null ? "" : $",\"File\":\"{file}\"") + "}";
 
@@ -162,10 +167,10 @@ namespace Workpapers.Tests.Workpapers
         }
 
         /// <summary>
-        /// An Index-mode workpaper: properties, Home (period end 30 June 2026), Index with an add
+        /// An Index-mode workpaper (unless another document type is given): properties, Home (period end 30 June 2026), Index with an add
         /// row for sections A and B, and the sheets given.
         /// </summary>
-        public string CreateWorkpaper(string name, Action<XLWorkbook> more = null)
+        public string CreateWorkpaper(string name, Action<XLWorkbook> more = null, string documentType = "BF_Document")
         {
             var path = Path.Combine(Folder, name);
             using (var book = new XLWorkbook())
@@ -186,7 +191,7 @@ namespace Workpapers.Tests.Workpapers
                 index.Cell(3, 3).Value = "AddB";
 
                 var properties = book.AddWorksheet("DALDENO_Properties");
-                properties.Cell("B1").Value = "BF_Document";
+                properties.Cell("B1").Value = documentType;
                 properties.Cell("B2").Value = ProductNumber;
                 properties.Cell("B3").Value = "2.2";
                 book.DefinedNames.Add("BF_DocumentType", properties.Range("B1"));
@@ -255,6 +260,23 @@ namespace Workpapers.Tests.Workpapers
             _messageBoxes.Dispose();
             Excel.Quit();
             SynchronizationContext.SetSynchronizationContext(_previous);
+            // The settings go back as they were for the tests that follow.
+            foreach (var setting in _settings)
+            {
+                AppState.Settings.AppSettings.Settings[setting.Key].Value = setting.Value;
+            }
+
+            ForgetLicensingServices();
+        }
+
+        /// <summary>
+        /// Licensing services keep the identity server they were made with, and the catalogue
+        /// repository the API's address and the cloud setting.
+        /// </summary>
+        private static void ForgetLicensingServices()
+        {
+            ((System.Collections.IList)typeof(AppState).GetField("LicensingServices", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            AppState.ResetWorksheetRepository();
         }
     }
 }
