@@ -205,8 +205,8 @@ namespace Workpapers.Tests.Addin
 
                 var error = session.Wait(WorkpaperService.UpdateStatus(session.Workbook, WorkpaperStatus.ReadyForReview));
 
-                Assert.Equal((int)WorkpaperStatus.ReadyForReview, (int)JObject.Parse(File.ReadAllText(stored))["Status"]);
                 Assert.Equal("Please login to an active account to perform this action.", error?.Message);
+                Assert.Equal((int)WorkpaperStatus.ReadyForReview, (int)JObject.Parse(File.ReadAllText(stored))["Status"]);
             }
         }
 

@@ -16,6 +16,7 @@ using IxsaLia.Identity.DesktopClient;
 using Xunit;
 using Workpapers.Next;
 using Workpapers.Next.Common;
+using Workpapers.Next.Services;
 using Workpapers.Tests.Identity;
 using Excel = Microsoft.Office.Interop.Excel;
 
@@ -34,6 +35,8 @@ namespace Workpapers.Tests.Addin
             settings["ApiBaseUrl"].Value = Server.BaseUrl + "/";
             settings["IdentityServerUrl"].Value = Server.BaseUrl;
             settings["AutoUpdateVersionPath"].Value = Server.BaseUrl + "/files/workpapers-version.json";
+            // The workpaper service keeps the API address it was first made with.
+            typeof(WorkpaperService).GetField("ApiService", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new ApiService());
             DesktopAuthClientTests.UseBrowser(Server.BrowserFolder);
             // The credential store is per user: a folder of this run's own keeps other runs' sign-ins out.
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "addin-tests-" + Guid.NewGuid().ToString("N")));

@@ -49,7 +49,7 @@ namespace Workpapers.Tests.Sources
                 var module = new AddinModule();
                 module.OnConnection(Excel);
                 module.OnStartupComplete();
-            });
+            }, false);
         }
 
         public WorkpapersServer Server { get; }
@@ -72,13 +72,13 @@ namespace Workpapers.Tests.Sources
         /// Runs the add-in's async work as Excel's UI thread would: posted continuations run in the
         /// message loop pumped here.
         /// </summary>
-        public void Run(Func<Task> body)
+        public void Run(Func<Task> body, bool closeDialogs = true)
         {
             var previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             var closer = new System.Windows.Forms.Timer { Interval = 100 };
             closer.Tick += (s, e) => CloseMessageBoxes();
-            closer.Start();
+            closer.Enabled = closeDialogs;
             try
             {
                 var task = body();
@@ -182,7 +182,18 @@ namespace Workpapers.Tests.Sources
                 MessageBoxes.Add(text?.ToString());
                 form.DialogResult = DialogResult.Cancel;
             }
+
+            // The sign-in the licence check asks for again (e.g. when the period changes) is
+            // cancelled: the licence is refused whatever the answer.
+            foreach (var form in Application.OpenForms.OfType<LoginMessageBox>().ToList())
+            {
+                T("login box");
+                Buttons(form).FirstOrDefault(b => b.Text == "Cancel")?.PerformClick();
+            }
         }
+
+        private static IEnumerable<Button> Buttons(Control control) =>
+            control.Controls.Cast<Control>().SelectMany(c => c is Button b ? new[] { b } : Buttons(c));
 
         public void Dispose()
         {
