@@ -106,87 +106,59 @@ namespace Workpapers.Tests.Sources
         public void ConnectFilePanel_LoadsTheChosenFileIntoTheWorkpaper()
         {
             _fx.WriteFile("xero", "hst", Ledger());
-            SourcesServer.T("s1 1");
             _fx.WriteFile("xero", "other", Ledger("Other Traders"));
-            SourcesServer.T("s1 2");
+            var qbo = Path.Combine(_fx.Server.DataFolder, "connections", "qbo");
+            if (Directory.Exists(qbo))
+            {
+                Directory.Delete(qbo, true);
+            }
             var workbook = _fx.Open("Connected_Workpaper", book =>
             {
                 Set(book, "PeriodStartDate", new DateTime(2025, 7, 1));
-                SourcesServer.T("s1 3");
                 Set(book, "PeriodEndDate", new DateTime(2026, 6, 30));
-                SourcesServer.T("s1 4");
                 Set(book, "Cl_XPAImportMode", (int)XpaImportMode.HideAllSubAccounts);
-                SourcesServer.T("s1 5");
             });
-            SourcesServer.T("s1 6");
 
             _fx.Run(async () =>
             {
                 var panel = new FileSourcesViewModel();
-                SourcesServer.T("s1 7");
                 Assert.Null(panel.ErrorMessage);
-                SourcesServer.T("s1 8 " + panel?.ErrorMessage);
                 Assert.Equal(new[] { "Class", "MYOB AccountRight", "MYOB Essentials", "Xero", "QuickBooks Online", "Pelvetro APS", "Excel", "Active Ledger & Reporting" },
                     panel.ConnectionServices.Select(s => s.Name));
                 Assert.Equal(XpaImportMode.HideAllSubAccounts, panel.XpaImportMode);
-                SourcesServer.T("s1 9 " + panel?.ErrorMessage);
 
                 panel.ConnectionService = panel.ConnectionServices.Single(s => s is XeroService);
-                SourcesServer.T("s1 10 " + panel?.ErrorMessage);
                 await Until(() => !panel.IsLoading && panel.AccountingFiles?.Count() == 2);
-                SourcesServer.T("s1 11 " + panel?.ErrorMessage);
                 panel.SearchString = "harb";
-                SourcesServer.T("s1 12 " + panel?.ErrorMessage);
                 Assert.Equal("Harbour Street Trading", panel.AccountingFiles.Single().FileName);
-                SourcesServer.T("s1 13 " + panel?.ErrorMessage);
                 panel.SelectedAccountingFile = panel.AccountingFiles.Single();
-                SourcesServer.T("s1 14 " + panel?.ErrorMessage);
                 Assert.True(panel.LoadCommand.CanExecute(null));
-                SourcesServer.T("s1 15 " + panel?.ErrorMessage);
 
                 var details = new ConnectionSelectionDetails
                 {
                     ConnectionService = panel.ConnectionService, AccountingFile = panel.SelectedAccountingFile,
                     ShowComparatives = true, StartDate = panel.StartDate, EndDate = panel.EndDate
                 };
-                SourcesServer.T("s1 16 " + panel?.ErrorMessage);
                 await AddinSteps.LoadFile(_fx.Excel, panel, details);
-                SourcesServer.T("s1 17 " + panel?.ErrorMessage);
                 await AddinSteps.RefreshTrialBalance(workbook);
-                SourcesServer.T("s1 18 " + panel?.ErrorMessage);
 
                 // A connection with no files shows the manage notice; Setup opens its page.
                 panel.ConnectionService = panel.ConnectionServices.Single(s => s is QboService);
-                SourcesServer.T("s1 19 " + panel?.ErrorMessage);
                 await Until(() => !panel.IsLoading && panel.ShowManageLink);
-                SourcesServer.T("s1 20 " + panel?.ErrorMessage);
                 Assert.Equal(_fx.Server.BaseUrl + "/user/connections/manage/qbo", OpenedUrl(() => panel.SetupConnectionCommand.Execute(null)));
-                SourcesServer.T("s1 21 " + panel?.ErrorMessage);
                 Assert.Null(panel.ErrorMessage);
-                SourcesServer.T("s1 22 " + panel?.ErrorMessage);
             });
-            SourcesServer.T("s1 23");
 
             Assert.Equal("Harbour Street Trading Pty Ltd", Text(workbook, "Cl_Name"));
-            SourcesServer.T("s1 24 ");
             Assert.Equal("HST01", Text(workbook, "Cl_Code"));
-            SourcesServer.T("s1 25 ");
             Assert.Equal("12 345 678 901", Text(workbook, "Cl_ABNTFN"));
-            SourcesServer.T("s1 26 ");
             Assert.Equal("Company", Text(workbook, "Cl_EntityType"));
-            SourcesServer.T("s1 27 ");
             Assert.Equal("hst", Text(workbook, "Cl_FileId"));
-            SourcesServer.T("s1 28 ");
             Assert.Equal("Xero", Text(workbook, "Cl_Software"));
-            SourcesServer.T("s1 29 ");
             Assert.Equal(new DateTime(2026, 6, 30), DateUtils.GetWorkbookEndDate(workbook));
-            SourcesServer.T("s1 30 ");
             Assert.Equal(new DateTime(2025, 7, 1), DateUtils.GetWorkbookStartDate(workbook));
-            SourcesServer.T("s1 31 ");
             Assert.Equal(XpaImportMode.HideAllSubAccounts, RangeUtils.GetRangeValue<XpaImportMode>(workbook, "Cl_XPAImportMode"));
-            SourcesServer.T("s1 32 ");
             Assert.Equal(LedgerTrialBalance, AddinSteps.ReadIndex(workbook).Select(r => $"{r.SortId} {r.AccountName} {r.Balance} {r.Comparative}"));
-            SourcesServer.T("s1 33 ");
         }
 
         // S2: each source's refresh writes its trial balance into Index.

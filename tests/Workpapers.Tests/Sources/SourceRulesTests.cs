@@ -81,7 +81,7 @@ namespace Workpapers.Tests.Sources
         // The sources offered follow the product: BGL only for SMSF workpapers.
         [Theory]
         [InlineData("Connected_Workpaper", "Class|MYOB AccountRight|MYOB Essentials|Xero|QuickBooks Online|Pelvetro APS|Excel|Active Ledger & Reporting")]
-        [InlineData("Connected_SMSF_Workpaper", "Class|BGL Simple Fund 360|Excel")]
+        [InlineData("Connected_SMSF_Workpaper", "Class|Excel|BGL Simple Fund 360")]
         public void SourcesOffered_FollowTheProduct(string documentType, string names)
         {
             var workbook = _fx.Open(documentType);

@@ -26,8 +26,6 @@ namespace Workpapers.Tests.Sources
     /// </summary>
     public sealed class SourcesServer : IDisposable
     {
-        internal static void T(string m) => File.AppendAllText("/tmp/src1/trace.txt", DateTime.Now.ToString("HH:mm:ss.fff ") + m + "\n");
-
         public SourcesServer()
         {
             Server = new WorkpapersServer();
@@ -55,8 +53,6 @@ namespace Workpapers.Tests.Sources
         public WorkpapersServer Server { get; }
 
         public Excel.Application Excel { get; private set; }
-
-        public List<string> MessageBoxes { get; } = new List<string>();
 
         /// <summary>
         /// One accounting file of a connection (e.g. "xero", "myob-ar"), as the server reads it.
@@ -177,9 +173,6 @@ namespace Workpapers.Tests.Sources
         {
             foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.GetType().Name == "MessageBoxForm").ToList())
             {
-                var text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form);
-                T("msgbox " + text);
-                MessageBoxes.Add(text?.ToString());
                 form.DialogResult = DialogResult.Cancel;
             }
 
@@ -187,7 +180,6 @@ namespace Workpapers.Tests.Sources
             // cancelled: the licence is refused whatever the answer.
             foreach (var form in Application.OpenForms.OfType<LoginMessageBox>().ToList())
             {
-                T("login box");
                 Buttons(form).FirstOrDefault(b => b.Text == "Cancel")?.PerformClick();
             }
         }
