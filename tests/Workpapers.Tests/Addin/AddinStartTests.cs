@@ -60,8 +60,9 @@ namespace Workpapers.Tests.Addin
         /// </summary>
         private static void Pump(Func<bool> done)
         {
-            var until = DateTime.UtcNow.AddSeconds(30);
-            while (!done() && DateTime.UtcNow < until)
+            var until = System.Diagnostics.Stopwatch.StartNew();
+            var untilLimit = TimeSpan.FromSeconds(30);
+            while (!done() && until.Elapsed < untilLimit)
             {
                 Application.DoEvents();
                 Thread.Sleep(10);

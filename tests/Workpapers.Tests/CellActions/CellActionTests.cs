@@ -248,8 +248,10 @@ namespace Workpapers.Tests.CellActions
                         host.Follow("Bank!A3");
                     }
 
-                    var until = DateTime.UtcNow.AddSeconds(20);
-                    while (!File.Exists(opened) && DateTime.UtcNow < until)
+                    var until = System.Diagnostics.Stopwatch.StartNew();
+
+                    var untilLimit = TimeSpan.FromSeconds(20);
+                    while (!File.Exists(opened) && until.Elapsed < untilLimit)
                     {
                         System.Threading.Thread.Sleep(50);
                     }

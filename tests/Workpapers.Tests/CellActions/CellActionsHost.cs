@@ -118,9 +118,10 @@ namespace Workpapers.Tests.CellActions
         /// </summary>
         public void Settle()
         {
-            var until = DateTime.UtcNow.AddSeconds(30);
+            var until = System.Diagnostics.Stopwatch.StartNew();
+            var untilLimit = TimeSpan.FromSeconds(30);
             var quiet = 0;
-            while (quiet < 5 && DateTime.UtcNow < until)
+            while (quiet < 5 && until.Elapsed < untilLimit)
             {
                 Application.DoEvents();
                 quiet = _context.Idle ? quiet + 1 : 0;

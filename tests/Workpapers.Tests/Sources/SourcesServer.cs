@@ -91,8 +91,9 @@ namespace Workpapers.Tests.Sources
 
         public static void Pump(Func<bool> done, int seconds = 60)
         {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
-            while (!done() && DateTime.UtcNow < until)
+            var until = System.Diagnostics.Stopwatch.StartNew();
+            var untilLimit = TimeSpan.FromSeconds(seconds);
+            while (!done() && until.Elapsed < untilLimit)
             {
                 Application.DoEvents();
                 Thread.Sleep(10);

@@ -100,8 +100,9 @@ namespace Workpapers.Tests.Workpapers
             var name = Workbook.Name;
             Pump(() => AppState.NamedRanges.ContainsKey(name) && AppState.WorkbookConfig.WorkbookName == name);
             // The rest of the first-load steps (going to Home among them) are let finish.
-            var settled = DateTime.UtcNow.AddSeconds(1);
-            Pump(() => DateTime.UtcNow > settled);
+            var settled = System.Diagnostics.Stopwatch.StartNew();
+            var settledLimit = TimeSpan.FromSeconds(1);
+            Pump(() => settled.Elapsed > settledLimit);
             Workbook.Activate();
             return Workbook;
         }
@@ -211,8 +212,9 @@ namespace Workpapers.Tests.Workpapers
         /// </summary>
         public static void Pump(Func<bool> done)
         {
-            var until = DateTime.UtcNow.AddSeconds(30);
-            while (!done() && DateTime.UtcNow < until)
+            var until = System.Diagnostics.Stopwatch.StartNew();
+            var untilLimit = TimeSpan.FromSeconds(30);
+            while (!done() && until.Elapsed < untilLimit)
             {
                 Application.DoEvents();
                 Thread.Sleep(10);
