@@ -1,5 +1,20 @@
+using System.Collections.Generic;
+using System.Linq;
 using Xunit;
+using Xunit.Abstractions;
 
 // The add-in keeps its state in statics and several tests answer WinForms dialogs by finding the open
-// form, so test classes run one at a time.
+// form, so test classes run one at a time, the add-in's collection first.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCollectionOrderer("Workpapers.Tests.AddinFirstOrderer", "Workpapers.Tests")]
+
+namespace Workpapers.Tests
+{
+    public class AddinFirstOrderer : ITestCollectionOrderer
+    {
+        public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
+        {
+            return testCollections.OrderBy(c => c.DisplayName == "Addin" ? 0 : 1).ThenBy(c => c.DisplayName);
+        }
+    }
+}
