@@ -4,7 +4,7 @@ using Xunit;
 using Xunit.Abstractions;
 
 // The add-in keeps its state in statics and several tests answer WinForms dialogs by finding the open
-// form, so test classes run one at a time, the add-in's collection first.
+// form, so test classes run one at a time, the add-in's collections first.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 [assembly: TestCollectionOrderer("Workpapers.Tests.AddinFirstOrderer", "Workpapers.Tests")]
 
@@ -14,7 +14,7 @@ namespace Workpapers.Tests
     {
         public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> testCollections)
         {
-            return testCollections.OrderBy(c => c.DisplayName == "Addin" ? 0 : 1).ThenBy(c => c.DisplayName);
+            return testCollections.OrderBy(c => c.DisplayName == "Sources" ? 0 : c.DisplayName == "Addin" ? 1 : 2).ThenBy(c => c.DisplayName);
         }
     }
 }

@@ -22,7 +22,7 @@ using Excel = Microsoft.Office.Interop.Excel;
 
 namespace Workpapers.Tests.Sources
 {
-    [Collection("Addin")]
+    [Collection("Sources")]
     public class SourceJobsTests : IClassFixture<SourcesServer>
     {
         private readonly SourcesServer _fx;

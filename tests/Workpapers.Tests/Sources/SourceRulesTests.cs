@@ -15,7 +15,7 @@ using Excel = Microsoft.Office.Interop.Excel;
 
 namespace Workpapers.Tests.Sources
 {
-    [Collection("Addin")]
+    [Collection("Sources")]
     public class SourceRulesTests : IClassFixture<SourcesServer>
     {
         private readonly SourcesServer _fx;
