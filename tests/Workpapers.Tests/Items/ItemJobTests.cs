@@ -29,7 +29,7 @@ namespace Workpapers.Tests.Items
     /// command starts with AppState.Login, which the stand-in always refuses, the test runs the
     /// code that follows the check.
     /// </summary>
-    [Collection("Addin")]
+    [Collection("Items")]
     public class ItemJobTests : IClassFixture<ItemsFixture>, IDisposable
     {
         private readonly ItemsFixture _fixture;

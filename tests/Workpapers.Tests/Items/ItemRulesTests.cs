@@ -18,7 +18,7 @@ namespace Workpapers.Tests.Items
     /// The rules the item jobs rest on: the item form's required fields, which items a status
     /// change reaches, and the item count rows. Workbook only: no server.
     /// </summary>
-    [Collection("Addin")]
+    [Collection("Items")]
     public class ItemRulesTests : IDisposable
     {
         private readonly string _path = ItemsFixture.CreateWorkpaper(Guid.NewGuid());

@@ -13,7 +13,7 @@ namespace Workpapers.Tests.Items
     /// Q7: what Go_StatusLog and Go_RefreshSummary run after their licence checks. Workbook only:
     /// no server.
     /// </summary>
-    [Collection("Addin")]
+    [Collection("Items")]
     public class SummaryAndLogTests : IDisposable
     {
         private readonly string _path = ItemsFixture.CreateWorkpaper(Guid.NewGuid());

@@ -39,15 +39,20 @@ namespace Workpapers.Tests.Sources
             typeof(WorkpaperService).GetField("ApiService", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new ApiService());
             DesktopAuthClientTests.UseBrowser(Server.BrowserFolder);
 
+            // The sign-in dialog is left open until the browser's redirect closes it.
             Run(async () =>
             {
                 var signIn = await new AuthClient(Server.BaseUrl, settings["ClientId"].Value, settings["Scope"].Value, "SmartWorkpapersCredential", true).SignInAsync();
                 Assert.True(signIn.IsLoggedIn, signIn.LoginMessage);
+            }, false);
+            Run(() =>
+            {
                 Excel = new Excel.Application();
                 var module = new AddinModule();
                 module.OnConnection(Excel);
                 module.OnStartupComplete();
-            }, false);
+                return Task.CompletedTask;
+            });
         }
 
         public WorkpapersServer Server { get; }
