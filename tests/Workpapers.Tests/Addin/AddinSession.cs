@@ -50,7 +50,8 @@ namespace Workpapers.Tests.Addin
         {
             var settings = AppState.Settings.AppSettings.Settings;
             var client = new AuthClient(Server.BaseUrl, settings["ClientId"].Value, settings["Scope"].Value, "SmartWorkpapersCredential", true);
-            Assert.True(Task.Run(() => client.SignInAsync()).GetAwaiter().GetResult().IsLoggedIn);
+            var signIn = Task.Run(() => client.SignInAsync());
+            Assert.True(signIn.Wait(TimeSpan.FromSeconds(60)) && signIn.Result.IsLoggedIn);
         }
 
         /// <summary>

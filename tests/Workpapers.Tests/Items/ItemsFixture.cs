@@ -29,10 +29,11 @@ namespace Workpapers.Tests.Items
 
             DesktopAuthClientTests.UseBrowser(Server.BrowserFolder);
             var client = new AuthClient(Server.BaseUrl, settings["ClientId"].Value, settings["Scope"].Value, "SmartWorkpapersCredential", true);
-            var login = Task.Run(() => client.SignInAsync()).GetAwaiter().GetResult();
-            if (!login.IsLoggedIn)
+            var signIn = Task.Run(() => client.SignInAsync());
+            var login = signIn.Wait(TimeSpan.FromSeconds(60)) ? signIn.Result : null;
+            if (login?.IsLoggedIn != true)
             {
-                throw new InvalidOperationException(login.LoginMessage);
+                throw new InvalidOperationException(login?.LoginMessage ?? "The sign-in did not finish.");
             }
         }
 

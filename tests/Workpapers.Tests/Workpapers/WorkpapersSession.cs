@@ -12,6 +12,7 @@ using Workpapers.Next;
 using Workpapers.Next.Common;
 using Workpapers.Next.Services;
 using Workpapers.Tests.Identity;
+using Xunit;
 using Excel = Microsoft.Office.Interop.Excel;
 
 namespace Workpapers.Tests.Workpapers
@@ -228,6 +229,7 @@ namespace Workpapers.Tests.Workpapers
         {
             var task = action();
             Pump(() => task.IsCompleted);
+            Assert.True(task.IsCompleted, "The add-in's work did not finish.");
             return task.GetAwaiter().GetResult();
         }
 
