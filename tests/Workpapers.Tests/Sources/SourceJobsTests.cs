@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using ClosedXML.Excel;
+using Newtonsoft.Json.Linq;
 using Workpapers.Next.Common;
 using Workpapers.Next.DTOs;
 using Workpapers.Next.DTOs.Enums;
@@ -14,11 +15,14 @@ using Workpapers.Next.PelvetroServices.Model;
 using Workpapers.Next.Services;
 using Workpapers.Next.Services.Connections;
 using Workpapers.Next.Utilities;
+using Workpapers.Next.Views.Cirrus;
 using Workpapers.Next.Views.FileSources;
+using Workpapers.Next.Views.Ledger;
 using Workpapers.Tests.Identity;
 using Workpapers.Tests.Pelvetro;
 using Xunit;
 using Excel = Microsoft.Office.Interop.Excel;
+using Window = System.Windows.Window;
 
 namespace Workpapers.Tests.Sources
 {
@@ -280,8 +284,18 @@ namespace Workpapers.Tests.Sources
 
             _fx.Run(async () =>
             {
-                // The dataset dialog's choice, stored as LoadCommand stores it.
-                UserActions.UpdateSoftwareDetails(workbook, new CirrusService(), true, false, null, null, current, prior);
+                // The dataset dialog: the file's datasets, this year's and last year's chosen, the
+                // period set from the dataset; its choice stored as LoadCommand stores it.
+                var details = new ConnectionSelectionDetails { ConnectionService = new CirrusService(), AccountingFile = new AccountingFileDto { FileId = fileId.ToString() } };
+                var dialog = new CirrusDataViewModel(new Window(), details, new CirrusService());
+                await dialog.LoadData();
+                dialog.Dataset = dialog.Datasets.Single(d => d.Id == current);
+                dialog.CompareDataset = dialog.Datasets.Single(d => d.Id == prior);
+                dialog.LoadCommand.Execute(null);
+                Assert.True(dialog.Window.DialogResult);
+                Assert.Equal((new DateTime(2025, 7, 1), true), (details.StartDate, details.ShowComparatives));
+                UserActions.UpdateSoftwareDetails(workbook, details.ConnectionService, details.ShowComparatives, details.ShowVariance, null, null,
+                    details.CirrusDatasetId, details.CirrusComparativeDatasetId);
                 Assert.Equal(CirrusApiTypeXero, (int)(await new CirrusService().GetSource(current.ToString())).ApiType);
                 await AddinSteps.RefreshTrialBalance(workbook, fullRefresh: true);
             });
@@ -295,27 +309,50 @@ namespace Workpapers.Tests.Sources
 
         private const int CirrusApiTypeXero = 3;
 
-        // S3: the general ledger of an account: its lines signed into debits and credits, each
-        // with its journal link, and the add-journal link of the dataset.
+        // S3: the ledger window of an account, through its view model and commands: the lines
+        // signed into debits and credits with their totals and journal links, the dataset's
+        // add-journal link, a refresh that picks up a new line, and the copy for Excel.
         [Fact]
-        public void GeneralLedger_RowsAndJournalLinks()
+        public void GeneralLedger_RowsTotalsJournalLinksRefreshAndCopy()
         {
             var fileId = Guid.NewGuid();
             var (current, prior) = (Guid.NewGuid(), Guid.NewGuid());
             _fx.WriteFile("melrivex", fileId.ToString(), CirrusFile(current, prior));
             _fx.WriteFile("class", "fund", Ledger());
-            var cirrus = OpenConnected("Active Ledger & Reporting", fileId.ToString());
+            var cirrus = OpenConnected("Active Ledger & Reporting", fileId.ToString(), home => Set(home.Workbook, "Cl_DatasetId", current.ToString()));
+            var viewModel = new LedgerViewModel(new Window(), "750", false);
+
+            _fx.Run(viewModel.Initialise);
+            Assert.Null(viewModel.ErrorMessage);
+            Assert.Equal(new decimal?[] { 400m, null }, viewModel.Ledgers.Select(r => r.Debit));
+            Assert.Equal(new decimal?[] { null, 250m }, viewModel.Ledgers.Select(r => r.Credit));
+            Assert.Equal((400m, 250m), (viewModel.TotalDebit, viewModel.TotalCredit));
+            Assert.EndsWith("&transactionId=C-2", viewModel.Ledgers.Last().JournalUrl);
+            Assert.True(viewModel.AddJournalCommand.CanExecute(null));
+            Assert.StartsWith(_fx.Server.BaseUrl + "/connections/melrivex/journal?fileId=" + fileId, viewModel.AddJournalUrl);
+
+            var file = JObject.FromObject(CirrusFile(current, prior));
+            ((JArray)file["Journals"]).Add(JObject.FromObject(new { Date = "2026-06-01", DatasetId = current, TransactionId = "C-3", AccountId = "750", Amount = 75 }));
+            _fx.WriteFile("melrivex", fileId.ToString(), file);
+            _fx.Run(() =>
+            {
+                viewModel.RefreshCommand.Execute(null);
+                return Task.CompletedTask;
+            });
+            SourcesServer.Pump(() => !viewModel.IsLoading);
+            Assert.Equal(475m, viewModel.TotalDebit);
+
+            _fx.Run(() =>
+            {
+                viewModel.ExcelCommand.Execute(null);
+                return Task.CompletedTask;
+            });
+            var copied = System.Windows.Forms.Clipboard.GetText().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+            Assert.Equal("Date\tDescription\tDebit\tCredit", copied[0]);
+            Assert.Equal(4, copied.Length);
 
             _fx.Run(async () =>
             {
-                var service = (CirrusService)ConnectionService.GetActiveConnectionService(cirrus);
-                var rows = (await service.GetLedgers(fileId.ToString(), current.ToString(), "750", null, null, false)).ToList();
-                Assert.Equal(new decimal?[] { 400m, null }, rows.Select(r => r.Debit));
-                Assert.Equal(new decimal?[] { null, 250m }, rows.Select(r => r.Credit));
-                Assert.EndsWith("&transactionId=C-2", rows[1].JournalUrl);
-                var addJournal = await service.GetAddJournalUrl(fileId.ToString(), current.ToString());
-                Assert.StartsWith(_fx.Server.BaseUrl + "/connections/melrivex/journal?fileId=" + fileId, addJournal);
-
                 // A fund's ledger opens the year with its balance brought forward.
                 var fund = await new ClassConnectionService().GetLedgers("fund", "650", new DateTime(2025, 7, 1), new DateTime(2026, 6, 30));
                 Assert.Equal(new[] { "Opening Balance 1000", " -400" }, fund.Select(r => $"{r.Description} {r.Balance}"));
