@@ -26,19 +26,7 @@ namespace Workpapers.Next.Common
                 return null;
             }
 
-            Name namedRange = GetWorkbookName(workbook, name);
-            try
-            {
-                return namedRange?.RefersToRange;
-            }
-            catch (Exception)
-            {
-                return null;
-            }
-            finally
-            {
-                ComHelper.ReleaseCom(ref namedRange, "namedRange", false);
-            }
+            return RefersTo(GetWorkbookName(workbook, name));
         }
 
         /// <summary>
@@ -53,7 +41,15 @@ namespace Workpapers.Next.Common
                 return null;
             }
 
-            Name namedRange = GetName(sheet, name);
+            return RefersTo(GetName(sheet, name));
+        }
+
+        /// <summary>
+        /// The range the name refers to, or null when it refers to nothing (#REF!); the name is
+        /// released.
+        /// </summary>
+        private static Range RefersTo(Name namedRange)
+        {
             try
             {
                 return namedRange?.RefersToRange;

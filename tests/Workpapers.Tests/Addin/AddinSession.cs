@@ -256,41 +256,41 @@ namespace Workpapers.Tests.Addin
             SynchronizationContext.SetSynchronizationContext(_previous);
             File.Delete(path);
         }
+    }
 
-        /// <summary>
-        /// Windows Forms' context, counting the async handlers running and the callbacks posted and
-        /// not yet run.
-        /// </summary>
-        private sealed class CountingContext : SynchronizationContext
+    /// <summary>
+    /// Windows Forms' context, counting the async handlers running and the callbacks posted and
+    /// not yet run.
+    /// </summary>
+    internal sealed class CountingContext : SynchronizationContext
+    {
+        private readonly WindowsFormsSynchronizationContext _messageLoop = new WindowsFormsSynchronizationContext();
+        private int _pending;
+
+        public bool Idle => Volatile.Read(ref _pending) == 0;
+
+        public override void OperationStarted() => Interlocked.Increment(ref _pending);
+
+        public override void OperationCompleted() => Interlocked.Decrement(ref _pending);
+
+        public override void Post(SendOrPostCallback d, object state)
         {
-            private readonly WindowsFormsSynchronizationContext _messageLoop = new WindowsFormsSynchronizationContext();
-            private int _pending;
-
-            public bool Idle => Volatile.Read(ref _pending) == 0;
-
-            public override void OperationStarted() => Interlocked.Increment(ref _pending);
-
-            public override void OperationCompleted() => Interlocked.Decrement(ref _pending);
-
-            public override void Post(SendOrPostCallback d, object state)
+            Interlocked.Increment(ref _pending);
+            _messageLoop.Post(s =>
             {
-                Interlocked.Increment(ref _pending);
-                _messageLoop.Post(s =>
+                try
                 {
-                    try
-                    {
-                        d(s);
-                    }
-                    finally
-                    {
-                        Interlocked.Decrement(ref _pending);
-                    }
-                }, state);
-            }
-
-            public override void Send(SendOrPostCallback d, object state) => _messageLoop.Send(d, state);
-
-            public override SynchronizationContext CreateCopy() => this;
+                    d(s);
+                }
+                finally
+                {
+                    Interlocked.Decrement(ref _pending);
+                }
+            }, state);
         }
+
+        public override void Send(SendOrPostCallback d, object state) => _messageLoop.Send(d, state);
+
+        public override SynchronizationContext CreateCopy() => this;
     }
 }

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using ClosedXML.Excel;
 using Workpapers.Next;
 using Workpapers.Next.Common;
+using Workpapers.Tests.Addin;
 using Excel = Microsoft.Office.Interop.Excel;
 
 namespace Workpapers.Tests.CellActions
@@ -134,42 +135,6 @@ namespace Workpapers.Tests.CellActions
             Excel.Quit();
             SynchronizationContext.SetSynchronizationContext(_previous);
             File.Delete(_path);
-        }
-
-        /// <summary>
-        /// Windows Forms' context, counting the async handlers running and the callbacks posted and
-        /// not yet run.
-        /// </summary>
-        private sealed class CountingContext : SynchronizationContext
-        {
-            private readonly WindowsFormsSynchronizationContext _messageLoop = new WindowsFormsSynchronizationContext();
-            private int _pending;
-
-            public bool Idle => Volatile.Read(ref _pending) == 0;
-
-            public override void OperationStarted() => Interlocked.Increment(ref _pending);
-
-            public override void OperationCompleted() => Interlocked.Decrement(ref _pending);
-
-            public override void Post(SendOrPostCallback d, object state)
-            {
-                Interlocked.Increment(ref _pending);
-                _messageLoop.Post(s =>
-                {
-                    try
-                    {
-                        d(s);
-                    }
-                    finally
-                    {
-                        Interlocked.Decrement(ref _pending);
-                    }
-                }, state);
-            }
-
-            public override void Send(SendOrPostCallback d, object state) => _messageLoop.Send(d, state);
-
-            public override SynchronizationContext CreateCopy() => this;
         }
     }
 }
