@@ -179,7 +179,7 @@ namespace Workpapers.Tests.Items
                 body.AddBlankLine();
             }
 
-            var mailto = await Opened(() => new EmailUtils().DraftEmail(_workbook.GetRangeValue("Cl_Email"), "Queries", body));
+            var mailto = await Opened(_fixture.Server.BrowserFolder, () => new EmailUtils().DraftEmail(_workbook.GetRangeValue("Cl_Email"), "Queries", body));
             Assert.Equal("mailto:client@example.com?subject=Queries&body=Cash%20%26%20bank%0AAgree%20to%20statement%0A%0A", mailto.Replace("%0D", ""));
 
             // DraftQueryCommand after its licence check: the same lines go to the clipboard, as text
@@ -327,7 +327,7 @@ namespace Workpapers.Tests.Items
         /// <summary>
         /// The URL handed to xdg-open (the system's handler for links) while the action runs.
         /// </summary>
-        private async Task<string> Opened(Action action)
+        internal static async Task<string> Opened(string browserFolder, Action action)
         {
             var folder = Path.Combine(Path.GetTempPath(), "items-open-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
@@ -343,7 +343,7 @@ namespace Workpapers.Tests.Items
             }
             finally
             {
-                DesktopAuthClientTests.UseBrowser(_fixture.Server.BrowserFolder);
+                DesktopAuthClientTests.UseBrowser(browserFolder);
                 Directory.Delete(folder, true);
             }
         }

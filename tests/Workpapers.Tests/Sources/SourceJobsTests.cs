@@ -353,6 +353,10 @@ namespace Workpapers.Tests.Sources
 
             _fx.Run(async () =>
             {
+                Assert.Equal(viewModel.AddJournalUrl, await Items.ItemJobTests.Opened(_fx.Server.BrowserFolder, () => viewModel.AddJournalCommand.Execute(null)));
+                var row = viewModel.Ledgers.First();
+                Assert.Equal(row.JournalUrl, await Items.ItemJobTests.Opened(_fx.Server.BrowserFolder, () => viewModel.EditJournalCommand.Execute(row)));
+
                 // A fund's ledger opens the year with its balance brought forward.
                 var fund = await new ClassConnectionService().GetLedgers("fund", "650", new DateTime(2025, 7, 1), new DateTime(2026, 6, 30));
                 Assert.Equal(new[] { "Opening Balance 1000", " -400" }, fund.Select(r => $"{r.Description} {r.Balance}"));

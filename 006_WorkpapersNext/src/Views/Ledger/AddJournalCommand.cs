@@ -33,10 +33,7 @@ namespace Workpapers.Next.Views.Ledger
         /// </summary>
         public override async void Execute(object parameter)
         {
-            var processInfo =
-                new ProcessStartInfo(_viewModel.AddJournalUrl);
-            
-            Process.Start(processInfo);
+            Utils.OpenInBrowser(_viewModel.AddJournalUrl);
         }
 
         public override bool CanExecute(object parameter)

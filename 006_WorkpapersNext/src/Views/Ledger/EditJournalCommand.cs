@@ -40,11 +40,8 @@ namespace Workpapers.Next.Views.Ledger
 
             var url = row.JournalUrl;
 
-            var processInfo =
-                new ProcessStartInfo(url);
-
             // Starting a URL opens it in the default browser.
-            Process.Start(processInfo);
+            Utils.OpenInBrowser(url);
         }
 
         public override bool CanExecute(object parameter)
