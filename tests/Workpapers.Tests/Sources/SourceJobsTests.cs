@@ -8,6 +8,7 @@ using ClosedXML.Excel;
 using Newtonsoft.Json.Linq;
 using Workpapers.Next.Common;
 using Workpapers.Next.DTOs;
+using Workpapers.Next.DTOs.Cirrus.SourceData;
 using Workpapers.Next.DTOs.Enums;
 using Workpapers.Next.Import;
 using Workpapers.Next.Model;
@@ -16,6 +17,7 @@ using Workpapers.Next.Services;
 using Workpapers.Next.Services.Connections;
 using Workpapers.Next.Utilities;
 using Workpapers.Next.Views.Cirrus;
+using Workpapers.Next.Views.Cirrus.Refresh;
 using Workpapers.Next.Views.FileSources;
 using Workpapers.Next.Views.Ledger;
 using Workpapers.Tests.Identity;
@@ -296,8 +298,16 @@ namespace Workpapers.Tests.Sources
                 Assert.Equal((new DateTime(2025, 7, 1), true), (details.StartDate, details.ShowComparatives));
                 UserActions.UpdateSoftwareDetails(workbook, details.ConnectionService, details.ShowComparatives, details.ShowVariance, null, null,
                     details.CirrusDatasetId, details.CirrusComparativeDatasetId);
-                Assert.Equal(CirrusApiTypeXero, (int)(await new CirrusService().GetSource(current.ToString())).ApiType);
-                await AddinSteps.RefreshTrialBalance(workbook, fullRefresh: true);
+                var source = await new CirrusService().GetSource(current.ToString());
+                Assert.Equal(CirrusApiTypeXero, (int)source.ApiType);
+                // The refresh dialog offers Active Ledger's own figures or the source's; the
+                // source's is a full refresh.
+                var refresh = new CirrusRefreshViewModel(new Window(), source.ApiType);
+                Assert.Equal(new[] { CirrusApiType.ActiveLedger, source.ApiType }, refresh.Connections.Select(c => c.ApiType).ToArray());
+                refresh.Connection = refresh.Connections.Last();
+                refresh.OkCommand.Execute(null);
+                Assert.True(refresh.Window.DialogResult);
+                await AddinSteps.RefreshTrialBalance(workbook, fullRefresh: refresh.Connection.ApiType != CirrusApiType.ActiveLedger);
             });
 
             Assert.Equal(new[] { "100 Sales -400 -900", "650 Cash at Bank 250 900", "750 Trade Debtors 150 0" },
