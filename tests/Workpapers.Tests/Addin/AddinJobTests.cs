@@ -150,7 +150,7 @@ namespace Workpapers.Tests.Addin
                 Assert.Equal("Not logged in", UsernameLabel(session));
 
                 session.Click("Login");
-                session.Wait(Task.Run(() => SpinWait.SpinUntil(() => session.MessageBoxes.Count > 0, 30000)));
+                session.WaitForMessageBox();
                 Assert.Equal(new[] { NotLicensed }, session.MessageBoxes);
                 Assert.Equal("User not licensed", UsernameLabel(session));
                 Assert.True(new Credential { Target = "SmartWorkpapersCredential" }.Exists());
@@ -199,7 +199,7 @@ namespace Workpapers.Tests.Addin
             using (var session = new AddinSession(AddinSession.CreateWorkpaper(id)))
             {
                 session.Click("Ready For Review");
-                session.Wait(Task.Run(() => SpinWait.SpinUntil(() => session.MessageBoxes.Count > 0, 30000)));
+                session.WaitForMessageBox();
                 Assert.Equal(new[] { NotLicensed }, session.MessageBoxes);
                 Assert.Null(JObject.Parse(File.ReadAllText(stored))["Status"]);
 
@@ -364,7 +364,7 @@ namespace Workpapers.Tests.Addin
                 session.Select("Index!A2");
                 session.Excel.InputBoxAnswers.Enqueue("Cash");
                 session.Click(button);
-                session.Wait(Task.Run(() => SpinWait.SpinUntil(() => session.MessageBoxes.Count > 0, 30000)));
+                session.WaitForMessageBox();
 
                 Assert.Equal(new[] { NotLicensed }, session.MessageBoxes);
                 Assert.Equal(names, session.Workbook.Names.Count);

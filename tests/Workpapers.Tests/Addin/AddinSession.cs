@@ -177,17 +177,10 @@ namespace Workpapers.Tests.Addin
         /// Runs the message loop until the add-in's async handlers have finished and nothing they
         /// posted is left.
         /// </summary>
-        public void Settle()
-        {
-            var clock = Stopwatch.StartNew();
-            var quiet = 0;
-            while (quiet < 5 && clock.Elapsed < TimeSpan.FromSeconds(60))
-            {
-                Application.DoEvents();
-                quiet = _context.Idle ? quiet + 1 : 0;
-                Thread.Sleep(20);
-            }
-        }
+        public void Settle() => _context.Settle(60);
+
+        /// <summary>Waits for the first message box the add-in shows.</summary>
+        public void WaitForMessageBox() => Wait(Task.Run(() => SpinWait.SpinUntil(() => MessageBoxes.Count > 0, 30000)));
 
         /// <summary>
         /// A workpaper: Home (Cl_Name, the software login), Index (its header row and rows of
@@ -292,5 +285,34 @@ namespace Workpapers.Tests.Addin
         public override void Send(SendOrPostCallback d, object state) => _messageLoop.Send(d, state);
 
         public override SynchronizationContext CreateCopy() => this;
+
+        /// <summary>
+        /// Runs the message loop until the add-in's async handlers have finished and nothing they
+        /// posted is left.
+        /// </summary>
+        public void Settle(int seconds)
+        {
+            var clock = Stopwatch.StartNew();
+            var quiet = 0;
+            while (quiet < 5 && clock.Elapsed < TimeSpan.FromSeconds(seconds))
+            {
+                Application.DoEvents();
+                quiet = Idle ? quiet + 1 : 0;
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>
+        /// Runs the posted continuations of the add-in's async handlers until the condition holds.
+        /// </summary>
+        public static void Pump(Func<bool> done, int seconds)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!done() && clock.Elapsed < TimeSpan.FromSeconds(seconds))
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
     }
 }

@@ -39,7 +39,7 @@ namespace Workpapers.Tests.Addin
                 module.OnStartupComplete();
 
                 var workbook = excel.Workbooks.Open(path);
-                Pump(() => AppState.NamedRanges.ContainsKey(workbook.Name));
+                CountingContext.Pump(() => AppState.NamedRanges.ContainsKey(workbook.Name), 30);
 
                 Assert.Empty(errors);
                 Assert.Equal(workbook.Name, AppState.WorkbookConfig.WorkbookName);
@@ -52,20 +52,6 @@ namespace Workpapers.Tests.Addin
                 excel.Quit();
                 SynchronizationContext.SetSynchronizationContext(previous);
                 File.Delete(path);
-            }
-        }
-
-        /// <summary>
-        /// Runs the posted continuations of the add-in's async handlers until the condition holds.
-        /// </summary>
-        private static void Pump(Func<bool> done)
-        {
-            var until = System.Diagnostics.Stopwatch.StartNew();
-            var untilLimit = TimeSpan.FromSeconds(30);
-            while (!done() && until.Elapsed < untilLimit)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
             }
         }
 

@@ -249,7 +249,6 @@ namespace Workpapers.Tests.CellActions
                     }
 
                     var until = System.Diagnostics.Stopwatch.StartNew();
-
                     var untilLimit = TimeSpan.FromSeconds(20);
                     while (!File.Exists(opened) && until.Elapsed < untilLimit)
                     {

@@ -117,18 +117,7 @@ namespace Workpapers.Tests.CellActions
         /// Runs the message loop until the add-in's async handlers have finished and nothing they
         /// posted is left.
         /// </summary>
-        public void Settle()
-        {
-            var until = System.Diagnostics.Stopwatch.StartNew();
-            var untilLimit = TimeSpan.FromSeconds(30);
-            var quiet = 0;
-            while (quiet < 5 && until.Elapsed < untilLimit)
-            {
-                Application.DoEvents();
-                quiet = _context.Idle ? quiet + 1 : 0;
-                Thread.Sleep(20);
-            }
-        }
+        public void Settle() => _context.Settle(30);
 
         public void Dispose()
         {

@@ -13,6 +13,7 @@ using Newtonsoft.Json;
 using Workpapers.Next;
 using Workpapers.Next.Common;
 using Workpapers.Next.Services;
+using Workpapers.Tests.Addin;
 using Workpapers.Tests.Identity;
 using Xunit;
 using Excel = Microsoft.Office.Interop.Excel;
@@ -94,16 +95,7 @@ namespace Workpapers.Tests.Sources
             }
         }
 
-        public static void Pump(Func<bool> done, int seconds = 60)
-        {
-            var until = System.Diagnostics.Stopwatch.StartNew();
-            var untilLimit = TimeSpan.FromSeconds(seconds);
-            while (!done() && until.Elapsed < untilLimit)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-        }
+        public static void Pump(Func<bool> done, int seconds = 60) => CountingContext.Pump(done, seconds);
 
         /// <summary>
         /// A workpaper of the product given (its BF_DocumentType) with the client and connection

@@ -11,6 +11,7 @@ using IxsaLia.Identity.DesktopClient;
 using Workpapers.Next;
 using Workpapers.Next.Common;
 using Workpapers.Next.Services;
+using Workpapers.Tests.Addin;
 using Workpapers.Tests.Identity;
 using Xunit;
 using Excel = Microsoft.Office.Interop.Excel;
@@ -211,16 +212,7 @@ namespace Workpapers.Tests.Workpapers
         /// <summary>
         /// Runs the posted continuations of the add-in's async handlers until the condition holds.
         /// </summary>
-        public static void Pump(Func<bool> done)
-        {
-            var until = System.Diagnostics.Stopwatch.StartNew();
-            var untilLimit = TimeSpan.FromSeconds(30);
-            while (!done() && until.Elapsed < untilLimit)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-        }
+        public static void Pump(Func<bool> done) => CountingContext.Pump(done, 30);
 
         /// <summary>
         /// Waits for a task of the add-in while its posted continuations run.
