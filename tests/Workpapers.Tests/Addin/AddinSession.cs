@@ -81,7 +81,7 @@ namespace Workpapers.Tests.Addin
         public AddinSession(string path, params string[] addIns)
         {
             SynchronizationContext.SetSynchronizationContext(_context);
-            _messageBoxes.Tick += (s, e) => AnswerMessageBoxes();
+            _messageBoxes.Tick += (s, e) => AnswerMessageBoxes(MessageBoxes, Answers);
             _messageBoxes.Start();
             Excel = new Excel.Application();
             foreach (var addIn in addIns)
@@ -230,13 +230,16 @@ namespace Workpapers.Tests.Addin
             sheet.Workbook.DefinedNames.Add(name, sheet.Name + "!$B$" + row);
         }
 
-        /// <summary>Under Mono a message box is a form, with its text in msgbox_text.</summary>
-        private void AnswerMessageBoxes()
+        /// <summary>
+        /// Answers the open message boxes (Cancel unless an answer is queued) and keeps their texts
+        /// when a list is given. Under Mono a message box is a form, with its text in msgbox_text.
+        /// </summary>
+        internal static void AnswerMessageBoxes(List<string> texts, Queue<DialogResult> answers = null)
         {
             foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.GetType().Name == "MessageBoxForm").ToList())
             {
-                MessageBoxes.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
-                form.DialogResult = Answers.Count > 0 ? Answers.Dequeue() : DialogResult.Cancel;
+                texts?.Add((string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form));
+                form.DialogResult = answers?.Count > 0 ? answers.Dequeue() : DialogResult.Cancel;
             }
         }
 

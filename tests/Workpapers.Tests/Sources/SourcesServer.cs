@@ -169,10 +169,7 @@ namespace Workpapers.Tests.Sources
         /// </summary>
         private void CloseMessageBoxes()
         {
-            foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.GetType().Name == "MessageBoxForm").ToList())
-            {
-                form.DialogResult = DialogResult.Cancel;
-            }
+            AddinSession.AnswerMessageBoxes(null);
 
             // The sign-in the licence check asks for again (e.g. when the period changes) is
             // cancelled: the licence is refused whatever the answer.

@@ -63,14 +63,7 @@ namespace Workpapers.Tests.Workpapers
             _previous = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             // Message boxes are answered Cancel, as the Excel host does, and kept.
-            _messageBoxes.Tick += (s, e) =>
-            {
-                foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.GetType().Name == "MessageBoxForm").ToList())
-                {
-                    MessageBoxes.Add(Convert.ToString(form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form)));
-                    form.DialogResult = DialogResult.Cancel;
-                }
-            };
+            _messageBoxes.Tick += (s, e) => AddinSession.AnswerMessageBoxes(MessageBoxes);
             _messageBoxes.Start();
             Excel = new Excel.Application();
             Module = new AddinModule();
@@ -102,9 +95,7 @@ namespace Workpapers.Tests.Workpapers
             var name = Workbook.Name;
             Pump(() => AppState.NamedRanges.ContainsKey(name) && AppState.WorkbookConfig.WorkbookName == name);
             // The rest of the first-load steps (going to Home among them) are let finish.
-            var settled = System.Diagnostics.Stopwatch.StartNew();
-            var settledLimit = TimeSpan.FromSeconds(1);
-            Pump(() => settled.Elapsed > settledLimit);
+            CountingContext.Pump(() => false, 1);
             Workbook.Activate();
             return Workbook;
         }
