@@ -64,10 +64,5 @@ namespace Keen.Core
 
             return Task.FromResult(0);
         }
-
-        public void AddEvent(string collection, object eventInfo)
-        {
-            AddEventAsync(collection, eventInfo).Wait();
-        }
     }
 }

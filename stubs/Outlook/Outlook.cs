@@ -54,8 +54,6 @@ namespace Microsoft.Office.Interop.Outlook
 
         public string HTMLBody { get; set; } = "";
 
-        public bool Saved { get; private set; }
-
         public static string DraftsFolder =>
             Environment.GetEnvironmentVariable("OUTLOOK_STANDIN_DRAFTS")
             ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "OutlookStandIn", "Drafts");
@@ -70,7 +68,6 @@ namespace Microsoft.Office.Interop.Outlook
             }
 
             File.WriteAllText(_path, "<!-- To: " + To + " -->\n<!-- Subject: " + Subject + " -->\n" + HTMLBody);
-            Saved = true;
         }
 
         /// <summary>Outlook shows the draft for editing; here the draft is kept up to date on disk instead.</summary>

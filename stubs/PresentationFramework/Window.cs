@@ -19,28 +19,17 @@ namespace System.Windows
 
     public enum MessageBoxButton
     {
-        OK = 0,
-        OKCancel = 1,
-        YesNoCancel = 3,
-        YesNo = 4
+        OK = 0
     }
 
     public enum MessageBoxImage
     {
         None = 0,
-        Error = 16,
-        Question = 32,
-        Warning = 48,
-        Information = 64
+        Error = 16
     }
 
     public enum MessageBoxResult
     {
-        None = 0,
-        OK = 1,
-        Cancel = 2,
-        Yes = 6,
-        No = 7
     }
 
     public static class MessageBox

@@ -2,8 +2,6 @@
 // network; each report (time, API key, exception type, message and stack, inner exceptions) is
 // appended to %LOCALAPPDATA%/RaygunStandIn/crashes.log, or the file named by RAYGUN_STANDIN_FILE.
 using System;
-using System.Collections;
-using System.Collections.Generic;
 using System.IO;
 using System.Text;
 
@@ -19,20 +17,11 @@ namespace Mindscape.Raygun4Net
             _apiKey = apiKey;
         }
 
-        public RaygunClient() : this(null)
-        {
-        }
-
         public static string ReportsFile =>
             Environment.GetEnvironmentVariable("RAYGUN_STANDIN_FILE")
             ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "RaygunStandIn", "crashes.log");
 
         public void Send(Exception exception)
-        {
-            Send(exception, null, null);
-        }
-
-        public void Send(Exception exception, IList<string> tags, IDictionary userCustomData)
         {
             if (exception == null)
             {
@@ -41,30 +30,12 @@ namespace Mindscape.Raygun4Net
 
             var report = new StringBuilder();
             report.AppendLine("--- " + DateTime.UtcNow.ToString("o") + " apiKey=" + _apiKey);
-            if (tags != null && tags.Count > 0)
-            {
-                report.AppendLine("tags: " + string.Join(", ", tags));
-            }
-
-            if (userCustomData != null)
-            {
-                foreach (DictionaryEntry entry in userCustomData)
-                {
-                    report.AppendLine("data: " + entry.Key + " = " + entry.Value);
-                }
-            }
-
             report.AppendLine(exception.ToString());
             lock (FileLock)
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(ReportsFile));
                 File.AppendAllText(ReportsFile, report.ToString());
             }
-        }
-
-        public void SendInBackground(Exception exception)
-        {
-            Send(exception);
         }
     }
 }

@@ -192,36 +192,47 @@ public static class Connections
 
     /// <summary>
     /// Debtors (sign 1) or creditors (sign -1) per contact at the date, each line aged into its
-    /// 30/60/90/90+ day band as the model's AddMoney does.
+    /// 30/60/90/90+ day band as the model's AddMoney does; the prior year's figures are those as
+    /// at the same date a year earlier.
     /// </summary>
     private static object Balances(Ledger ledger, string control, int sign, string? datasetId, DateTime date)
     {
+        var prior = date.AddYears(-1);
         var balances = ledger.Control(control, DateTime.MinValue, date, datasetId)
             .GroupBy(l => l.Contact ?? string.Empty)
             .Select(g =>
             {
-                var bands = new decimal[4];
-                foreach (var line in g)
-                {
-                    var age = (date - line.Date).Days;
-                    bands[age <= 30 ? 0 : age <= 60 ? 1 : age <= 90 ? 2 : 3] += sign * line.Amount;
-                }
-
+                var bands = Bands(g, sign, date);
+                var priorBands = Bands(g.Where(l => l.Date <= prior), sign, prior);
+                decimal Gst(DateTime at) => -sign * ledger.Of(datasetId).Where(l => l.Contact == g.Key && l.Date <= at).Sum(l => l.Gst);
                 return new
                 {
                     Detail = g.Key,
-                    Balance = Money(bands.Sum()),
-                    GST = Money(-sign * ledger.Lines.Where(l => l.Contact == g.Key && l.Date <= date).Sum(l => l.Gst)),
+                    Balance = new MoneyValue(bands.Sum(), priorBands.Sum()),
+                    GST = new MoneyValue(Gst(date), Gst(prior)),
                     Reference = g.Select(l => l.Reference).LastOrDefault(r => r != null),
-                    Band30Days = Money(bands[0]),
-                    Band60Days = Money(bands[1]),
-                    Band90Days = Money(bands[2]),
-                    Band90PlusDays = Money(bands[3])
+                    Band30Days = new MoneyValue(bands[0], priorBands[0]),
+                    Band60Days = new MoneyValue(bands[1], priorBands[1]),
+                    Band90Days = new MoneyValue(bands[2], priorBands[2]),
+                    Band90PlusDays = new MoneyValue(bands[3], priorBands[3])
                 };
             })
             .Where(b => b.Balance.Value != 0)
             .ToList();
-        return new { Total = Money(balances.Sum(b => b.Balance.Value)), Balances = balances };
+        var priorTotal = sign * ledger.Control(control, DateTime.MinValue, prior, datasetId).Sum(l => l.Amount);
+        return new { Total = new MoneyValue(balances.Sum(b => b.Balance.Value), priorTotal), Balances = balances };
+    }
+
+    private static decimal[] Bands(IEnumerable<Line> lines, int sign, DateTime date)
+    {
+        var bands = new decimal[4];
+        foreach (var line in lines)
+        {
+            var age = (date - line.Date).Days;
+            bands[age <= 30 ? 0 : age <= 60 ? 1 : age <= 90 ? 2 : 3] += sign * line.Amount;
+        }
+
+        return bands;
     }
 
     private static IEnumerable<(DateTime Start, DateTime End)> Months(DateTime start, DateTime end)
@@ -335,8 +346,6 @@ public static class Connections
     }
 
     private record MoneyValue(decimal Value, decimal PriorYearValue);
-
-    private static MoneyValue Money(decimal value) => new(value, 0m);
 
     private static JsonObject MoneyNode(decimal value, decimal prior) => new() { ["Value"] = value, ["PriorYearValue"] = prior };
 }

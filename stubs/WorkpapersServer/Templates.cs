@@ -3,7 +3,6 @@
 // plus ProductNumber and File), templates/<File> holds each workbook and
 // templates/archived-mappings.json the replacements of archived templates.
 using System.Text.Json.Nodes;
-using ClosedXML.Excel;
 
 namespace WorkpapersServer;
 
@@ -43,8 +42,7 @@ public static class Templates
             return Store.Json(mapped);
         });
 
-        // The template's workbook from the data folder; a template without one gets a blank
-        // workbook with a sheet named after it.
+        // The template's workbook from the data folder.
         app.MapGet("/files/templates/{id:guid}.xlsx", (Guid id) =>
         {
             var template = Catalogue(store).FirstOrDefault(t => Store.GuidOf(t, "Id") == id);
@@ -54,18 +52,7 @@ public static class Templates
             }
 
             var path = store.PathOf("templates/" + (Store.Str(template, "File") ?? id + ".xlsx"));
-            const string type = "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet";
-            if (File.Exists(path))
-            {
-                return Results.File(path, type);
-            }
-
-            using var workbook = new XLWorkbook();
-            var name = Store.Str(template, "ShortName") ?? Store.Str(template, "Reference") ?? "Sheet1";
-            workbook.Worksheets.Add(name.Length > 31 ? name.Substring(0, 31) : name);
-            var stream = new MemoryStream();
-            workbook.SaveAs(stream);
-            return Results.File(stream.ToArray(), type);
+            return File.Exists(path) ? Results.File(path, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet") : Results.NotFound();
         });
     }
 

@@ -28,10 +28,9 @@ namespace Workpapers.Next.Services
         public string LoginMessage { get; private set; }
         public string UserDisplay { get; private set; }
         /// <summary>
-        /// Prefills the login forms: what the signed-in user is shown as (the name, else the
-        /// email); null when nobody is signed in.
+        /// Prefills the login forms: the email of the user who last signed in, kept after logout.
         /// </summary>
-        public string LastLoggedInEmail => this.LoggedIn ? this.UserDisplay : null;
+        public string LastLoggedInEmail { get; private set; }
         public Guid? UserId { get; private set; }
         public string Firm { get; private set; }
         public Guid? FirmId { get; private set; }
@@ -329,6 +328,7 @@ namespace Workpapers.Next.Services
             LicensingPackage licensingPackage = await this.GetLicensePackageInfo();
             if (licensingPackage != null)
             {
+                this.LastLoggedInEmail = licensingPackage.User?.Email;
                 LogBootstrapper.Bootstrap(licensingPackage.Firm?.Id, licensingPackage.User?.Id);
                 logger.Information("Licensing package received {@LicensingPackage}", licensingPackage);
             }

@@ -4,7 +4,7 @@ namespace Workpapers.Next.Core.Base
 {
     /// <summary>
     /// Base of every entity the repositories hold: an Id of a value type and the domain events
-    /// raised on it, kept until they are dispatched.
+    /// raised on it.
     /// </summary>
     public abstract class Entity<TId> : IEntity<TId> where TId : struct
     {

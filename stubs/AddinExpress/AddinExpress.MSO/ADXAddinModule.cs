@@ -100,14 +100,6 @@ namespace AddinExpress.MSO
             }
         }
 
-        public static bool IsRegistered(Type t)
-        {
-            lock (RegisteredTypes)
-            {
-                return RegisteredTypes.Contains(t);
-            }
-        }
-
         /// <summary>
         /// The host loads the add-in: the application is connected and AddinInitialize raised.
         /// </summary>
@@ -142,7 +134,7 @@ namespace AddinExpress.MSO
         /// </summary>
         public void SendMessage(int message, IntPtr wParam, IntPtr lParam)
         {
-            _messages.Enqueue(new ADXSendMessageEventArgs(message, wParam, lParam));
+            _messages.Enqueue(new ADXSendMessageEventArgs(message));
 
             if (_dispatchDepth == 0)
             {

@@ -9,10 +9,7 @@ namespace AddinExpress.MSO
     {
         protected ADXExcelWorksheetEvents(ADXAddinModule module)
         {
-            Module = module;
         }
-
-        public ADXAddinModule Module { get; }
 
         public virtual void ProcessActivate()
         {

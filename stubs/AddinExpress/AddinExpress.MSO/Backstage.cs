@@ -76,9 +76,9 @@ namespace AddinExpress.MSO
 
         public event ADXRibbonOnClick_EventHandler OnClick;
 
-        public void RaiseClick(object context = null)
+        public void RaiseClick()
         {
-            ADXAddinModule.DispatchCurrent(() => OnClick?.Invoke(this, new RibbonControl(Id, context)));
+            ADXAddinModule.DispatchCurrent(() => OnClick?.Invoke(this, new RibbonControl(Id)));
         }
     }
 
@@ -112,10 +112,10 @@ namespace AddinExpress.MSO
         /// <summary>
         /// The user chooses the item at the given index; OnChange gets that item's id.
         /// </summary>
-        public void RaiseChange(int selectedItemIndex, object context = null)
+        public void RaiseChange(int selectedItemIndex)
         {
             SelectedItemIndex = selectedItemIndex;
-            ADXAddinModule.DispatchCurrent(() => OnChange?.Invoke(this, new RibbonControl(Id, context), Items[selectedItemIndex].Id));
+            ADXAddinModule.DispatchCurrent(() => OnChange?.Invoke(this, new RibbonControl(Id), Items[selectedItemIndex].Id));
         }
     }
 }

@@ -44,25 +44,16 @@ namespace AddinExpress.MSO
     public interface IRibbonControl
     {
         string Id { get; }
-
-        object Context { get; }
-
-        string Tag { get; }
     }
 
     internal class RibbonControl : IRibbonControl
     {
-        public RibbonControl(string id, object context)
+        public RibbonControl(string id)
         {
             Id = id;
-            Context = context;
         }
 
         public string Id { get; }
-
-        public object Context { get; }
-
-        public string Tag => string.Empty;
     }
 
     public class ADXErrorEventArgs : EventArgs
@@ -79,18 +70,12 @@ namespace AddinExpress.MSO
 
     public class ADXSendMessageEventArgs : EventArgs
     {
-        public ADXSendMessageEventArgs(int message, IntPtr wParam, IntPtr lParam)
+        public ADXSendMessageEventArgs(int message)
         {
             Message = message;
-            WParam = wParam;
-            LParam = lParam;
         }
 
         public int Message { get; }
-
-        public IntPtr WParam { get; }
-
-        public IntPtr LParam { get; }
     }
 
     public class ADXCancelEventArgs : EventArgs

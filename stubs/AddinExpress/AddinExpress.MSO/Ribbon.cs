@@ -114,17 +114,16 @@ namespace AddinExpress.MSO
         public event ADXRibbonOnAction_EventHandler OnClick;
 
         /// <summary>
-        /// The user clicks the button. Context is what the ribbon passes as the control's context
-        /// (the window it was clicked in).
+        /// The user clicks the button.
         /// </summary>
-        public void RaiseClick(object context = null)
+        public void RaiseClick()
         {
             if (ToggleButton)
             {
                 Pressed = !Pressed;
             }
 
-            ADXAddinModule.DispatchCurrent(() => OnClick?.Invoke(this, new RibbonControl(Id, context), ToggleButton && Pressed));
+            ADXAddinModule.DispatchCurrent(() => OnClick?.Invoke(this, new RibbonControl(Id), ToggleButton && Pressed));
         }
     }
 }

@@ -140,7 +140,7 @@ namespace Workpapers.Tests.Addin
         }
 
         // A3: Login signs in through the browser and the licence server refuses; Logout ends the
-        // session and forgets the user.
+        // session and forgets the user, keeping the email that prefills the next login form.
         [Fact]
         public void Backstage_login_ends_unlicensed_then_logout()
         {
@@ -154,9 +154,11 @@ namespace Workpapers.Tests.Addin
                 Assert.Equal(new[] { NotLicensed }, session.MessageBoxes);
                 Assert.Equal("User not licensed", UsernameLabel(session));
                 Assert.True(new Credential { Target = "SmartWorkpapersCredential" }.Exists());
+                Assert.Equal("sam@example.com", AppState.LicensingService.LastLoggedInEmail);
 
                 Assert.Null(session.Wait(AppState.LicensingService.Logout()));
                 Assert.False(new Credential { Target = "SmartWorkpapersCredential" }.Exists());
+                Assert.Equal("sam@example.com", AppState.LicensingService.LastLoggedInEmail);
                 session.ShowBackstage();
                 Assert.Equal("Not logged in", UsernameLabel(session));
             }

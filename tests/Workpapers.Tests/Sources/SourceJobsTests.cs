@@ -377,9 +377,14 @@ namespace Workpapers.Tests.Sources
         [Fact]
         public void ImportCommands_WriteDebtorsCreditorsBasWagesAndRental()
         {
-            _fx.WriteFile("xero", "hst", Ledger());
+            // Alpha owed 700 at the prior year end and paid it during the year.
+            var ledger = JObject.FromObject(Ledger());
+            ((JArray)ledger["Journals"]).Add(JObject.FromObject(new { Date = "2025-05-01", AccountId = "750", Amount = 700, Contact = "Alpha Pty Ltd" }));
+            ((JArray)ledger["Journals"]).Add(JObject.FromObject(new { Date = "2025-09-01", AccountId = "750", Amount = -700, Contact = "Alpha Pty Ltd" }));
+            _fx.WriteFile("xero", "hst", ledger);
             var xero = OpenConnected("Xero", "hst");
             var sheet = AddSheet(xero, "Debtors", "Total", "B1", "Balances_Detail", "A3:A6", "Balances_Balance", "B3:B6", "Balances_Band90PlusDays", "C3:C6",
+                "Total_PriorYearValue", "D1", "Balances_Band60Days_PriorYearValue", "D3:D6",
                 "LabelG1_9", "F1", "LabelW1_10", "F2", "LabelW5_10", "F3", "Gross_10", "G1", "Tax_10", "G2");
             ((Excel.Range)sheet.Cells[6, 1]).Value2 = "left from before";
             RunCommands(xero, sheet, "ImportDebtors", "ImportBAS", "ImportWages");
@@ -390,6 +395,7 @@ namespace Workpapers.Tests.Sources
             Assert.Equal(new object[] { "Alpha Pty Ltd", "Beta Pty Ltd", null, null }, Enumerable.Range(3, 4).Select(r => Cell(sheet, r, 1)));
             Assert.Equal(new object[] { 1100d, 220d }, Enumerable.Range(3, 2).Select(r => Cell(sheet, r, 2)));
             Assert.Equal(new object[] { 1100d, 0d }, Enumerable.Range(3, 2).Select(r => Cell(sheet, r, 3) ?? 0d));
+            Assert.Equal(new object[] { 700d, 700d, 0d }, new[] { 1, 3, 4 }.Select(r => Cell(sheet, r, 4) ?? 0d));
             Assert.Equal(new object[] { 1100d, 500d, 100d }, Enumerable.Range(1, 3).Select(r => Cell(sheet, r, 6)));
             Assert.Equal(new object[] { 500d, 100d }, Enumerable.Range(1, 2).Select(r => Cell(sheet, r, 7)));
             Assert.Equal(new object[] { 300d, "Landlord Co", 300d }, new[] { Cell(creditors, 1, 2), Cell(creditors, 3, 1), Cell(creditors, 3, 2) });

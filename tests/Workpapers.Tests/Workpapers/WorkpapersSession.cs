@@ -125,23 +125,24 @@ namespace Workpapers.Tests.Workpapers
         }
 
         /// <summary>
-        /// Writes the server's catalogue: Bank Reconciliation (section A, with a workbook of its
-        /// own) and Debtors (section B, a blank workbook the server makes).
+        /// Writes the server's catalogue and its workbooks: Bank Reconciliation (section A) and
+        /// Debtors (section B).
         /// </summary>
         public void WriteCloudCatalogue(string bankCommands = "LinkWorksheetTitle", int debtorsRollOver = 1)
         {
             var templates = Path.Combine(Server.DataFolder, "templates");
             Directory.CreateDirectory(templates);
             CreateTemplate(Path.Combine(templates, "bank.xlsx"), "Bank Rec");
+            CreateTemplate(Path.Combine(templates, "debtors.xlsx"), "Debtors");
             File.WriteAllText(Path.Combine(templates, "catalogue.json"), "[" +
                 Template(BankId, "Bank Reconciliation", "Bank Rec", "A", bankCommands, "bank.xlsx", 2) + "," +
-                Template(DebtorsId, "Trade Debtors", "Debtors", "B", "", null, debtorsRollOver) + "]");
+                Template(DebtorsId, "Trade Debtors", "Debtors", "B", "", "debtors.xlsx", debtorsRollOver) + "]");
         }
 
         private static string Template(Guid id, string title, string shortName, string section, string commands, string file, int rollOver) =>
             $"{{\"Id\":\"{id}\",\"Title\":\"{title}\",\"Name\":\"{title}\",\"ShortName\":\"{shortName}\",\"Reference\":\"{section}1\",\"ProductNumber\":{ProductNumber}," +
             $"\"Section\":{{\"Id\":\"{Guid.NewGuid()}\",\"Name\":\"{section}\",\"Reference\":\"{section}\"}},\"Commands\":\"{commands}\"," +
-            $"\"RollOverOption\":{rollOver},\"AllowAiAutoInsertSuggestion\":true,\"IsActive\":true" + (file == null ? "" : $",\"File\":\"{file}\"") + "}";
+            $"\"RollOverOption\":{rollOver},\"AllowAiAutoInsertSuggestion\":true,\"IsActive\":true,\"File\":\"{file}\"}}";
 
         /// <summary>
         /// A template workbook: one sheet holding a Tm_Status and a Tm_WorksheetTitle cell.
