@@ -37,9 +37,6 @@ namespace Microsoft.Office.Interop.Excel
         /// </summary>
         public Queue<object> DialogAnswers { get; } = new Queue<object>();
 
-        /// <summary>The prompts InputBox was shown with, for the host to inspect.</summary>
-        public List<string> InputBoxPrompts { get; } = new List<string>();
-
         public Workbooks Workbooks { get; }
 
         /// <summary>The range last copied with Copy(), which PasteSpecial and Insert paste; Excel's marching ants.</summary>
@@ -89,22 +86,15 @@ namespace Microsoft.Office.Interop.Excel
             set => _statusBar = value is bool b && !b ? (object)false : value?.ToString() ?? (object)false;
         }
 
-        public event AppEvents_NewWorkbookEventHandler NewWorkbook;
         public event AppEvents_WorkbookOpenEventHandler WorkbookOpen;
         public event AppEvents_WorkbookActivateEventHandler WorkbookActivate;
-        public event AppEvents_WorkbookDeactivateEventHandler WorkbookDeactivate;
         public event AppEvents_WorkbookBeforeCloseEventHandler WorkbookBeforeClose;
-        public event AppEvents_WorkbookBeforeSaveEventHandler WorkbookBeforeSave;
-        public event AppEvents_WorkbookAfterSaveEventHandler WorkbookAfterSave;
         public event AppEvents_SheetActivateEventHandler SheetActivate;
-        public event AppEvents_SheetDeactivateEventHandler SheetDeactivate;
         public event AppEvents_SheetChangeEventHandler SheetChange;
         public event AppEvents_SheetSelectionChangeEventHandler SheetSelectionChange;
         public event AppEvents_SheetBeforeDoubleClickEventHandler SheetBeforeDoubleClick;
         public event AppEvents_SheetFollowHyperlinkEventHandler SheetFollowHyperlink;
-        public event AppEvents_SheetCalculateEventHandler SheetCalculate;
         public event AppEvents_WindowActivateEventHandler WindowActivate;
-        public event AppEvents_WindowDeactivateEventHandler WindowDeactivate;
         public event AppEvents_AfterCalculateEventHandler AfterCalculate;
 
         /// <summary>Recalculates every formula of every open workbook (ClosedXML evaluates them).</summary>
@@ -146,7 +136,6 @@ namespace Microsoft.Office.Interop.Excel
         public object InputBox(string Prompt, object Title = null, object Default = null, object Left = null, object Top = null,
             object HelpFile = null, object HelpContextID = null, object Type = null)
         {
-            InputBoxPrompts.Add(Prompt);
             if (InputBoxAnswers.Count == 0)
             {
                 return false;
@@ -161,12 +150,11 @@ namespace Microsoft.Office.Interop.Excel
             return answer ?? false;
         }
 
-        /// <summary>Double-clicks the active cell, as the user would: raises BeforeDoubleClick on the sheet and the application.</summary>
+        /// <summary>Double-clicks the active cell, as the user would: raises SheetBeforeDoubleClick on the application.</summary>
         public void DoubleClick()
         {
             var cell = ActiveCell ?? throw new COMException("There is no active cell.");
             var cancel = false;
-            cell.Worksheet.RaiseBeforeDoubleClick(cell, ref cancel);
             if (EnableEvents)
             {
                 SheetBeforeDoubleClick?.Invoke(cell.Worksheet, cell, ref cancel);
@@ -219,17 +207,10 @@ namespace Microsoft.Office.Interop.Excel
                 return;
             }
 
-            var previous = _activeWorkbook;
             _activeWorkbook = workbook;
             if (!EnableEvents)
             {
                 return;
-            }
-
-            if (previous != null && OpenWorkbooks.Contains(previous))
-            {
-                WindowDeactivate?.Invoke(previous, previous.Windows[1]);
-                WorkbookDeactivate?.Invoke(previous);
             }
 
             if (workbook != null)
@@ -244,16 +225,9 @@ namespace Microsoft.Office.Interop.Excel
             OpenWorkbooks.Add(workbook);
             var previous = _activeWorkbook;
             _activeWorkbook = workbook;
-            if (EnableEvents)
+            if (EnableEvents && !isNew)
             {
-                if (isNew)
-                {
-                    NewWorkbook?.Invoke(workbook);
-                }
-                else
-                {
-                    WorkbookOpen?.Invoke(workbook);
-                }
+                WorkbookOpen?.Invoke(workbook);
             }
 
             _activeWorkbook = previous;
@@ -281,39 +255,13 @@ namespace Microsoft.Office.Interop.Excel
             }
         }
 
-        internal bool OnWorkbookBeforeSave(Workbook workbook, bool saveAsUi)
-        {
-            var cancel = false;
-            if (EnableEvents)
-            {
-                WorkbookBeforeSave?.Invoke(workbook, saveAsUi, ref cancel);
-            }
-
-            return cancel;
-        }
-
-        internal void OnWorkbookAfterSave(Workbook workbook)
-        {
-            if (EnableEvents)
-            {
-                WorkbookAfterSave?.Invoke(workbook, true);
-            }
-        }
-
-        internal void OnSheetActivate(Worksheet sheet, Worksheet previous)
+        internal void OnSheetActivate(Worksheet sheet)
         {
             if (!EnableEvents)
             {
                 return;
             }
 
-            if (previous != null)
-            {
-                previous.RaiseDeactivate();
-                SheetDeactivate?.Invoke(previous);
-            }
-
-            sheet.RaiseActivate();
             SheetActivate?.Invoke(sheet);
         }
 
@@ -326,7 +274,6 @@ namespace Microsoft.Office.Interop.Excel
                 return;
             }
 
-            target.Worksheet.RaiseChange(target);
             SheetChange?.Invoke(target.Worksheet, target);
         }
 
@@ -337,7 +284,6 @@ namespace Microsoft.Office.Interop.Excel
                 return;
             }
 
-            target.Worksheet.RaiseSelectionChange(target);
             SheetSelectionChange?.Invoke(target.Worksheet, target);
         }
 
@@ -348,19 +294,7 @@ namespace Microsoft.Office.Interop.Excel
                 return;
             }
 
-            sheet.RaiseFollowHyperlink(link);
             SheetFollowHyperlink?.Invoke(sheet, link);
-        }
-
-        internal void OnSheetCalculate(Worksheet sheet)
-        {
-            if (!EnableEvents)
-            {
-                return;
-            }
-
-            sheet.RaiseCalculate();
-            SheetCalculate?.Invoke(sheet);
         }
 
         internal void OnAfterCalculate()

@@ -107,41 +107,6 @@ namespace Microsoft.Office.Interop.Excel
 
         [System.Runtime.CompilerServices.IndexerName("_Default")]
         public Border this[XlBordersIndex Index] => new Border(_range, Index);
-
-        public object LineStyle
-        {
-            get => this[XlBordersIndex.xlEdgeTop].LineStyle;
-            set
-            {
-                foreach (XlBordersIndex index in Enum.GetValues(typeof(XlBordersIndex)))
-                {
-                    this[index].LineStyle = value;
-                }
-            }
-        }
-
-        public object Weight
-        {
-            get => this[XlBordersIndex.xlEdgeTop].Weight;
-            set
-            {
-                foreach (XlBordersIndex index in Enum.GetValues(typeof(XlBordersIndex)))
-                {
-                    this[index].Weight = value;
-                }
-            }
-        }
-
-        public object Color
-        {
-            set
-            {
-                foreach (XlBordersIndex index in Enum.GetValues(typeof(XlBordersIndex)))
-                {
-                    this[index].Color = value;
-                }
-            }
-        }
     }
 
     /// <summary>One edge (or the inside lines) of a range: a line style and weight, which ClosedXML keeps as one border style.</summary>
@@ -213,7 +178,6 @@ namespace Microsoft.Office.Interop.Excel
 
         public object Color
         {
-            get => 0d;
             set => Set(null, ExcelColor.FromBgr(value));
         }
 

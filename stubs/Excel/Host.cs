@@ -201,21 +201,12 @@ namespace Microsoft.Office.Interop.Excel
                 return new DocumentPropertyOver(_workbook, list[i - 1].Name);
             }
         }
-
-        public DocumentProperty Add(string Name, bool LinkToContent, object Type = null, object Value = null, object LinkSource = null)
-        {
-            _workbook.Xl.CustomProperties.Add(Name, Value ?? "");
-            _workbook.Saved = false;
-            return new DocumentPropertyOver(_workbook, Name);
-        }
-
-        public IEnumerator GetEnumerator() => _workbook.Xl.CustomProperties.Select(p => new DocumentPropertyOver(_workbook, p.Name)).ToList().GetEnumerator();
     }
 
     internal class DocumentPropertyOver : DocumentProperty
     {
         private readonly _Workbook _workbook;
-        private string _name;
+        private readonly string _name;
 
         internal DocumentPropertyOver(_Workbook workbook, string name)
         {
@@ -225,47 +216,8 @@ namespace Microsoft.Office.Interop.Excel
 
         private IXLCustomProperty Xl => _workbook.Xl.CustomProperty(_name);
 
-        public string Name
-        {
-            get => _name;
-            set
-            {
-                var old = Xl;
-                _workbook.Xl.CustomProperties.Delete(_name);
-                _workbook.Xl.CustomProperties.Add(value, old.Value);
-                _name = value;
-            }
-        }
+        public string Name => _name;
 
-        public object Value
-        {
-            get => Xl.Value;
-            set
-            {
-                _workbook.Xl.CustomProperties.Delete(_name);
-                _workbook.Xl.CustomProperties.Add(_name, value);
-                _workbook.Saved = false;
-            }
-        }
-
-        public MsoDocProperties Type
-        {
-            get
-            {
-                switch (Xl.Type)
-                {
-                    case XLCustomPropertyType.Boolean: return MsoDocProperties.msoPropertyTypeBoolean;
-                    case XLCustomPropertyType.Date: return MsoDocProperties.msoPropertyTypeDate;
-                    case XLCustomPropertyType.Number: return MsoDocProperties.msoPropertyTypeFloat;
-                    default: return MsoDocProperties.msoPropertyTypeString;
-                }
-            }
-        }
-
-        public void Delete()
-        {
-            _workbook.Xl.CustomProperties.Delete(_name);
-            _workbook.Saved = false;
-        }
+        public object Value => Xl.Value;
     }
 }

@@ -316,14 +316,6 @@ namespace Microsoft.Office.Interop.Excel
             return first;
         }
 
-        public void Delete()
-        {
-            foreach (var link in List())
-            {
-                link.Delete();
-            }
-        }
-
         public IEnumerator GetEnumerator() => List().GetEnumerator();
 
         private List<Hyperlink> List()
@@ -347,11 +339,7 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         /// <summary>The file or URL linked to; "" for a place in this workbook.</summary>
-        public string Address
-        {
-            get => _xl.IsExternal ? _xl.ExternalAddress.OriginalString : "";
-            set => _xl.ExternalAddress = string.IsNullOrEmpty(value) ? null : new Uri(value, UriKind.RelativeOrAbsolute);
-        }
+        public string Address => _xl.IsExternal ? _xl.ExternalAddress.OriginalString : "";
 
         public string SubAddress
         {
@@ -359,26 +347,14 @@ namespace Microsoft.Office.Interop.Excel
             set => _xl.InternalAddress = value;
         }
 
-        public string ScreenTip
-        {
-            get => _xl.Tooltip ?? "";
-            set => _xl.Tooltip = value;
-        }
+        public string ScreenTip => _xl.Tooltip ?? "";
 
-        public string TextToDisplay
-        {
-            get => _xl.Cell.GetFormattedString();
-            set => Range.SetCell(_xl.Cell, value);
-        }
-
-        public string Name => TextToDisplay;
-
-        public Range Range => new Range(_sheet, _xl.Cell.Address.RowNumber, _xl.Cell.Address.ColumnNumber, _xl.Cell.Address.RowNumber, _xl.Cell.Address.ColumnNumber);
+        public string TextToDisplay => _xl.Cell.GetFormattedString();
 
         /// <summary>
         /// Follows the link as a click does: a place (SubAddress) is activated and selected, in the
         /// workbook at Address when that is a file (opened if need be); web addresses are left to
-        /// the host. Raises FollowHyperlink on the sheet and SheetFollowHyperlink on the application.
+        /// the host. Raises SheetFollowHyperlink on the application.
         /// </summary>
         public void Follow(object NewWindow = null, object AddHistory = null, object ExtraInfo = null, object Method = null, object HeaderInfo = null)
         {
@@ -413,11 +389,6 @@ namespace Microsoft.Office.Interop.Excel
             }
 
             app.OnSheetFollowHyperlink(_sheet, this);
-        }
-
-        public void Delete()
-        {
-            _sheet.Xl.Hyperlinks.Delete(_xl);
         }
     }
 }

@@ -69,7 +69,7 @@ namespace Microsoft.Office.Interop.Excel
             return workbook;
         }
 
-        /// <summary>Creates a new workbook (from a template file when Template names one); raises NewWorkbook.</summary>
+        /// <summary>Creates a new workbook (from a template file when Template names one).</summary>
         public Workbook Add(object Template = null)
         {
             _newCount++;
@@ -169,11 +169,6 @@ namespace Microsoft.Office.Interop.Excel
                 return;
             }
 
-            if (Application.OnWorkbookBeforeSave((Workbook)this, false))
-            {
-                return;
-            }
-
             if (ReadOnly)
             {
                 throw new COMException("'" + Name + "' is read-only. To save a copy, click OK, then give the workbook a new name in the Save As dialog box.");
@@ -186,7 +181,6 @@ namespace Microsoft.Office.Interop.Excel
 
             Xl.Save();
             Saved = true;
-            Application.OnWorkbookAfterSave((Workbook)this);
         }
 
         public void SaveAs(object Filename = null, object FileFormat = null, object Password = null, object WriteResPassword = null,
@@ -194,10 +188,6 @@ namespace Microsoft.Office.Interop.Excel
             object AddToMru = null, object TextCodepage = null, object TextVisualLayout = null, object Local = null)
         {
             var path = System.IO.Path.GetFullPath(Filename as string ?? FullName);
-            if (Application.OnWorkbookBeforeSave((Workbook)this, true))
-            {
-                return;
-            }
 
             foreach (var sheet in SheetList())
             {
@@ -208,7 +198,6 @@ namespace Microsoft.Office.Interop.Excel
             _fullName = path;
             ReadOnly = false;
             Saved = true;
-            Application.OnWorkbookAfterSave((Workbook)this);
         }
 
         /// <summary>Closes the workbook after raising WorkbookBeforeClose (which may cancel); saves first when SaveChanges is true.</summary>
@@ -282,11 +271,6 @@ namespace Microsoft.Office.Interop.Excel
                 // A formula ClosedXML cannot evaluate keeps its cached value, as an uncalculable
                 // add-in function does in Excel.
             }
-
-            foreach (var sheet in SheetList())
-            {
-                Application.OnSheetCalculate(sheet);
-            }
         }
 
         internal Worksheet Wrap(IXLWorksheet sheet)
@@ -324,7 +308,7 @@ namespace Microsoft.Office.Interop.Excel
                 Activate();
                 if (previous != sheet)
                 {
-                    Application.OnSheetActivate(sheet, null);
+                    Application.OnSheetActivate(sheet);
                 }
 
                 return;
@@ -336,7 +320,7 @@ namespace Microsoft.Office.Interop.Excel
             }
 
             _activeSheet = sheet;
-            Application.OnSheetActivate(sheet, previous);
+            Application.OnSheetActivate(sheet);
         }
 
         /// <summary>Finds a name as Excel resolves it: a sheet-level name of the given sheet first, then a workbook-level one.</summary>

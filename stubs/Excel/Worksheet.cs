@@ -1,4 +1,4 @@
-// Stands in for Excel's Worksheet (_Worksheet, DocEvents_Event) and its CustomProperties
+// Stands in for Excel's Worksheet (_Worksheet) and its CustomProperties
 // (Microsoft.Office.Interop.Excel), backed by a ClosedXML worksheet. Protection, visibility,
 // names and hyperlinks are ClosedXML's and are saved with the file. ClosedXML keeps no worksheet
 // custom properties, so each one is saved as a hidden sheet-level name "_WsProp_<name>" holding
@@ -183,7 +183,6 @@ namespace Microsoft.Office.Interop.Excel
                 // A formula ClosedXML cannot evaluate keeps its cached value.
             }
 
-            Application.OnSheetCalculate(Self);
             Application.OnAfterCalculate();
         }
 
@@ -332,53 +331,14 @@ namespace Microsoft.Office.Interop.Excel
                 protection.AllowElement(element);
             }
         }
-
-        private DocEvents_ActivateEventHandler _activate;
-        private DocEvents_DeactivateEventHandler _deactivate;
-        private DocEvents_ChangeEventHandler _change;
-        private DocEvents_SelectionChangeEventHandler _selectionChange;
-        private DocEvents_BeforeDoubleClickEventHandler _beforeDoubleClick;
-        private DocEvents_FollowHyperlinkEventHandler _followHyperlink;
-        private DocEvents_CalculateEventHandler _calculate;
-
-        internal void RaiseActivate() => _activate?.Invoke();
-
-        internal void RaiseDeactivate() => _deactivate?.Invoke();
-
-        internal void RaiseChange(Range target) => _change?.Invoke(target);
-
-        internal void RaiseSelectionChange(Range target) => _selectionChange?.Invoke(target);
-
-        internal void RaiseBeforeDoubleClick(Range target, ref bool cancel) => _beforeDoubleClick?.Invoke(target, ref cancel);
-
-
-        internal void RaiseFollowHyperlink(Hyperlink target) => _followHyperlink?.Invoke(target);
-
-        internal void RaiseCalculate() => _calculate?.Invoke();
-
-        internal event DocEvents_ActivateEventHandler ActivateEvent { add => _activate += value; remove => _activate -= value; }
-        internal event DocEvents_DeactivateEventHandler DeactivateEvent { add => _deactivate += value; remove => _deactivate -= value; }
-        internal event DocEvents_ChangeEventHandler ChangeEvent { add => _change += value; remove => _change -= value; }
-        internal event DocEvents_SelectionChangeEventHandler SelectionChangeEvent { add => _selectionChange += value; remove => _selectionChange -= value; }
-        internal event DocEvents_BeforeDoubleClickEventHandler BeforeDoubleClickEvent { add => _beforeDoubleClick += value; remove => _beforeDoubleClick -= value; }
-        internal event DocEvents_FollowHyperlinkEventHandler FollowHyperlinkEvent { add => _followHyperlink += value; remove => _followHyperlink -= value; }
-        internal event DocEvents_CalculateEventHandler CalculateEvent { add => _calculate += value; remove => _calculate -= value; }
     }
 
-    /// <summary>A worksheet; its sheet events are reached through DocEvents_Event, as with Excel's interop.</summary>
-    public class Worksheet : _Worksheet, DocEvents_Event
+    /// <summary>A worksheet.</summary>
+    public class Worksheet : _Worksheet
     {
         internal Worksheet(Workbook workbook, IXLWorksheet xl) : base(workbook, xl)
         {
         }
-
-        event DocEvents_ActivateEventHandler DocEvents_Event.Activate { add => ActivateEvent += value; remove => ActivateEvent -= value; }
-        event DocEvents_DeactivateEventHandler DocEvents_Event.Deactivate { add => DeactivateEvent += value; remove => DeactivateEvent -= value; }
-        event DocEvents_ChangeEventHandler DocEvents_Event.Change { add => ChangeEvent += value; remove => ChangeEvent -= value; }
-        event DocEvents_SelectionChangeEventHandler DocEvents_Event.SelectionChange { add => SelectionChangeEvent += value; remove => SelectionChangeEvent -= value; }
-        event DocEvents_BeforeDoubleClickEventHandler DocEvents_Event.BeforeDoubleClick { add => BeforeDoubleClickEvent += value; remove => BeforeDoubleClickEvent -= value; }
-        event DocEvents_FollowHyperlinkEventHandler DocEvents_Event.FollowHyperlink { add => FollowHyperlinkEvent += value; remove => FollowHyperlinkEvent -= value; }
-        event DocEvents_CalculateEventHandler DocEvents_Event.Calculate { add => CalculateEvent += value; remove => CalculateEvent -= value; }
     }
 
     /// <summary>A worksheet's custom properties, 1-based; saved in the file as hidden sheet-level names.</summary>
