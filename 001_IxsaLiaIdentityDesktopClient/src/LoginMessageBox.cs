@@ -33,6 +33,7 @@ namespace IxsaLia.Identity.DesktopClient
         private HttpListenerContext _context;
 
         private ManualResetEvent _waiter;
+        private string _error;
 
         private const string LoginMessage = "Successfully Logged In";
         private const string LogoutMessage = "Successfully Logged Out";
@@ -107,6 +108,7 @@ namespace IxsaLia.Identity.DesktopClient
             _listener.Start();
             Log.Debug("Listening on {ListenerUri}", redirectUri);
             _waiter = new ManualResetEvent(false);
+            _error = null;
             // The listener must be waiting before the browser opens, or a fast redirect would
             // arrive with nothing listening.
             var hSignal = _listener.BeginGetContext(GetContextCallBack, _listener);
@@ -119,15 +121,14 @@ namespace IxsaLia.Identity.DesktopClient
                     // it on a pool thread so the dialog stays responsive.
                     hSignal.AsyncWaitHandle.WaitOne();
                     // This second wait only ends when the callback accepts the request. If the
-                    // callback returned an error or the listener was stopped, it never ends, and
-                    // only Cancel releases the caller.
+                    // listener was stopped, it never ends, and only Cancel releases the caller.
                     _waiter.WaitOne();
                     _waiter.Dispose();
                     _waiter = null;
                     // The whole query string is returned as the response, and OidcClient reads the
                     // code and state from it.
                     string authCode = _context.Request.Url.Query;
-                    if (string.IsNullOrWhiteSpace(authCode))
+                    if (string.IsNullOrWhiteSpace(authCode) || _error != null)
                     {
                         // responseHtml is a format string with one {0} placeholder, so literal
                         // braces in it must be doubled.
@@ -136,7 +137,7 @@ namespace IxsaLia.Identity.DesktopClient
                         result = new BrowserResult
                         {
                             ResultType = BrowserResultType.UnknownError,
-                            Error = "Empty response."
+                            Error = _error ?? "Empty response."
                         };
                     }
                     else
@@ -184,6 +185,7 @@ namespace IxsaLia.Identity.DesktopClient
             _listener.Start();
             Log.Debug("Listening on {ListenerUri}", redirectUri);
             _waiter = new ManualResetEvent(false);
+            _error = null;
             var result = _listener.BeginGetContext(GetContextCallBack, _listener);
             using (OpenBrowser(options.StartUrl))
             {
@@ -194,6 +196,13 @@ namespace IxsaLia.Identity.DesktopClient
                     _waiter.WaitOne();
                     _waiter.Dispose();
                     _waiter = null;
+                    if (_error != null)
+                    {
+                        responseHtml = string.Format(responseHtml, ErrorMessage);
+                        await SendResponseAsync(_context.Response, responseHtml);
+                        throw new Exception(_error);
+                    }
+
                     responseHtml = string.Format(responseHtml, LogoutMessage);
                     // As in SystemBrowser, the continuation must not return to this thread's
                     // unpumped WinForms context.
@@ -219,8 +228,8 @@ namespace IxsaLia.Identity.DesktopClient
         }
 
         /// <summary>
-        /// Runs on a thread-pool thread when a request arrives. Errors sent back by the server and
-        /// a stopped or disposed listener leave _waiter unset.
+        /// Runs on a thread-pool thread when a request arrives. Errors sent back by the server are
+        /// recorded in _error; a stopped or disposed listener leaves _waiter unset.
         /// </summary>
         private void GetContextCallBack(IAsyncResult result)
         {
@@ -230,7 +239,7 @@ namespace IxsaLia.Identity.DesktopClient
                 var ctx = listener.EndGetContext(result);
                 if (ctx.Request.QueryString.AllKeys.Contains("error"))
                 {
-                    throw new Exception(ctx.Request.QueryString["error"] + Environment.NewLine + ctx.Request.QueryString["error_description"]);
+                    _error = ctx.Request.QueryString["error"] + Environment.NewLine + ctx.Request.QueryString["error_description"];
                 }
 
                 _context = ctx;

@@ -105,8 +105,8 @@ namespace Workpapers.Tests.Identity
             Assert.Equal("No refresh token found.", result.ErrorMessage);
         }
 
-        // The user cancels the sign-in dialog: once while the browser never comes back, once after
-        // the server refused an inactive user (the dialog then waits for Cancel).
+        // The user cancels the sign-in dialog while the browser never comes back; a sign-in the
+        // server refused for an inactive user ends by itself, with no Cancel.
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -140,7 +140,10 @@ namespace Workpapers.Tests.Identity
                     }
                 }
             }) { IsBackground = true };
-            canceller.Start();
+            if (!refused)
+            {
+                canceller.Start();
+            }
 
             try
             {
