@@ -11,8 +11,8 @@ namespace Workpapers.Central.Model.Common
         public Money() { }
     
         /// <summary>
-        /// Unparseable or null strings become zero rather than throwing. Parsing uses the current
-        /// culture, whereas ToString uses the invariant one.
+        /// Unparseable or null strings become zero rather than throwing. Parsing uses the invariant
+        /// culture, matching ToString.
         /// </summary>
         public Money(string value, string priorYearValue = null)
         {
@@ -34,7 +34,7 @@ namespace Workpapers.Central.Model.Common
         private decimal ConvertStringToDecimal(string value)
         {
             decimal d;
-            if (!decimal.TryParse(value, out d))
+            if (!decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out d))
             {
                 return decimal.Zero;
             }

@@ -125,8 +125,8 @@ namespace Workpapers.Tests.CentralModel
             Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
             try
             {
-                Assert.Equal(12.5M, new Money("12,5").Value);
-                Assert.Equal("12.5", new Money("12,5").ToString());
+                Assert.Equal(12.5M, new Money("12.5").Value);
+                Assert.Equal("12.5", new Money("12.5").ToString());
             }
             finally
             {
