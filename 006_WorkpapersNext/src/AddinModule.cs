@@ -1805,7 +1805,7 @@ namespace Workpapers.Next
 
                         string value = cellRangeClicked.get_Value() as string;
                         // Allow adding of new item by double click
-                        if (cellRangeClicked.Column == 3 || cellRangeClicked.Column == 5 && !string.IsNullOrEmpty(value) && value.ToLower() == "add workpaper")
+                        if ((cellRangeClicked.Column == 3 || cellRangeClicked.Column == 5) && !string.IsNullOrEmpty(value) && value.ToLower() == "add workpaper")
                         {
                             e.Cancel = true;
                             await UserActions.AddWorkpaper(cellRangeClicked);

@@ -200,7 +200,15 @@ namespace Workpapers.Tests.Workpapers
                 session.Add(Selection(index, 3, WorkpaperType.LinkSheet,
                     new WorkpaperTemplateDetailed { Title = "Bank", ShortName = "Bank" }));
 
+                // Column 3 of row 2 holds the mode, not "Add Workpaper": a double-click there adds
+                // nothing.
+                var clicks = new LogCollector();
+                Serilog.Log.Logger = new Serilog.LoggerConfiguration().MinimumLevel.Debug().WriteTo.Sink(clicks).CreateLogger();
                 index.Activate();
+                ((Excel.Range)index.Cells[2, 3]).Select();
+                session.Excel.DoubleClick();
+                Assert.DoesNotContain("Clicked 'Add Workpaper'", clicks.Messages);
+
                 ((Excel.Range)index.Cells[3, 1]).Select();
                 session.Excel.DoubleClick();
                 WorkpapersSession.Pump(() => session.Excel.ActiveSheet is Excel.Worksheet s && s.Name == "Bank");
@@ -409,8 +417,11 @@ namespace Workpapers.Tests.Workpapers
         {
             public System.Collections.Generic.List<string> Commands { get; } = new System.Collections.Generic.List<string>();
 
+            public System.Collections.Generic.List<string> Messages { get; } = new System.Collections.Generic.List<string>();
+
             public void Emit(Serilog.Events.LogEvent logEvent)
             {
+                Messages.Add(logEvent.RenderMessage());
                 if (logEvent.Properties.TryGetValue("command", out var command))
                 {
                     Commands.Add(command.ToString().Trim('"'));
