@@ -69,20 +69,12 @@ namespace Microsoft.Office.Interop.Excel
             return workbook;
         }
 
-        /// <summary>Creates a new workbook (from a template file when Template names one).</summary>
-        public Workbook Add(object Template = null)
+        /// <summary>Creates a new workbook with one sheet.</summary>
+        public Workbook Add()
         {
             _newCount++;
-            XLWorkbook xl;
-            if (Template is string path && File.Exists(path))
-            {
-                xl = new XLWorkbook(path);
-            }
-            else
-            {
-                xl = new XLWorkbook();
-                xl.Worksheets.Add("Sheet1");
-            }
+            var xl = new XLWorkbook();
+            xl.Worksheets.Add("Sheet1");
 
             var workbook = new Workbook(_app, xl, null) { NewName = "Book" + _newCount };
             _app.AddOpened(workbook, true);

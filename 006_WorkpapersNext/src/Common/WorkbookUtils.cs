@@ -119,7 +119,7 @@ namespace Workpapers.Next.Common
 
             // A fresh Workbooks reference is taken here because the one used for the search was
             // released above.
-            workbook = app.Workbooks.Add(path);
+            workbook = app.Workbooks.Open(path);
 
             if (workbook == null)
                 throw new Exception("Failed to open workbook at " + path + ".");
