@@ -54,10 +54,9 @@ namespace Workpapers.Next
 						var wpr = new Model.WorkpaperRecordRepository(activeRange.Worksheet);
 						try
 						{
-							// The && binds tighter than ||, so any double-click in column 3 adds a
-							// workpaper whatever the cell holds; the "add workpaper" text check
-							// applies to column 5 only.
-							if ((activeRange.Cells[1, 1] as Range).Column == 3 || (activeRange.Cells[1, 1] as Range).Column == 5 && !string.IsNullOrEmpty(cellValue) && cellValue.ToLower() == "add workpaper")
+							// A double-click in column 3 or column 5 adds a workpaper only when the
+							// cell holds the "add workpaper" text.
+							if (((activeRange.Cells[1, 1] as Range).Column == 3 || (activeRange.Cells[1, 1] as Range).Column == 5) && !string.IsNullOrEmpty(cellValue) && cellValue.ToLower() == "add workpaper")
 							{
 								e.Cancel = true;
 								UserActions.AddWorkpaper(activeRange.Cells[1, 1] as Range);
@@ -245,16 +244,11 @@ namespace Workpapers.Next
 			}
 			finally
 			{
-				// Both the sheet and the range are released on every path, including early
-				// returns.
+				// The sheet is released on every path, including early returns; the range
+				// belongs to the host and is left alone.
 				if (activeSheet != null)
 				{
 					Marshal.ReleaseComObject(activeSheet);
-				}
-
-				if (target != null)
-				{
-					Marshal.ReleaseComObject(target);
 				}
 			}
 		}
