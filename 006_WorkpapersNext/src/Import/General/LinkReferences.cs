@@ -227,7 +227,7 @@ namespace Workpapers.Next.Import.General
                         }
 
                         // Select the default reconciliation field for this series if not already selected
-                        if (namedRangeDetails.First().Series > 0)
+                        if (reconcileRange == null && namedRangeDetails.First().Series > 0)
                         {
                             ProcessDefaultReconciliationFieldForSeries(index, worksheet, recordRowNumber.Value, namedRangeDetails.First().Series, selection);
                         }
