@@ -79,9 +79,9 @@ namespace Workpapers.Next.Import.General
                     Range cell = (Range)range.Cells[i + 1];
                     try
                     {
-                        // Writing the R1C1 formula text back through Value re-enters it, so Excel
+                        // Writing the R1C1 formula text back through FormulaR1C1 re-enters it, so Excel
                         // parses and recalculates each cell.
-                        cell.Value = cell.FormulaR1C1;
+                        cell.FormulaR1C1 = cell.FormulaR1C1;
                     }
                     finally
                     {
