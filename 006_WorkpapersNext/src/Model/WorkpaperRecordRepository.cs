@@ -233,7 +233,7 @@ namespace Workpapers.Next.Model
                 sheetRows = Sheet.Rows;
                 try
                 {
-                    templateRowRange = sheetRows[templateRow] as Range;
+                    templateRowRange = sheetRows[templateRow >= insertRowNo ? templateRow + 1 : templateRow] as Range;
                     targetRowRange = sheetRows[insertRowNo] as Range;
 
                     if (templateRowRange is not null)
