@@ -235,7 +235,7 @@ namespace Workpapers.Next.Utilities.AutoInserts
 					try
 					{
 						// Find the matching identifier in the destination
-						result = destRange.Find(
+						result = destMatchRange.Find(
 							What: cell.Value2,
 							LookIn: XlFindLookIn.xlValues,
 							LookAt: (XlLookAt.xlWhole),
