@@ -11,7 +11,7 @@ namespace Workpapers.Next.Utilities
         public static DateTime PreviousFinancialYearEnd(this DateTime date)
         {
             // For example, 15 Sep 2024 gives 30 Jun 2024, and 15 Mar 2024 gives 30 Jun 2023.
-            var year = date.Month > 7 ? date.Year : date.Year - 1;
+            var year = date.Month >= 7 ? date.Year : date.Year - 1;
             return new DateTime(year, 6, 30);
         }
 
@@ -19,7 +19,7 @@ namespace Workpapers.Next.Utilities
         public static DateTime PreviousFinancialYearStart(this DateTime date)
         {
             // For example, 15 Sep 2024 gives 1 Jul 2023, and 15 Mar 2024 gives 1 Jul 2022.
-            var year = date.Month > 7 ? date.Year : date.Year - 1;
+            var year = date.Month >= 7 ? date.Year : date.Year - 1;
             return new DateTime(year - 1, 7, 1);
         }
 

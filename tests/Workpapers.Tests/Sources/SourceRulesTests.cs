@@ -7,6 +7,7 @@ using Workpapers.Next.DTOs;
 using Workpapers.Next.Import;
 using Workpapers.Next.Model;
 using Workpapers.Next.Services;
+using Workpapers.Next.Utilities;
 using Workpapers.Next.Utilities.TrialBalanceImport;
 using Workpapers.Next.Views.FileSources;
 using Workpapers.Tests.Pelvetro;
@@ -122,6 +123,14 @@ namespace Workpapers.Tests.Sources
             {
                 Assert.Equal(new[] { DateTime.Parse(expectedStart), DateTime.Parse(expectedEnd) }, new[] { panel.StartDate, panel.EndDate });
             }
+        }
+
+        // The financial year turns on 1 July: a July date's previous year ended the 30 June before.
+        [Fact]
+        public void PreviousFinancialYear_TurnsOnTheFirstOfJuly()
+        {
+            Assert.Equal(new DateTime(2024, 6, 30), new DateTime(2024, 7, 15).PreviousFinancialYearEnd());
+            Assert.Equal(new DateTime(2023, 7, 1), new DateTime(2024, 7, 15).PreviousFinancialYearStart());
         }
 
         // Active Ledger & Reporting imports ask for the workbook's dataset, whose lines alone make
