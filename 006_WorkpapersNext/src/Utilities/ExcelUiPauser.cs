@@ -14,6 +14,8 @@ namespace Workpapers.Next.Utilities
     {
         private bool _active;
 
+        private static XlCalculation? _calculationBeforePause;
+
         public string Caller { get; private set; }
 
         public ExcelUiPauser Pause(
@@ -67,6 +69,8 @@ namespace Workpapers.Next.Utilities
             catch { }
             try { excel.EnableEvents = false; }
             catch { }
+            try { _calculationBeforePause = excel.Calculation; }
+            catch { _calculationBeforePause = null; }
             try { excel.Calculation = XlCalculation.xlCalculationManual; }
             catch { }
             try { excel.DisplayStatusBar = false; }
@@ -84,9 +88,9 @@ namespace Workpapers.Next.Utilities
             catch { }
             try { excel.ScreenUpdating = true; }
             catch { }
-            // Calculation is always set back to automatic, whatever mode it was in before the
-            // pause.
-            try { excel.Calculation = XlCalculation.xlCalculationAutomatic; }
+            // Calculation is set back to the mode it was in before the pause, or to automatic
+            // if that mode could not be read.
+            try { excel.Calculation = _calculationBeforePause ?? XlCalculation.xlCalculationAutomatic; }
             catch { }
             try { excel.EnableEvents = true; }
             catch { }
