@@ -101,9 +101,9 @@ namespace Workpapers.Next.Utilities.OpeningBalances
                                 try
                                 {
                                     // The search uses whole-cell matching, so "Cash" does not
-                                    // match "Cash at bank". It covers the whole destination range,
-                                    // not just the identifier column, and the first hit wins.
-                                    matchingCell = destinationRange.Find(
+                                    // match "Cash at bank". It covers the identifier column only,
+                                    // and the first hit wins.
+                                    matchingCell = destinationRow.Find(
                                         What: rowId.Value,
                                         After: Type.Missing,
                                         LookIn: XlFindLookIn.xlValues,
@@ -251,7 +251,7 @@ namespace Workpapers.Next.Utilities.OpeningBalances
                         int NoRowsToRemove = ImportRange.Count - DestinationRange.Count;
                         for (int i = 0; i < NoRowsToRemove; i++)
                         {
-                            Range cell = destinationRange.Cells[DestinationRange.Count, i] as Range;
+                            Range cell = destinationRange.Cells[DestinationRange.Count, 1] as Range;
                             Range row = cell.EntireRow;
                             row.Copy();
                             row.Insert(XlInsertShiftDirection.xlShiftDown);
@@ -273,7 +273,7 @@ namespace Workpapers.Next.Utilities.OpeningBalances
                         int NoRowsToRemove = DestinationRange.Count - ImportRange.Count;
                         for (int i = 0; i < NoRowsToRemove; i++)
                         {
-                            Range cell = destinationRange.Cells[destinationRange.Rows.Count, i] as Range;
+                            Range cell = destinationRange.Cells[destinationRange.Rows.Count, 1] as Range;
                             Range row = cell.EntireRow;
                             row.Delete();
                             if (cell != null)
@@ -349,7 +349,7 @@ namespace Workpapers.Next.Utilities.OpeningBalances
                         int NoRowsToRemove = ImportRange.Count - MyDestinationRange.Count;
                         for (int i = 0; i < NoRowsToRemove; i++)
                         {
-                            Range cell = DestinationRange.Cells[MyDestinationRange.Count, i] as Range;
+                            Range cell = DestinationRange.Cells[MyDestinationRange.Count, 1] as Range;
                             Range row = cell.EntireRow;
                             row.Copy();
                             row.Insert(XlInsertShiftDirection.xlShiftDown);
@@ -368,7 +368,7 @@ namespace Workpapers.Next.Utilities.OpeningBalances
                         int NoRowsToRemove = MyDestinationRange.Count - ImportRange.Count;
                         for (int i = 0; i < NoRowsToRemove; i++)
                         {
-                            Range cell = DestinationRange.Cells[MyDestinationRange.Count, i] as Range;
+                            Range cell = DestinationRange.Cells[MyDestinationRange.Count, 1] as Range;
                             Range row = cell.EntireRow;
                             row.Delete();
                             if (cell != null)
