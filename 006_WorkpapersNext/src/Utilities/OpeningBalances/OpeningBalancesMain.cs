@@ -313,17 +313,19 @@ namespace Workpapers.Next.Utilities.OpeningBalances
                             Font destFont = null, sourceFont = null;
                             try
                             {
-                                // Both cells are addressed by the record's row in last year's
-                                // sheet, but the "Links" column is looked up separately in each
-                                // sheet because the column layout can differ.
+                                // The source cell is addressed by the record's row in last year's
+                                // sheet, and the destination cell by the row holding the new link
+                                // in the destination. The "Links" column is looked up separately
+                                // in each sheet because the column layout can differ.
                                 sourceRange =
                                         importIndexSheet.Cells[record.ExcelRow,
                                                               Common.RangeUtils.GetColumnInt(importColList, "Links").Value]
                                         as Range;
-                                destRange =
-                                    destIndexSheet.Cells[record.ExcelRow,
-                                                          Common.RangeUtils.GetColumnInt(destColList, "Links").Value]
+                                Range destLinksColumn =
+                                    destIndexSheet.Columns[Common.RangeUtils.GetColumnInt(destColList, "Links").Value]
                                     as Range;
+                                destRange = destLinksColumn.Find(record.Links, Missing, XlFindLookIn.xlValues, XlLookAt.xlWhole, Missing, XlSearchDirection.xlNext, false);
+                                Marshal.ReleaseComObject(destLinksColumn);
 
                                 if (sourceRange != null && destRange != null)
                                 {
