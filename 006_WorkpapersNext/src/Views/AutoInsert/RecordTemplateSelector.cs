@@ -27,8 +27,8 @@ namespace Workpapers.Next.Views.AutoInsert
             if (record != null)
             {
                 // This has a side effect: a record that has a template gets its download flags
-                // turned on as soon as its row is templated.
-                if (record.Template != null)
+                // turned on the first time its row is templated.
+                if (record.Template != null && !record.CanDownloadTemplate)
                 {
                     record.CanDownloadTemplate = true;
                     record.DownloadTemplate = true;
