@@ -91,6 +91,12 @@ namespace Workpapers.Next.Views.Cirrus
                 return false;
             }
 
+            if (_viewModel.StartDate > _viewModel.EndDate)
+            {
+                _viewModel.ErrorMessage = "Start Date must not be later than End Date.";
+                return false;
+            }
+
             return true;
         }
 

@@ -82,6 +82,11 @@ namespace Workpapers.Next.Views.Melrivex
         _viewModel.ErrorMessage = "End Date must exist within the date range of the selected dataset.";
         return false;
       }
+      if (_viewModel.StartDate > _viewModel.EndDate)
+      {
+        _viewModel.ErrorMessage = "Start Date must not be later than End Date.";
+        return false;
+      }
       return true;
     }
 
