@@ -223,6 +223,7 @@ namespace Workpapers.Next.Views.Ledger
             {
                 Log.Error(ex, "Error loading data");
                 ErrorMessage = ex.Message;
+                IsLoading = false;
             }
         }
 
