@@ -177,9 +177,9 @@ namespace Workpapers.Next.Views.WorkpaperItems
                 var item = parameter as WorkpaperItemExpanded;
                 if (item == null) return;
 
-                // The list window is closed on a background task so navigation continues at once
+                // The list window close is queued on its dispatcher so navigation continues at once
                 // without waiting for it.
-                Task.Run(() => { _viewModel.Window.Close(); });
+                _viewModel.Window.Dispatcher.BeginInvoke(new Action(() => { _viewModel.Window.Close(); }));
 
                 // No range recorded, so only the sheet can be shown.
                 if (string.IsNullOrEmpty(item.Range))
@@ -229,7 +229,7 @@ namespace Workpapers.Next.Views.WorkpaperItems
             var item = parameter as WorkpaperItemExpanded;
             if (item == null) return false;
 
-            return !string.IsNullOrEmpty(item.SheetName.Id) ;
+            return !string.IsNullOrEmpty(item.SheetName?.Id) ;
         }
     }
 
