@@ -80,6 +80,6 @@ public class GoToItemCommand : CommandBase
   {
     // Items without a sheet id on SheetName cannot be navigated, so the command is disabled for
     // them.
-    return parameter is WorkpaperItemExpanded item && !string.IsNullOrEmpty(item.SheetName.Id);
+    return parameter is WorkpaperItemExpanded item && !string.IsNullOrEmpty(item.SheetName?.Id);
   }
 }
