@@ -1,4 +1,5 @@
 using System;
+using System.Text.Json.Serialization;
 
 using Workpapers.Next.DTOs.Users;
 
@@ -6,12 +7,13 @@ namespace Workpapers.Next.DTOs.Binders
 {
     /// <summary>
     /// CanApprove has a private setter. System.Text.Json does not use non-public setters unless the
-    /// property is marked JsonInclude, so a deserialized value stays false.
+    /// property is marked JsonInclude, so it is marked JsonInclude to be read on deserialization.
     /// </summary>
     public class BinderUserDto
     {
         public UserUltraLightDto User { get; set; }
         public BinderUltraLightDto Binder { get; set; }
+        [JsonInclude]
         public bool CanApprove { get; private set; }
     }
 
