@@ -19,7 +19,7 @@ namespace Workpapers.Next.DTOs.Export
         /// Enumerates WorkpaperRecords directly, so the list must not be null.
         /// </summary>
         public bool HasRecordsWithNotesOrQueries => WorkpaperRecords.Any(r => r.HasInternalNotes || r.HasClientQueries);
-        public bool IsGeneralSection => Id != Guid.Empty;
+        public bool IsGeneralSection => Id == Guid.Empty;
         public List<ExportWorkpaperRecordDto> WorkpaperRecords { get; set; } = new List<ExportWorkpaperRecordDto>();
     }
 }

@@ -109,6 +109,15 @@ namespace Workpapers.Tests.DTOs
             Assert.Null(new ExportAuditHistoryDto(new AuditHistoryDto(), TimeSpan.Zero).User);
         }
 
+        // Only a section without an id holds the general records; a record with notes alone is
+        // printed.
+        [Fact]
+        public void Export_GeneralSectionAndNotesOnlyRecords()
+        {
+            Assert.False(new ExportBinderDto { BinderSections = new List<ExportBinderSectionDto> { new ExportBinderSectionDto { Id = Guid.NewGuid() } } }.IncludeIndex);
+            Assert.True(new ExportWorkpaperRecordDto { Notes = "Agreed to the bank statement" }.ShouldIncludeInPdf);
+        }
+
         [Fact]
         public void ExportFlags_TreatMissingListsAsEmpty()
         {
