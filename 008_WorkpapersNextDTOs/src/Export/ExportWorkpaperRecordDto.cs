@@ -70,7 +70,7 @@ namespace Workpapers.Next.DTOs.Export
         /// </summary>
         public bool ShouldIncludeInPdf
         {
-            get => HasWorksheet || HasHyperlinks || HasNotesAndQueries || HasClientQueries || HasChecklistItems;
+            get => HasWorksheet || HasHyperlinks || HasNotesAndQueries || HasNotes || HasChecklistItems;
         }
     }
 }
