@@ -62,6 +62,7 @@ namespace Workpapers.Next.PelvetroServices
                         }
                         catch (ArgumentException)
                         {
+                            throw;
                         }
                         catch (Exception)
                         {
