@@ -86,8 +86,6 @@ namespace Workpapers.Next.Utilities.OpeningBalances
                     {
                         importRow = importRange.Columns[thisFixedList.RowIdentifier] as Range;
                         destinationRow = destinationRange.Columns[DestinationFixedList.RowIdentifier] as Range;
-                        int importRowCount = importRow.Address[true, true, XlReferenceStyle.xlA1, Type.Missing, Type.Missing].Length;
-                        int destinationRowCount = importRow.Address[true, true, XlReferenceStyle.xlA1, Type.Missing, Type.Missing].Length;
                         foreach (Range rowId in importRow.Cells)
                         {
                             // Blank identifier cells are skipped so an empty value is never
@@ -248,8 +246,8 @@ namespace Workpapers.Next.Utilities.OpeningBalances
                     // new rows.
                     if (ImportRange.Count > DestinationRange.Count)
                     {
-                        int NoRowsToRemove = ImportRange.Count - DestinationRange.Count;
-                        for (int i = 0; i < NoRowsToRemove; i++)
+                        int NoRowsToAdd = ImportRange.Count - DestinationRange.Count;
+                        for (int i = 0; i < NoRowsToAdd; i++)
                         {
                             Range cell = destinationRange.Cells[DestinationRange.Count, 1] as Range;
                             Range row = cell.EntireRow;
@@ -346,8 +344,8 @@ namespace Workpapers.Next.Utilities.OpeningBalances
 
                     if (ImportRange.Count > MyDestinationRange.Count)
                     {
-                        int NoRowsToRemove = ImportRange.Count - MyDestinationRange.Count;
-                        for (int i = 0; i < NoRowsToRemove; i++)
+                        int NoRowsToAdd = ImportRange.Count - MyDestinationRange.Count;
+                        for (int i = 0; i < NoRowsToAdd; i++)
                         {
                             Range cell = DestinationRange.Cells[MyDestinationRange.Count, 1] as Range;
                             Range row = cell.EntireRow;
