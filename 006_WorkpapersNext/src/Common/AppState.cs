@@ -239,9 +239,9 @@ namespace Workpapers.Next.Common
 
                 name.Delete();
               }
-              catch (Exception cleanExecption)
+              catch (Exception ex)
               {
-                Log.Error(cleanExecption, "Error deleting named range, {rangeName}", name.Name);
+                Log.Error(ex, "Error deleting named range, {rangeName}", name.Name);
               }
             }
             else
@@ -748,10 +748,10 @@ namespace Workpapers.Next.Common
       {
         AddinModule.CurrentInstance.ExcelApp.StatusBar = value;
       }
-      catch (Exception glitch)
+      catch (Exception ex)
       {
         LogBootstrapper.AddThreadDetails(Log.Logger)
-          .Warning(glitch, "Error while setting status bar");
+          .Warning(ex, "Error while setting status bar");
       }
     }
 
@@ -762,10 +762,10 @@ namespace Workpapers.Next.Common
         // Assigning false hands the status bar back to Excel's default messages.
         AddinModule.CurrentInstance.ExcelApp.StatusBar = false;
       }
-      catch (Exception glitch)
+      catch (Exception ex)
       {
         LogBootstrapper.AddThreadDetails(Log.Logger)
-          .Warning(glitch, "Error while clearing status bar");
+          .Warning(ex, "Error while clearing status bar");
       }
     }
   }

@@ -183,9 +183,9 @@ namespace Workpapers.Next.Common
                                 Log.Information("Deleting named range, {rangeName}", name.Name);
                                 name.Delete();
                             }
-                            catch (Exception k)
+                            catch (Exception ex)
                             {
-                                Log.Error(k, "Error deleting named range, {rangeName}", name.Name);
+                                Log.Error(ex, "Error deleting named range, {rangeName}", name.Name);
                             }
                         }
                     }
