@@ -272,7 +272,7 @@ namespace Workpapers.Next.Common
           }
         }
       }
-      catch (Exception e) when (e.HResult == -2146777998)
+      catch (Exception e) when (e.HResult == Constants.ExcelHResultErrors.ExcelClosing)
       {
         Log.Warning(e, "User tried to close workbook during named range cleanup.");
       }
@@ -392,7 +392,7 @@ namespace Workpapers.Next.Common
         }
       }
 
-      catch (Exception e) when (e.HResult == -2146777998)
+      catch (Exception e) when (e.HResult == Constants.ExcelHResultErrors.ExcelClosing)
       {
         LogBootstrapper.AddThreadDetails(Log.Logger).Warning(e, "User tried to close workbook during named range load.");
       }
@@ -459,7 +459,7 @@ namespace Workpapers.Next.Common
           HideSystemSheet("HNSW_ItemsCount");
 
       }
-      catch (Exception e) when (e.HResult == -2147221080)
+      catch (Exception e) when (e.HResult == Constants.ExcelHResultErrors.ExcelAccessedFromAnotherThread)
       {
         Log.Warning("Accessed from separate thread error on work book load");
       }
