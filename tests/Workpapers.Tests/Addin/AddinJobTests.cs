@@ -41,8 +41,8 @@ namespace Workpapers.Tests.Addin
         private static string UsernameLabel(AddinSession session) =>
             session.Control<ADXBackstageLabelControl>("adxBackstageLabelControl_a44e74ac3a8648899de7a5faced9693b").Caption;
 
-        // A1: an update published on the update server is downloaded on open and its installer run
-        // with its parameters at shutdown.
+        // An update published on the update server is downloaded on open and its installer run with
+        // its parameters at shutdown.
         [Fact]
         public void Update_is_downloaded_on_open_and_installed_at_shutdown()
         {
@@ -89,7 +89,7 @@ namespace Workpapers.Tests.Addin
             typeof(AppState).GetField("_updaterResult", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
         }
 
-        // A2: the ribbon's groups and buttons follow the workbook's mode and product.
+        // The ribbon's groups and buttons follow the workbook's mode and product.
         [Theory]
         [InlineData(Mode.Index, ProductType.IxsaLia, "Status, Review, Workpaper Items, Reconciliation, Admin, Tools", false, true)]
         [InlineData(Mode.TrialBalance, ProductType.IxsaLia, "Status, Review, Workpaper Items, Connections, Reconciliation, Admin, Tools", true, false)]
@@ -106,7 +106,7 @@ namespace Workpapers.Tests.Addin
             Assert.Equal(generateIndex, components.OfType<ADXRibbonButton>().Single(b => b.Caption == "Generate Index").Visible);
         }
 
-        // A2: an older workpaper's custom properties move to the hidden properties sheet on open,
+        // An older workpaper's custom properties move to the hidden properties sheet on open,
         // leaving a visible sheet active; closing the workbook drops its config.
         [Fact]
         public void Older_properties_are_migrated_on_open_and_config_dropped_on_close()
@@ -139,7 +139,7 @@ namespace Workpapers.Tests.Addin
             }
         }
 
-        // A3: Login signs in through the browser and the licence server refuses; Logout ends the
+        // Login signs in through the browser and the licence server refuses; Logout ends the
         // session and forgets the user, keeping the email that prefills the next login form.
         [Fact]
         public void Backstage_login_ends_unlicensed_then_logout()
@@ -164,7 +164,7 @@ namespace Workpapers.Tests.Addin
             }
         }
 
-        // A3: the Cloud/Local switch rewrites useCloud in the add-in's settings file.
+        // The Cloud/Local switch rewrites useCloud in the add-in's settings file.
         [Fact]
         public void Connection_switch_rewrites_useCloud()
         {
@@ -188,9 +188,9 @@ namespace Workpapers.Tests.Addin
             }
         }
 
-        // A4 (behind the licence): the status menu stops at the refused licence; after the check the
-        // status is sent to the API, and the details update that follows asks for the licence
-        // again, so the refusal stops it before the protection step.
+        // The status menu stops at the refused licence; after the check the status is sent to the
+        // API, and the details update that follows asks for the licence again, so the refusal stops
+        // it before the protection step.
         [Fact]
         public void Status_is_sent_then_details_update_is_refused()
         {
@@ -212,7 +212,7 @@ namespace Workpapers.Tests.Addin
             }
         }
 
-        // A5: a review format draws the range's outline in its colour.
+        // A review format draws the range's outline in its colour.
         [Fact]
         public void Rework_format_outlines_the_selection_in_red()
         {
@@ -233,7 +233,7 @@ namespace Workpapers.Tests.Addin
             }
         }
 
-        // A6: Reset Workpaper clears the id once confirmed; Reset as Starter clears the client's
+        // Reset Workpaper clears the id once confirmed; Reset as Starter clears the client's
         // software login; Template Edit Mode toggles.
         [Fact]
         public void Reset_workpaper_and_reset_as_starter()
@@ -261,7 +261,7 @@ namespace Workpapers.Tests.Addin
             }
         }
 
-        // A6: Reset Template protects the template's one sheet and goes to its status cell.
+        // Reset Template protects the template's one sheet and goes to its status cell.
         [Fact]
         public void Reset_template_protects_and_goes_to_status()
         {
@@ -283,7 +283,7 @@ namespace Workpapers.Tests.Addin
             }
         }
 
-        // A7: the formulas add-in is reloaded on the first window activation, and Repair Formulas
+        // The formulas add-in is reloaded on the first window activation, and Repair Formulas
         // installs it again.
         [Fact]
         public void Formulas_addin_reloaded_on_first_activation_and_repaired()
@@ -299,7 +299,7 @@ namespace Workpapers.Tests.Addin
             }
         }
 
-        // A8: Ctrl+Shift+Z goes to Index; Ctrl+Shift+V and the cell menu paste the copied SmartLink.
+        // Ctrl+Shift+Z goes to Index; Ctrl+Shift+V and the cell menu paste the copied SmartLink.
         [Fact]
         public void Shortcuts_go_to_index_and_paste_smartlinks()
         {
@@ -323,7 +323,7 @@ namespace Workpapers.Tests.Addin
             }
         }
 
-        // A9 (behind the licence): the index gets a row for each template of its product, in the
+        // Behind the licence, the index gets a row for each template of its product, in the
         // template's section.
         [Fact]
         public void Generate_index_lists_the_products_templates()
@@ -353,7 +353,7 @@ namespace Workpapers.Tests.Addin
             }
         }
 
-        // A9, A10, A11: from the ribbon each signs in, is refused a licence and changes nothing.
+        // From the ribbon each signs in, is refused a licence and changes nothing.
         [Theory]
         [InlineData("Generate Index")]
         [InlineData("Add Reconciliation Field")]

@@ -17,8 +17,8 @@ namespace Workpapers.Tests.Addin
     public class AddinStartTests
     {
         /// <summary>
-        /// A1/A2: the module is created and started as Add-in Express would, a workpaper opens, and
-        /// its first-load steps run: the config comes from the properties sheet and the workbook's
+        /// The module is created and started as Add-in Express would, a workpaper opens, and its
+        /// first-load steps run: the config comes from the properties sheet and the workbook's
         /// names are cached.
         /// </summary>
         [Fact]

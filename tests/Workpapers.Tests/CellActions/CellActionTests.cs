@@ -11,9 +11,9 @@ using Excel = Microsoft.Office.Interop.Excel;
 namespace Workpapers.Tests.CellActions
 {
     /// <summary>
-    /// C1-C13: each cell action raised as the Excel host raises it (a followed hyperlink, a
-    /// double-click, an edit or a selection) on a workpaper made here; actions behind the licence
-    /// from the code after the check.
+    /// Each cell action raised as the Excel host raises it (a followed hyperlink, a double-click,
+    /// an edit or a selection) on a workpaper made here; actions behind the licence from the code
+    /// after the check.
     /// </summary>
     [Collection("Addin")]
     public class CellActionTests
@@ -59,8 +59,8 @@ namespace Workpapers.Tests.CellActions
             bank.DefinedNames.Add("Total", bank.Range("B9"));
         }
 
-        // C1: a link naming several actions runs each in order: Go_Calculate recalculates and
-        // reloads the workbook's names, then Go_Index goes to the index.
+        // A link naming several actions runs each in order: Go_Calculate recalculates and reloads
+        // the workbook's names, then Go_Index goes to the index.
         [Fact]
         public void Calculate_then_index()
         {
@@ -75,8 +75,8 @@ namespace Workpapers.Tests.CellActions
             }
         }
 
-        // C2, C3: tick boxes and toggles, past the licence check, and the values they cycle
-        // through; a locked cell on a protected sheet is left alone.
+        // Tick boxes and toggles, past the licence check, and the values they cycle through; a
+        // locked cell on a protected sheet is left alone.
         [Theory]
         [InlineData("Go_TickBox_1", "O", "P,O,P")]
         [InlineData("Go_Toggle_1", "P", "W,O,P")]
@@ -109,8 +109,8 @@ namespace Workpapers.Tests.CellActions
             }
         }
 
-        // C4: Go_RollUp hides the rows between the next Tm_StartRollUp and Tm_EndRollUp; the
-        // second click shows them again, save the rows whose BF_Hide flag is true.
+        // Go_RollUp hides the rows between the next Tm_StartRollUp and Tm_EndRollUp; the second
+        // click shows them again, save the rows whose BF_Hide flag is true.
         [Fact]
         public void Roll_up_hides_then_shows_unflagged_rows()
         {
@@ -177,8 +177,8 @@ namespace Workpapers.Tests.CellActions
             CellActionsHost.Link(index, "B8", "Go_CollapseAll");
         }
 
-        // C5: an account's Go_ExpandCollapse shows or hides its workpaper rows and keeps its
-        // Expanded flag; Go_CollapseAll and Go_ExpandAll do it for every account.
+        // An account's Go_ExpandCollapse shows or hides its workpaper rows and keeps its Expanded
+        // flag; Go_CollapseAll and Go_ExpandAll do it for every account.
         [Fact]
         public void Expand_and_collapse_trial_balance_rows()
         {
@@ -200,7 +200,7 @@ namespace Workpapers.Tests.CellActions
             }
         }
 
-        // C6: Go_Index on a sheet's link, and a double-click on its Tm_Index cell, go to Index.
+        // Go_Index on a sheet's link, and a double-click on its Tm_Index cell, go to Index.
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -221,8 +221,8 @@ namespace Workpapers.Tests.CellActions
             }
         }
 
-        // C7: Go_Help, and a double-click on the index's Tm_Help cell, open the help page in the
-        // system browser (here a browser that notes the page and fetches it as the stand-in does).
+        // Go_Help, and a double-click on the index's Tm_Help cell, open the help page in the system
+        // browser (here a browser that notes the page and fetches it as the stand-in does).
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -264,7 +264,7 @@ namespace Workpapers.Tests.CellActions
             }
         }
 
-        // C8: Go_CalculateLoan goal-seeks Int_Rate so that Closing_Balance is nil, hides the rows
+        // Go_CalculateLoan goal-seeks Int_Rate so that Closing_Balance is nil, hides the rows
         // flagged in its Hide column and protects the sheet.
         [Fact]
         public void Calculate_loan_finds_the_rate()
@@ -299,9 +299,9 @@ namespace Workpapers.Tests.CellActions
             }
         }
 
-        // C9: Go_ShowHideRows hides the rows whose BF_Hide is true and shows those whose flag is
-        // false, unless a rolled-up group keeps them hidden; Go_ShowHideColumns does the same for
-        // the columns flagged on row 1.
+        // Go_ShowHideRows hides the rows whose BF_Hide is true and shows those whose flag is false,
+        // unless a rolled-up group keeps them hidden; Go_ShowHideColumns does the same for the
+        // columns flagged on row 1.
         [Fact]
         public void Show_and_hide_flagged_rows_and_columns()
         {
@@ -334,7 +334,7 @@ namespace Workpapers.Tests.CellActions
             }
         }
 
-        // C10: Go_SumRangeDetail_<name> goes to the one range of that name.
+        // Go_SumRangeDetail_<name> goes to the one range of that name.
         [Fact]
         public void Sum_range_detail_goes_to_the_named_range()
         {
@@ -347,9 +347,9 @@ namespace Workpapers.Tests.CellActions
             }
         }
 
-        // C12 (and C11, whose chat pane lists the record's status log): a status chosen in the
-        // index goes to the sheet's Tm_Status and the log; GL code and sub account edits go to
-        // Tm_Account and Tm_Sub.
+        // A status chosen in the index goes to the sheet's Tm_Status and the log (the chat pane
+        // lists the record's status log); GL code and sub account edits go to Tm_Account and
+        // Tm_Sub.
         [Fact]
         public void Index_status_account_and_sub_account_edits()
         {
@@ -379,7 +379,7 @@ namespace Workpapers.Tests.CellActions
             }
         }
 
-        // C12: selecting a record's ReconcileTo cell offers its sheet's reconciliation fields.
+        // Selecting a record's ReconcileTo cell offers its sheet's reconciliation fields.
         [Fact]
         public void Reconcile_to_offers_the_sheets_fields()
         {
@@ -395,8 +395,8 @@ namespace Workpapers.Tests.CellActions
             }
         }
 
-        // C12: in a trial-balance workpaper, choosing a record's ReconcileTo links its sheet to
-        // the index: the balance cell looks the account up and the index reconciles the field.
+        // In a trial-balance workpaper, choosing a record's ReconcileTo links its sheet to the
+        // index: the balance cell looks the account up and the index reconciles the field.
         [Fact]
         public void Reconcile_to_links_the_sheet()
         {
@@ -410,7 +410,7 @@ namespace Workpapers.Tests.CellActions
             }
         }
 
-        // C13: a status chosen on a sheet's Tm_Status goes to its index row.
+        // A status chosen on a sheet's Tm_Status goes to its index row.
         [Fact]
         public void Sheet_status_goes_to_the_index()
         {

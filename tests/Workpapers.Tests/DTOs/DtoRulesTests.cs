@@ -24,7 +24,7 @@ namespace Workpapers.Tests.DTOs
             public Classification Classification { get; set; }
         }
 
-        // L13 classification helpers.
+        // Classification helpers.
         [Theory]
         [InlineData(Classification.Asset, LedgerSide.Debit, TrialBalanceSection.BalanceSheet)]
         [InlineData(Classification.Equity, LedgerSide.Credit, TrialBalanceSection.BalanceSheet)]
@@ -48,7 +48,7 @@ namespace Workpapers.Tests.DTOs
             Assert.Equal(Classification.COGS, Assert.Single(profitAndLoss).Classification);
         }
 
-        // L13 entity-type helpers; EntityType on the DTOs is the enum.
+        // Entity-type helpers; EntityType on the DTOs is the enum.
         [Fact]
         public void EntityType_ConvertsToDtoAndReadsAsTheEnum()
         {
@@ -70,7 +70,7 @@ namespace Workpapers.Tests.DTOs
             Assert.Equal(role, description.GetServiceAccountRole());
         }
 
-        // L13 journal lines.
+        // Journal lines.
         [Fact]
         public void JournalLine_BalanceAndAccountIdentity()
         {
@@ -91,7 +91,7 @@ namespace Workpapers.Tests.DTOs
             Assert.Equal(": J2", new JournalWithReportLinesDto { JournalNo = "J2" }.ToString());
         }
 
-        // L13 export offsets.
+        // Export offsets.
         [Fact]
         public void ExportAuditHistory_ShiftsTheDateByTheUsersOffset()
         {
@@ -134,7 +134,7 @@ namespace Workpapers.Tests.DTOs
             Assert.Equal("a.pdf", new UploadedFileDto { UploadPath = "a.pdf" }.FullPath);
         }
 
-        // L13 IndexAccountsViewRow.
+        // IndexAccountsViewRow.
         [Fact]
         public void IndexAccountsViewRow_HierarchyAndTotalRows()
         {
@@ -154,7 +154,7 @@ namespace Workpapers.Tests.DTOs
             Assert.Equal(new[] { "C" }, custom.Hierarchy);
         }
 
-        // L13 LinkedWorkpaperRecord.
+        // LinkedWorkpaperRecord.
         [Fact]
         public void LinkedWorkpaperRecord_ReconcilesByItsOption()
         {
@@ -179,7 +179,7 @@ namespace Workpapers.Tests.DTOs
             Assert.Null(record.ReconciliationValue);
         }
 
-        // L13 RenderedColumnDto.
+        // RenderedColumnDto.
         [Fact]
         public void RenderedColumns_SortAndSplitAdjustmentColumns()
         {
@@ -193,7 +193,7 @@ namespace Workpapers.Tests.DTOs
             Assert.Same(second, columns[3]);
         }
 
-        // L13 SettableValue.
+        // SettableValue.
         [Fact]
         public void SettableValue_TellsUnsetFromSetNull()
         {
@@ -211,7 +211,7 @@ namespace Workpapers.Tests.DTOs
             Assert.Equal(4, (int?)number);
         }
 
-        // L13 IsValid models.
+        // IsValid models.
         [Fact]
         public void IsValid_NeedsSomethingToSave()
         {
@@ -231,7 +231,7 @@ namespace Workpapers.Tests.DTOs
             Assert.Equal("masterAccountId", error.ParamName);
         }
 
-        // L13 LedgerRow debit/credit.
+        // LedgerRow debit/credit.
         [Theory]
         [InlineData(50, 50, null)]
         [InlineData(-30, null, 30)]
@@ -243,7 +243,7 @@ namespace Workpapers.Tests.DTOs
             Assert.Equal((decimal?)credit, row.Credit);
         }
 
-        // L13 user names.
+        // User names.
         [Fact]
         public void User_ShowsByFullName()
         {

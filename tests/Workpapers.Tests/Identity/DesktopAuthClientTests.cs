@@ -44,8 +44,8 @@ namespace Workpapers.Tests.Identity
             return await task;
         }
 
-        // L5, L6, L8: interactive sign-in, then a new client signs in silently from the stored
-        // refresh token and reads the token's claims.
+        // Interactive sign-in, then a new client signs in silently from the stored refresh token
+        // and reads the token's claims.
         [Fact]
         public async Task SignsInThroughTheBrowserThenSilently()
         {
@@ -81,7 +81,7 @@ namespace Workpapers.Tests.Identity
             Assert.Contains(claims, c => c.Type == "exp");
         }
 
-        // L7: logout clears the stored token and ends the session through the browser.
+        // Logout clears the stored token and ends the session through the browser.
         [Fact]
         public async Task LogsOutWithEndSession()
         {

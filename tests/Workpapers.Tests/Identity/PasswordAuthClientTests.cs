@@ -15,7 +15,7 @@ namespace Workpapers.Tests.Identity
             _server = server;
         }
 
-        // L10: password login, userinfo claims, silent login from the stored token, renewal, logout.
+        // Password login, userinfo claims, silent login from the stored token, renewal, logout.
         [Fact]
         public async Task LogsInRenewsAndLogsOut()
         {

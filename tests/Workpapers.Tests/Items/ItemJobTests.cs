@@ -24,10 +24,10 @@ using Window = System.Windows.Window;
 namespace Workpapers.Tests.Items
 {
     /// <summary>
-    /// Q1-Q5, Q7 through the view models, commands and services as the add-in joins them, against
-    /// the stand-in server. The windows are never shown (WPF does not run under Mono); where a
-    /// command starts with AppState.Login, which the stand-in always refuses, the test runs the
-    /// code that follows the check.
+    /// The item jobs through the view models, commands and services as the add-in joins them,
+    /// against the stand-in server. The windows are never shown (WPF does not run under Mono);
+    /// where a command starts with AppState.Login, which the stand-in always refuses, the test runs
+    /// the code that follows the check.
     /// </summary>
     [Collection("Items")]
     public class ItemJobTests : IClassFixture<ItemsFixture>, IDisposable
@@ -61,10 +61,10 @@ namespace Workpapers.Tests.Items
             File.Delete(_path);
         }
 
-        // Q1: a new item on a cell; the cell gets a name from the title, a hyperlink to it and a
+        // A new item on a cell; the cell gets a name from the title, a hyperlink to it and a
         // border, and the item is stored with that name, which Go_Item_<name> then finds.
         [Fact]
-        public async Task Q1_create_item_on_a_cell()
+        public async Task Create_item_on_a_cell()
         {
             var cell = _bank.Range["B1"];
             var viewModel = new WorkpaperItemViewModel(new Window(), cell);
@@ -98,9 +98,9 @@ namespace Workpapers.Tests.Items
             Assert.Equal("Item Link", empty.Value2);
         }
 
-        // Q2: the item Go_Item_<name> opens is edited and saved, and a message posted to it.
+        // The item Go_Item_<name> opens is edited and saved, and a message posted to it.
         [Fact]
-        public async Task Q2_edit_item_and_post_message()
+        public async Task Edit_item_and_post_message()
         {
             var sheetId = _bank.GetSheetId();
             await _service.SaveItem(new WorkpaperItemDto { WorkpaperId = _workpaperId, SheetId = sheetId, Range = "Go_Item_Fees", Title = "Fees", ItemType = WorkpaperItemType.ReviewPoint });
@@ -129,11 +129,11 @@ namespace Workpapers.Tests.Items
             Assert.Equal("Go_Item_Fees", stored.Range);
         }
 
-        // Q3: Manage Items lists the sheet's items, goes to one, sets the status of the selected
-        // ones, deletes one, and drafts an email of the selected ones as a mailto link when there
-        // is no Outlook.
+        // Manage Items lists the sheet's items, goes to one, sets the status of the selected ones,
+        // deletes one, and drafts an email of the selected ones as a mailto link when there is no
+        // Outlook.
         [Fact]
-        public async Task Q3_manage_items()
+        public async Task Manage_items()
         {
             var sheetId = _bank.GetSheetId();
             _bank.Names.Add("Go_Item_Cash", _bank.Range["B1"]);
@@ -203,10 +203,10 @@ namespace Workpapers.Tests.Items
             Assert.Equal(linked.Id, viewModel.Items.Single().Id);
         }
 
-        // Q3: Print Items writes every item of the workbook, each followed by its messages, onto
-        // the workbook's sheet made from template A13.
+        // Print Items writes every item of the workbook, each followed by its messages, onto the
+        // workbook's sheet made from template A13.
         [Fact]
-        public async Task Q3_print_items_into_A13()
+        public async Task Print_items_into_A13()
         {
             var templateId = Guid.NewGuid();
             Directory.CreateDirectory(Path.Combine(_fixture.Server.DataFolder, "templates"));
@@ -241,10 +241,10 @@ namespace Workpapers.Tests.Items
             Assert.Equal(new[] { "Fees|Check fees||In Progress", "|Statement attached|Sam Preparer|", "|||" }, lines);
         }
 
-        // Q4: OK on Manage Items writes the unresolved, resolved and total counts of each sheet
-        // into HNSW_ItemsCount, dropping rows of a longer earlier list.
+        // OK on Manage Items writes the unresolved, resolved and total counts of each sheet into
+        // HNSW_ItemsCount, dropping rows of a longer earlier list.
         [Fact]
-        public async Task Q4_item_counts_per_sheet()
+        public async Task Item_counts_per_sheet()
         {
             var counts = (Excel.Worksheet)_workbook.Worksheets["HNSW_ItemsCount"];
             counts.Range["A2"].Value2 = "old";
@@ -268,10 +268,10 @@ namespace Workpapers.Tests.Items
             Assert.Equal(new[] { ",,,", "s1,2,1,3", "s2,0,1,1" }, rows.OrderBy(r => r));
         }
 
-        // Q5: Go_SelectUser_Partner lists the active partners; the one chosen is written to
+        // Go_SelectUser_Partner lists the active partners; the one chosen is written to
         // Firm_Partner and Firm_PartnerId as SelectUser does after its licence check.
         [Fact]
-        public async Task Q5_select_user_for_a_role()
+        public async Task Select_user_for_a_role()
         {
             var users = JArray.Parse(_fixture.Server.UsersJson);
             var partner = new JObject { ["Id"] = Guid.NewGuid(), ["GivenName"] = "Pat", ["Surname"] = "Partner", ["Email"] = "pat@example.com", ["IsPartner"] = true, ["Inactive"] = false };

@@ -10,8 +10,8 @@ using Excel = Microsoft.Office.Interop.Excel;
 namespace Workpapers.Tests.Items
 {
     /// <summary>
-    /// Q7: what Go_StatusLog and Go_RefreshSummary run after their licence checks. Workbook only:
-    /// no server.
+    /// What Go_StatusLog and Go_RefreshSummary run after their licence checks. Workbook only: no
+    /// server.
     /// </summary>
     [Collection("Items")]
     public class SummaryAndLogTests : IDisposable
@@ -42,7 +42,7 @@ namespace Workpapers.Tests.Items
 
         // Go_StatusLog on an Index row: that row's log entries, oldest first.
         [Fact]
-        public void Q7_status_log_of_an_index_row()
+        public void Status_log_of_an_index_row()
         {
             var log = (Excel.Worksheet)_workbook.Worksheets["HNSW_StatusLog"];
             SetRow(log, 2, "Worksheet", "B_" + _revenueId, "Ready", "Sam", new DateTime(2026, 7, 2).ToOADate(), "StatusUpdate", "");
@@ -58,7 +58,7 @@ namespace Workpapers.Tests.Items
         // Go_RefreshSummary: the old rows go, and each named category of each worksheet workpaper
         // gives a row with its workpaper, sheet id, template, criteria and matching columns.
         [Fact]
-        public void Q7_refresh_summary()
+        public void Refresh_summary()
         {
             new SummaryRepository(_workbook).RefreshSummary(false);
 

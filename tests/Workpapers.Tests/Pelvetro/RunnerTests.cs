@@ -9,7 +9,7 @@ using Xunit;
 namespace Workpapers.Tests.Pelvetro
 {
     /// <summary>
-    /// Each verb through the runner's own argument parsing (P1-P7): exit code and the JSON written.
+    /// Each verb through the runner's own argument parsing: exit code and the JSON written.
     /// </summary>
     public class RunnerTests : IDisposable
     {

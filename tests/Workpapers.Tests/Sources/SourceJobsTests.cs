@@ -105,9 +105,9 @@ namespace Workpapers.Tests.Sources
 
         private static string Text(Excel.Workbook workbook, string name) => RangeUtils.GetRangeValue(workbook, name);
 
-        // S1: the Connect File panel offers the product's sources, lists and searches a
-        // connection's files, and loading the chosen one writes the client, software and period
-        // and brings in its trial balance; Setup opens the site.
+        // The Connect File panel offers the product's sources, lists and searches a connection's
+        // files, and loading the chosen one writes the client, software and period and brings in
+        // its trial balance; Setup opens the site.
         [Fact]
         public void ConnectFilePanel_LoadsTheChosenFileIntoTheWorkpaper()
         {
@@ -167,7 +167,7 @@ namespace Workpapers.Tests.Sources
             Assert.Equal(LedgerTrialBalance, AddinSteps.ReadIndex(workbook).Select(r => $"{r.SortId} {r.AccountName} {r.Balance} {r.Comparative}"));
         }
 
-        // S2: each source's refresh writes its trial balance into Index.
+        // Each source's refresh writes its trial balance into Index.
         [Theory]
         [InlineData("bgl360", ApiType.Bgl360)]
         [InlineData("class", ApiType.Class)]
@@ -202,7 +202,7 @@ namespace Workpapers.Tests.Sources
             Assert.NotNull(RangeUtils.GetRangeValueObject(workbook, "TrialBalance_LastImported"));
         }
 
-        // S2: a Pelvetro ledger is read in process with the workbook's import mode.
+        // A Pelvetro ledger is read in process with the workbook's import mode.
         [Fact]
         public void RefreshTrialBalance_FromAPelvetroLedger()
         {
@@ -223,8 +223,8 @@ namespace Workpapers.Tests.Sources
             Assert.Equal(430m, rows.Single(r => r.SortId == "750").Balance);
         }
 
-        // S2: the workbook's own "Trial Balance Import" sheet: debit less credit, the account
-        // number beside the name, rows without a name left out.
+        // The workbook's own "Trial Balance Import" sheet: debit less credit, the account number
+        // beside the name, rows without a name left out.
         [Fact]
         public void RefreshTrialBalance_FromTheTrialBalanceImportSheet()
         {
@@ -274,8 +274,8 @@ namespace Workpapers.Tests.Sources
             }
         };
 
-        // S2: Active Ledger & Reporting refreshes from the workbook's datasets, the prior year
-        // from the comparative one, and writes the taxonomy sheet.
+        // Active Ledger & Reporting refreshes from the workbook's datasets, the prior year from the
+        // comparative one, and writes the taxonomy sheet.
         [Fact]
         public void RefreshTrialBalance_FromActiveLedgerDatasets()
         {
@@ -319,9 +319,9 @@ namespace Workpapers.Tests.Sources
 
         private const int CirrusApiTypeXero = 3;
 
-        // S3: the ledger window of an account, through its view model and commands: the lines
-        // signed into debits and credits with their totals and journal links, the dataset's
-        // add-journal link, a refresh that picks up a new line, and the copy for Excel.
+        // The ledger window of an account, through its view model and commands: the lines signed
+        // into debits and credits with their totals and journal links, the dataset's add-journal
+        // link, a refresh that picks up a new line, and the copy for Excel.
         [Fact]
         public void GeneralLedger_RowsTotalsJournalLinksRefreshAndCopy()
         {
@@ -373,7 +373,7 @@ namespace Workpapers.Tests.Sources
             });
         }
 
-        // S4: the import commands fetch the connection's figures into the template's names.
+        // The import commands fetch the connection's figures into the template's names.
         [Fact]
         public void ImportCommands_WriteDebtorsCreditorsBasWagesAndRental()
         {

@@ -14,8 +14,9 @@ using Excel = Microsoft.Office.Interop.Excel;
 namespace Workpapers.Tests.Workpapers
 {
     /// <summary>
-    /// W1-W7 through the add-in's own code, in the stand-in Excel, against the stand-in server.
-    /// Jobs behind the licence start from the code that runs after the refused check.
+    /// The workpaper jobs through the add-in's own code, in the stand-in Excel, against the
+    /// stand-in server. Jobs behind the licence start from the code that runs after the refused
+    /// check.
     /// </summary>
     [Collection("Addin")]
     public class WorkpaperJobsTests : IClassFixture<WorkpapersServer>
@@ -37,11 +38,11 @@ namespace Workpapers.Tests.Workpapers
 
         private static string Formula(Excel.Worksheet sheet, string name) => Convert.ToString(sheet.GetNamedRange("Tm_WorksheetTitle").Formula);
 
-        // W1 (cloud), W2 (template), W7: the catalogue comes from the server; the template chosen
-        // is downloaded, copied in under a unique name with an index row in its section and its
-        // command run; a Go_Command hyperlink on the sheet runs that command again.
+        // The catalogue comes from the server; the template chosen is downloaded, copied in under a
+        // unique name with an index row in its section and its command run; a Go_Command hyperlink
+        // on the sheet runs that command again.
         [Fact]
-        public void W1_W2_W7_cloud_template_inserted_and_its_command_rerun()
+        public void Cloud_template_inserted_and_its_command_rerun()
         {
             using (var session = new WorkpapersSession(_server))
             {
@@ -66,8 +67,8 @@ namespace Workpapers.Tests.Workpapers
                 Assert.Equal("AddA", session.Cell(index, 3, "Mode"));
                 Assert.Equal("='Index'!B2", Formula(sheet, "Tm_WorksheetTitle"));
 
-                // W7: a comment row above moves the workpaper's row down; the command run again
-                // follows it.
+                // A comment row above moves the workpaper's row down; the command run again follows
+                // it.
                 session.Add(Selection(index, 2, WorkpaperType.Comment));
                 sheet.Names.Add("Go_Command.LinkWorksheetTitle", "='A1-2 Bank Rec'!$A$5");
                 sheet.Hyperlinks.Add(sheet.Range["A5"], "", "'A1-2 Bank Rec'!Go_Command.LinkWorksheetTitle");
@@ -79,10 +80,10 @@ namespace Workpapers.Tests.Workpapers
             }
         }
 
-        // W1 (local), W2 (template): the catalogue is the SQLite list beside the .xlsx templates
-        // under localPath, and its template is inserted from there.
+        // The catalogue is the SQLite list beside the .xlsx templates under localPath, and its
+        // template is inserted from there.
         [Fact]
-        public void W1_W2_local_catalogue_and_template_inserted()
+        public void Local_catalogue_and_template_inserted()
         {
             using (var session = new WorkpapersSession(_server, cloud: false))
             {
@@ -114,10 +115,10 @@ namespace Workpapers.Tests.Workpapers
             }
         }
 
-        // W2: a hyperlink, a SmartLink, an existing sheet and an external workbook's sheet each
-        // get their index row in the section.
+        // A hyperlink, a SmartLink, an existing sheet and an external workbook's sheet each get
+        // their index row in the section.
         [Fact]
-        public void W2_links_existing_and_external_sheets_added()
+        public void Links_existing_and_external_sheets_added()
         {
             using (var session = new WorkpapersSession(_server))
             {
@@ -154,9 +155,9 @@ namespace Workpapers.Tests.Workpapers
             }
         }
 
-        // W3: deleting a workpaper row removes the row and the sheet only it pointed at.
+        // Deleting a workpaper row removes the row and the sheet only it pointed at.
         [Fact]
-        public void W3_deleting_a_row_removes_its_sheet()
+        public void Deleting_a_row_removes_its_sheet()
         {
             using (var session = new WorkpapersSession(_server))
             {
@@ -174,10 +175,10 @@ namespace Workpapers.Tests.Workpapers
             }
         }
 
-        // W4: double-clicking a row's link goes to its sheet; on an undownloaded template's row
-        // the template is downloaded and put in the row's place.
+        // Double-clicking a row's link goes to its sheet; on an undownloaded template's row the
+        // template is downloaded and put in the row's place.
         [Fact]
-        public void W4_following_links_and_downloading_a_template()
+        public void Following_links_and_downloading_a_template()
         {
             using (var session = new WorkpapersSession(_server))
             {
@@ -226,12 +227,12 @@ namespace Workpapers.Tests.Workpapers
             }
         }
 
-        // W5: rollover from a prior-year workbook, as the auto-insert panel and its loading panel
-        // run it: the rolled-over rows are suggested, their sheets copied in with index rows in
-        // their sections, hyperlinks carried over, and open workpaper items moved to the new
-        // sheets on the server.
+        // Rollover from a prior-year workbook, as the auto-insert panel and its loading panel run
+        // it: the rolled-over rows are suggested, their sheets copied in with index rows in their
+        // sections, hyperlinks carried over, and open workpaper items moved to the new sheets on
+        // the server.
         [Fact]
-        public void W5_rollover_from_the_prior_year()
+        public void Rollover_from_the_prior_year()
         {
             using (var session = new WorkpapersSession(_server))
             {
@@ -305,11 +306,11 @@ namespace Workpapers.Tests.Workpapers
             index.Cell(row, 9).Value = rollOver;
         }
 
-        // W5 suggestions: the trial balance's accounts go to the server, which suggests templates
-        // by its rules and by the words of the templates' names; each account keeps its best
+        // Suggestions: the trial balance's accounts go to the server, which suggests templates by
+        // its rules and by the words of the templates' names; each account keeps its best
         // suggestion, tagged with where it came from.
         [Fact]
-        public void W5_suggestions_from_the_server()
+        public void Suggestions_from_the_server()
         {
             using (var session = new WorkpapersSession(_server))
             {
