@@ -201,8 +201,8 @@ namespace GalsaLia.Identity.Client
             using var userInfoClient = new HttpClient();
             var response = await userInfoClient.GetUserInfoAsync(new UserInfoRequest { Address = $"{_baseUrl}/userinfo", Token = _accessToken });
 
-            // Only the success check is caught, so a failed profile load leaves the user logged
-            // out without raising, but the access token is still kept.
+            // A failed profile load has already signed the user out in EnsureSuccess; it is
+            // raised again so the login fails and no refresh token is stored.
             try
             {
                 EnsureSuccess(response);
@@ -213,7 +213,7 @@ namespace GalsaLia.Identity.Client
             }
             catch (Exception)
             {
-                //swallow it.
+                throw;
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using GalsaLia.Identity.Client;
 using Xunit;
@@ -56,6 +57,26 @@ namespace Workpapers.Tests.Identity
                 Assert.False(client.LoggedIn);
                 Assert.Equal(message, client.LoginMessage);
                 Assert.Equal(string.Empty, await client.GetTokenAsync());
+            }
+            finally
+            {
+                _server.UsersJson = users;
+            }
+        }
+
+        // A user the profile endpoint does not know: the login fails and stores no refresh token.
+        [Fact]
+        public async Task AFailedProfileLoadFailsTheLogin()
+        {
+            var users = _server.UsersJson;
+            _server.UsersJson = Regex.Replace(users, "\"Id\": \"[^\"]*\",", string.Empty);
+            try
+            {
+                var client = new AuthClient(_server.BaseUrl, "smart-workpapers", _credential);
+
+                Assert.False(await client.LoginAsync("sam@example.com", "password"));
+                Assert.False(client.LoggedIn);
+                Assert.False(new CredentialManagement.Credential { Target = _credential }.Exists());
             }
             finally
             {
