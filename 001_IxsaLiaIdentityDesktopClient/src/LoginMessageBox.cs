@@ -192,7 +192,13 @@ namespace IxsaLia.Identity.DesktopClient
                 BrowserResult brResult;
                 try
                 {
-                    result.AsyncWaitHandle.WaitOne();
+                    // A browser that never returns ends the wait after the logout's browser
+                    // timeout, and the listener is stopped when the form is destroyed.
+                    if (!result.AsyncWaitHandle.WaitOne(options.Timeout))
+                    {
+                        throw new TimeoutException("The browser did not return from logout.");
+                    }
+
                     _waiter.WaitOne();
                     _waiter.Dispose();
                     _waiter = null;
