@@ -905,6 +905,7 @@ namespace Workpapers.Next.Common
                 if (range.Cells.Count > 1)
                 {
                     MessageBox.Show("Must select a single cell before adding a reconciliation field");
+                    return;
                 }
                 
                 string reconcileName =
