@@ -37,7 +37,7 @@ namespace Workpapers.Next.Views.WorkpaperItem
                     var itemCounts = await _service.GetItemCountBySheet(_viewModel.WorkpaperId);
 
                     // Counts are fetched after the save so they include the item just stored.
-                    _service.UpdateItemCountList(AddinModule.CurrentInstance.ExcelApp.ActiveWorkbook, itemCounts);
+                    WorkpaperItemService.UpdateItemCountList(AddinModule.CurrentInstance.ExcelApp.ActiveWorkbook, itemCounts);
 
                     // DialogResult is set before Close so the opener sees true only when the save
                     // and count refresh both succeeded.

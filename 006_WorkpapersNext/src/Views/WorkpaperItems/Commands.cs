@@ -33,7 +33,7 @@ namespace Workpapers.Next.Views.WorkpaperItems
                 // If fetching counts throws, the window stays open and the error is shown.
                 var itemCounts = await _itemService.GetItemCountBySheet(_viewModel.WorkbookId);
 
-                _itemService.UpdateItemCountList(AddinModule.CurrentInstance.ExcelApp.ActiveWorkbook, itemCounts);
+                WorkpaperItemService.UpdateItemCountList(AddinModule.CurrentInstance.ExcelApp.ActiveWorkbook, itemCounts);
                 _viewModel.Window.Close();
             }
             catch (Exception ex)
@@ -69,11 +69,11 @@ namespace Workpapers.Next.Views.WorkpaperItems
                 // instead.
                 if (_viewModel.Worksheet == null)
                 {
-                    UserActions.CreateWorkpaperItem(_viewModel.Workbook, _viewModel.SheetId);
+                    await UserActions.CreateWorkpaperItem(_viewModel.Workbook, _viewModel.SheetId);
                 }
                 else
                 {
-                    UserActions.CreateWorkpaperItem(_viewModel.Worksheet);
+                    await UserActions.CreateWorkpaperItem(_viewModel.Worksheet);
                 }
 
                 await _viewModel.LoadData();
